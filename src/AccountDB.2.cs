@@ -150,7 +150,7 @@ namespace DataAccess
                          " (ISNULL(" + Settings.dbFuncPfix + "AcOpBal(Account.AcmastId,'" + escapeSql(fromDate) + "','" + escapeSql(strYrStartDt) + "','" + escapeSql(Convert.ToString(templocID["LocSecID"])) + "'" + ",'#ALL'),0) <> 0 " +
                          " OR ISNULL(TOTCRDR.CR,0)  <>0 OR ISNULL(TOTCRDR.DR,0) <>0) ORDER BY AccountGrp.Pname,Account.Pname";
 
-                    dbase.FillDataset(dbConnection, CommandType.Text, strSql, ds, "RANDDWITHOP");
+                    dbase.FillDataset(dbConnection, CommandType.Text, strSql, ds, new string[] { "RANDDWITHOP" });
 
                 }
 

@@ -7,7 +7,6 @@ using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using VPNConnectionService;
 
-using Common.ECom;
 
 #endregion
 

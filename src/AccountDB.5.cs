@@ -4,7 +4,7 @@ using System.Data;
 
 namespace DataAccess
 {
-    public class AccountDB
+    public partial class AccountDB
     {
 
         /// <summary>To Get Day Book.

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using Microsoft.Practices.EnterpriseLibrary.Common;
 using Common;
 using System.Data.SqlClient;
 using VPNConnectionService;

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 using Common;
-using Common.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data.Sql;
 using System.Data.OleDb;
 using System.Data.OracleClient;

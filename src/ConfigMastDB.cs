@@ -4,7 +4,6 @@ using System;
 using System.Data;
 using Common;
 using System.Data.Common;
-using Common.QueryEntities;
 using Common.Model;
 
 #endregion

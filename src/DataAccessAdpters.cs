@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using Common;
-using SM = Microsoft.SqlServer.Management.Smo;
-using SMO = Microsoft.SqlServer.Management.Smo;
 
 namespace DataAccess
 {

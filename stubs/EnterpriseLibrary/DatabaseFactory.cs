@@ -1,0 +1,42 @@
+// Stand-in for Enterprise Library's DatabaseFactory (not the real library): builds a Database from the
+// application's <connectionStrings>; the default name comes from <dataConfiguration defaultDatabase="..."/>.
+using System;
+using System.Configuration;
+using System.Data.Common;
+using Microsoft.Practices.EnterpriseLibrary.Data.Sql;
+
+namespace Microsoft.Practices.EnterpriseLibrary.Data
+{
+    public static class DatabaseFactory
+    {
+        public static Database CreateDatabase()
+        {
+            DatabaseSettings settings = ConfigurationManager.GetSection("dataConfiguration") as DatabaseSettings;
+            if (settings == null || string.IsNullOrEmpty(settings.DefaultDatabase))
+                throw new ConfigurationErrorsException("The configuration names no default database (dataConfiguration defaultDatabase).");
+            return CreateDatabase(settings.DefaultDatabase);
+        }
+
+        /// <summary>The database of the named connection string: SqlClient gives a SqlDatabase, another provider a GenericDatabase.</summary>
+        public static Database CreateDatabase(string name)
+        {
+            ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[name];
+            if (settings == null)
+                throw new ConfigurationErrorsException("The connection string '" + name + "' is not in the configuration.");
+            string provider = string.IsNullOrEmpty(settings.ProviderName) ? "System.Data.SqlClient" : settings.ProviderName;
+            if (provider == "System.Data.SqlClient")
+                return new SqlDatabase(settings.ConnectionString);
+            return new GenericDatabase(settings.ConnectionString, DbProviderFactories.GetFactory(provider));
+        }
+    }
+
+    /// <summary>The dataConfiguration section of the application's configuration.</summary>
+    public class DatabaseSettings : ConfigurationSection
+    {
+        [ConfigurationProperty("defaultDatabase")]
+        public string DefaultDatabase
+        {
+            get { return (string)this["defaultDatabase"]; }
+        }
+    }
+}
