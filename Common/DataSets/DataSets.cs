@@ -2,13 +2,17 @@ using System.Data;
 
 namespace Common
 {
-    // The typed DataSets that the front end posts; their tables and columns match the database (db/).
+    // The typed DataSets that the front end posts. Each one's tables and columns, matching the database (db/),
+    // are added by its AddTables in the file of its area.
     public partial class AccountDS : DataSet
     {
         public AccountDS()
         {
             DataSetName = "AccountDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class AccountGroupDS : DataSet
@@ -16,7 +20,10 @@ namespace Common
         public AccountGroupDS()
         {
             DataSetName = "AccountGroupDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class AclistDS : DataSet
@@ -24,7 +31,10 @@ namespace Common
         public AclistDS()
         {
             DataSetName = "AclistDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class AllListDS : DataSet
@@ -32,7 +42,10 @@ namespace Common
         public AllListDS()
         {
             DataSetName = "AllListDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class AllmastDS : DataSet
@@ -40,7 +53,10 @@ namespace Common
         public AllmastDS()
         {
             DataSetName = "AllmastDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class BillSetDS : DataSet
@@ -48,7 +64,10 @@ namespace Common
         public BillSetDS()
         {
             DataSetName = "BillSetDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class CalcTmpDS : DataSet
@@ -56,7 +75,10 @@ namespace Common
         public CalcTmpDS()
         {
             DataSetName = "CalcTmpDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class CommentMastDS : DataSet
@@ -64,7 +86,10 @@ namespace Common
         public CommentMastDS()
         {
             DataSetName = "CommentMastDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class CompanyDS : DataSet
@@ -72,7 +97,10 @@ namespace Common
         public CompanyDS()
         {
             DataSetName = "CompanyDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class ConfigCategoryDS : DataSet
@@ -80,7 +108,10 @@ namespace Common
         public ConfigCategoryDS()
         {
             DataSetName = "ConfigCategoryDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class ConfigMastDS : DataSet
@@ -88,7 +119,10 @@ namespace Common
         public ConfigMastDS()
         {
             DataSetName = "ConfigMastDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class ConfigRuleDS : DataSet
@@ -96,7 +130,10 @@ namespace Common
         public ConfigRuleDS()
         {
             DataSetName = "ConfigRuleDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class DataForBrDS : DataSet
@@ -104,7 +141,10 @@ namespace Common
         public DataForBrDS()
         {
             DataSetName = "DataForBrDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class FormDS : DataSet
@@ -112,7 +152,10 @@ namespace Common
         public FormDS()
         {
             DataSetName = "FormDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class InstallerNoteDS : DataSet
@@ -120,7 +163,10 @@ namespace Common
         public InstallerNoteDS()
         {
             DataSetName = "InstallerNoteDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class InteropDataExportDS : DataSet
@@ -128,7 +174,10 @@ namespace Common
         public InteropDataExportDS()
         {
             DataSetName = "InteropDataExportDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class ItemLevelDS : DataSet
@@ -136,7 +185,10 @@ namespace Common
         public ItemLevelDS()
         {
             DataSetName = "ItemLevelDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class KindDS : DataSet
@@ -144,7 +196,10 @@ namespace Common
         public KindDS()
         {
             DataSetName = "KindDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class LangDictDS : DataSet
@@ -152,7 +207,10 @@ namespace Common
         public LangDictDS()
         {
             DataSetName = "LangDictDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class LocDS : DataSet
@@ -160,7 +218,10 @@ namespace Common
         public LocDS()
         {
             DataSetName = "LocDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class MenuDesignerItemDS : DataSet
@@ -168,7 +229,10 @@ namespace Common
         public MenuDesignerItemDS()
         {
             DataSetName = "MenuDesignerItemDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class MenuItemDS : DataSet
@@ -176,7 +240,10 @@ namespace Common
         public MenuItemDS()
         {
             DataSetName = "MenuItemDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class MenuPakageDS : DataSet
@@ -184,7 +251,10 @@ namespace Common
         public MenuPakageDS()
         {
             DataSetName = "MenuPakageDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class MetaTableDS : DataSet
@@ -192,7 +262,10 @@ namespace Common
         public MetaTableDS()
         {
             DataSetName = "MetaTableDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class NarrationMastDS : DataSet
@@ -200,7 +273,10 @@ namespace Common
         public NarrationMastDS()
         {
             DataSetName = "NarrationMastDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class NoMaskDS : DataSet
@@ -208,7 +284,10 @@ namespace Common
         public NoMaskDS()
         {
             DataSetName = "NoMaskDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class NomastDS : DataSet
@@ -216,7 +295,10 @@ namespace Common
         public NomastDS()
         {
             DataSetName = "NomastDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class PinMastDS : DataSet
@@ -224,7 +306,10 @@ namespace Common
         public PinMastDS()
         {
             DataSetName = "PinMastDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class PlCodeMastDS : DataSet
@@ -232,7 +317,10 @@ namespace Common
         public PlCodeMastDS()
         {
             DataSetName = "PlCodeMastDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class PlaceMastDS : DataSet
@@ -240,7 +328,10 @@ namespace Common
         public PlaceMastDS()
         {
             DataSetName = "PlaceMastDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class PrdSlabTrDS : DataSet
@@ -248,7 +339,10 @@ namespace Common
         public PrdSlabTrDS()
         {
             DataSetName = "PrdSlabTrDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class ProvTrDS : DataSet
@@ -256,7 +350,10 @@ namespace Common
         public ProvTrDS()
         {
             DataSetName = "ProvTrDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class RelationData : DataSet
@@ -264,7 +361,10 @@ namespace Common
         public RelationData()
         {
             DataSetName = "RelationData";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class RepAcLinkDS : DataSet
@@ -272,7 +372,10 @@ namespace Common
         public RepAcLinkDS()
         {
             DataSetName = "RepAcLinkDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class ReportDS : DataSet
@@ -280,7 +383,10 @@ namespace Common
         public ReportDS()
         {
             DataSetName = "ReportDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class ReportDetDS : DataSet
@@ -288,7 +394,10 @@ namespace Common
         public ReportDetDS()
         {
             DataSetName = "ReportDetDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class ServiceItMastDS : DataSet
@@ -296,7 +405,10 @@ namespace Common
         public ServiceItMastDS()
         {
             DataSetName = "ServiceItMastDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class SubAccountDS : DataSet
@@ -304,7 +416,10 @@ namespace Common
         public SubAccountDS()
         {
             DataSetName = "SubAccountDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class SupportLogDS : DataSet
@@ -314,7 +429,10 @@ namespace Common
         public SupportLogDS()
         {
             DataSetName = "SupportLogDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class TableReportDS : DataSet
@@ -324,7 +442,10 @@ namespace Common
         public TableReportDS()
         {
             DataSetName = "TableReportDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class TaxActDS : DataSet
@@ -335,7 +456,10 @@ namespace Common
         public TaxActDS()
         {
             DataSetName = "TaxActDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class TemplePartyMastDS : DataSet
@@ -345,7 +469,10 @@ namespace Common
         public TemplePartyMastDS()
         {
             DataSetName = "TemplePartyMastDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class UserDS : DataSet
@@ -353,7 +480,10 @@ namespace Common
         public UserDS()
         {
             DataSetName = "UserDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class UserMenuItemDS : DataSet
@@ -361,7 +491,10 @@ namespace Common
         public UserMenuItemDS()
         {
             DataSetName = "UserMenuItemDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class UserRoleDS : DataSet
@@ -369,7 +502,10 @@ namespace Common
         public UserRoleDS()
         {
             DataSetName = "UserRoleDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class VehicleMastDS : DataSet
@@ -377,7 +513,10 @@ namespace Common
         public VehicleMastDS()
         {
             DataSetName = "VehicleMastDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 
     public partial class VoucherDS : DataSet
@@ -385,6 +524,9 @@ namespace Common
         public VoucherDS()
         {
             DataSetName = "VoucherDS";
+            AddTables();
         }
+
+        partial void AddTables();
     }
 }

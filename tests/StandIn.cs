@@ -1,0 +1,78 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace DataAccess.Tests
+{
+    /// <summary>
+    /// Starts the SQL Server stand-in (stubs/SqlServer) on the port that App.config names, with db/ loaded
+    /// into DACompany and DACompany_P, and sets Settings as the front end does after log-in.
+    /// </summary>
+    public sealed class StandIn : IDisposable
+    {
+        public const int Port = 14333;
+        private readonly Process server;
+        private readonly string dataDir;
+
+        public StandIn()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "DataAccess.slnx")))
+                root = Path.GetDirectoryName(root);
+            dataDir = Path.Combine(Path.GetTempPath(), "dataaccess-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dataDir);
+            string scripts = string.Join(" ",
+                Directory.GetFiles(Path.Combine(root, "db", "main"), "*.sql").OrderBy(f => f).Select(f => "DACompany=\"" + f + "\"")
+                .Concat(Directory.GetFiles(Path.Combine(root, "db", "p"), "*.sql").OrderBy(f => f).Select(f => "DACompany_P=\"" + f + "\"")));
+            var start = new ProcessStartInfo("dotnet",
+                "\"" + Path.Combine(root, "stubs", "SqlServer", "bin", "Debug", "net10.0", "SqlServer.dll") + "\" " + Port + " \"" + dataDir + "\" " + scripts)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            };
+            server = Process.Start(start);
+            string line;
+            while ((line = server.StandardOutput.ReadLine()) != null && !line.StartsWith("listening"))
+            {
+            }
+            if (line == null)
+                throw new InvalidOperationException("The SQL Server stand-in did not start.");
+            LogIn();
+        }
+
+        /// <summary>What the front end sets after log-in.</summary>
+        public static void LogIn()
+        {
+            Common.Settings.companyInfo.ActivePHID = "01";
+            Common.Settings.companyInfo.IsVPNUpdate = false;
+            Common.Settings.locationInfo.locationID = "#LOC1";
+            Common.Settings.locationInfo.SecID = "#SEC1";
+            Common.Settings.locationInfo.isCore = 1;
+            Common.Settings.locationInfo.locAcActID = "#HOAC";
+            Common.Settings.locationInfo.yearStartDt = "2026-04-01";
+            Common.Settings.locationInfo.yearEndDt = "2027-03-31";
+            Common.Settings.softwareInfo.IsPDataInSameDB = 0;
+            Common.Settings.userInfo.userId = "#ADMIN";
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                server.Kill();
+                server.WaitForExit();
+            }
+            catch (InvalidOperationException)
+            {
+            }
+            Directory.Delete(dataDir, true);
+        }
+    }
+
+    [CollectionDefinition("db")]
+    public class DbCollection : ICollectionFixture<StandIn>
+    {
+    }
+}
