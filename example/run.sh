@@ -3,7 +3,7 @@
 # Example_P), runs the example (arguments: PIN code and post office), then stops the stand-in.
 set -euo pipefail
 cd "$(dirname "$0")/.."
-dotnet build DataAccess.slnx -v q -nologo
+dotnet build DataAccess.slnx -v q -nologo -clp:ErrorsOnly
 data=$(mktemp -d)
 scripts=()
 for f in db/main/*.sql; do scripts+=("Example=$f"); done
