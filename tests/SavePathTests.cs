@@ -1,0 +1,185 @@
+using System;
+using System.Data;
+using Common;
+using Xunit;
+
+namespace DataAccess.Tests
+{
+    /// <summary>Jobs 1-4 and the save path that every post takes, through the real classes.</summary>
+    [Collection("db")]
+    public class SavePathTests
+    {
+        private readonly PinMastDB pinMastDB = new PinMastDB();
+
+        public SavePathTests(StandIn standIn)
+        {
+            StandIn.LogIn();
+        }
+
+        private static PinMastDS NewPin(string post)
+        {
+            PinMastDS ds = new PinMastDS();
+            DataRow row = ds.Tables[PinMast.TABLE].NewRow();
+            row[PinMast.PINMASTID_FLD] = new ControlDB().NewPrimaryId(PinMast.TABLE);
+            row["PinCode"] = "6800";
+            row[PinMast.POST_FLD] = post;
+            row["TNo"] = TranDB.getTranNo();
+            row["LocId"] = "#LOC1";
+            row["uid"] = "#ADMIN";
+            row["R"] = 0;
+            row["T"] = 0;
+            ds.Tables[PinMast.TABLE].Rows.Add(row);
+            return ds;
+        }
+
+        private PinMastDS Fill(string id)
+        {
+            PinMastDS ds = new PinMastDS();
+            pinMastDB.fillByID(ds, id);
+            return ds;
+        }
+
+        private static object Scalar(string sql)
+        {
+            DataBase db = new DataBase();
+            using (IDbConnection cn = db.GetConnection())
+                return db.ExecuteScalar(cn, CommandType.Text, sql);
+        }
+
+        [Fact]
+        public void OpensAndSwitchesTheCompanyDatabase()
+        {
+            Assert.True(DataBase.setActiveConnection("DefaultDB"));
+            Assert.Equal("DefaultDB", DBConnectionInfo.Instance.KeyName);
+            Assert.Equal("DACompany", new DataBase().getDataBaseName());
+            Assert.Equal("DACompany_P", new DataBase("OtherDB").getDataBaseName());
+            Assert.Equal("127.0.0.1," + StandIn.Port, new DataBase().getDataSourceName());
+            Assert.InRange(new DataBase().GetEntrydt(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+            Exception missing = Assert.Throws<Exception>(() => DataBase.setActiveConnection("NoSuchKey"));
+            Assert.Contains("Not found in app.config file", missing.Message);
+        }
+
+        [Fact]
+        public void AllocatesKeysNumbersAndLocksInsideACallersTransaction()
+        {
+            DataBase db = new DataBase();
+            using (IDbConnection cn = db.GetConnection())
+            {
+                IDbTransaction t = cn.BeginTransaction(IsolationLevel.ReadCommitted);
+                TranDB.LockTran(db, t);
+                string first = TranDB.getTranNo(db, t);
+                string second = TranDB.getTranNo();
+                Assert.True(string.CompareOrdinal(second, first) > 0);
+                t.Commit();
+            }
+            ControlDB controlDB = new ControlDB();
+            string id = controlDB.NewPrimaryId("TstKey");
+            Assert.StartsWith("TSTK", id);
+            Assert.NotEqual(id, controlDB.NewPrimaryId("TstKey"));
+            Assert.Equal(long.Parse(controlDB.newSequenceID("TstSeq")) + 1, long.Parse(controlDB.newSequenceID("TstSeq")));
+            try
+            {
+                Settings.locationInfo.isCore = 0;
+                Settings.locationInfo.locAcActID = "#BRAC";
+                Assert.EndsWith("_1", controlDB.NewPrimaryId("TstKey"));
+                Assert.StartsWith("1_TSTK", controlDB.newPrimaryIDSmall("TstKey"));
+            }
+            finally
+            {
+                StandIn.LogIn();
+            }
+        }
+
+        [Fact]
+        public void PassesCallersSqlThrough()
+        {
+            DALHelper helper = new DALHelper();
+            helper.excuteAnyNonQuerySqlCommandString("UPDATE Company SET SupportTeamId = 'TEAM7' WHERE CompanyId = '#COMPANY'");
+            DataSet ds = helper.excuteAnySqlCommandString("SELECT SupportTeamId FROM Company WHERE CompanyId = '#COMPANY'");
+            Assert.Equal("TEAM7", ds.Tables[0].Rows[0][0]);
+            Assert.Equal("#COMPANY", DALHelper.getNextDisplayId("SELECT TOP 1 CompanyId FROM Company ORDER BY CompanyId"));
+        }
+
+        [Fact]
+        public void PostsAndReadsBackAPinCode()
+        {
+            PinMastDS ds = NewPin("Kodungallur");
+            string id = ds.Tables[PinMast.TABLE].Rows[0][PinMast.PINMASTID_FLD].ToString();
+            Assert.True(pinMastDB.post(ds, EntryEnum.New));
+            DataRow back = Fill(id).Tables[PinMast.TABLE].Rows[0];
+            Assert.Equal("Kodungallur", back[PinMast.POST_FLD]);
+            Assert.Equal("01", back["PhId"]);
+            Assert.NotEqual(DBNull.Value, back["EDT"]);
+            Assert.Contains(id, Scalar("SELECT PinMastID FROM PinMastView WHERE Post = 'kodungallur'").ToString());
+        }
+
+        [Fact]
+        public void SavesInEntryModeAwayFromTheLiveRecords()
+        {
+            PinMastDS ds = NewPin("Irinjalakuda");
+            string id = ds.Tables[PinMast.TABLE].Rows[0][PinMast.PINMASTID_FLD].ToString();
+            Assert.True(pinMastDB.postEntryMode(ds, EntryEnum.New, 3));
+            Assert.Equal(3, Scalar("SELECT R FROM PinMast WHERE PinMastId = '" + id + "'"));
+            Assert.Empty(pinMastDB.getPinMastList("Post = 'Irinjalakuda'").Tables[0].Rows);
+
+            PinMastDS proposal = NewPin("Chalakudy");
+            string proposed = proposal.Tables[PinMast.TABLE].Rows[0][PinMast.PINMASTID_FLD].ToString();
+            DataBase db = new DataBase();
+            db.prepareDsForUpdation(proposal, PinMast.TABLE, EntryEnum.Create);
+            db.postanyway(proposal, EntryEnum.Create);
+            Assert.Equal(10, Scalar("SELECT R FROM PinMast WHERE PinMastId = '" + proposed + "'"));
+        }
+
+        [Fact]
+        public void SavePathRefusesWhatItChecks()
+        {
+            PinMastDS noTNo = NewPin("Mala");
+            noTNo.Tables[PinMast.TABLE].Rows[0]["TNo"] = DBNull.Value;
+            DALException error = Assert.Throws<DALException>(() => pinMastDB.post(noTNo, EntryEnum.New));
+            Assert.Contains("Transaction No.(TNO) is not filled", error.InnerException.Message);
+
+            PinMastDS first = NewPin("Mala");
+            pinMastDB.post(first, EntryEnum.New);
+            error = Assert.Throws<DALException>(() => pinMastDB.post(NewPin("Mala"), EntryEnum.New));
+            Assert.Equal("DUPLICATE POST", error.InnerException.Message);
+
+            string id = first.Tables[PinMast.TABLE].Rows[0][PinMast.PINMASTID_FLD].ToString();
+            PinMastDS changedTNo = Fill(id);
+            changedTNo.Tables[PinMast.TABLE].Rows[0]["TNo"] = TranDB.getTranNo();
+            error = Assert.Throws<DALException>(() => pinMastDB.post(changedTNo, EntryEnum.Modify));
+            Assert.Contains("Do not Change TNO", error.InnerException.Message);
+
+            PinMastDS mine = Fill(id), theirs = Fill(id);
+            theirs.Tables[PinMast.TABLE].Rows[0]["PinCode"] = "680732";
+            pinMastDB.post(theirs, EntryEnum.Modify);
+            mine.Tables[PinMast.TABLE].Rows[0]["PinCode"] = "680733";
+            error = Assert.Throws<DALException>(() => pinMastDB.post(mine, EntryEnum.Modify));
+            Assert.IsType<DBConcurrencyException>(error.InnerException.InnerException);
+        }
+
+        [Fact]
+        public void ModifyAndDeleteKeepTheAuditTrail()
+        {
+            PinMastDS ds = NewPin("Mathilakam");
+            string id = ds.Tables[PinMast.TABLE].Rows[0][PinMast.PINMASTID_FLD].ToString();
+            pinMastDB.post(ds, EntryEnum.New);
+
+            ds = Fill(id);
+            ds.Tables[PinMast.TABLE].Rows[0]["PinCode"] = "680691";
+            pinMastDB.post(ds, EntryEnum.Modify);
+            Assert.Equal("680691", Scalar("SELECT PinCode FROM PinMastView WHERE PinMastId = '" + id + "'"));
+            Assert.Equal(0, Scalar("SELECT LogFlag FROM DACompany_P.dbo.BackLog WHERE FactId = '" + id + "'"));
+
+            ds = Fill(id);
+            ds.Tables[PinMast.TABLE].Rows[0]["R"] = 2;
+            pinMastDB.post(ds, EntryEnum.Delete);
+            Assert.Equal(1, Scalar("SELECT COUNT(*) FROM DACompany_P.dbo.BackLog WHERE FactId = '" + id + "' AND LogFlag = 1"));
+            Assert.Empty(pinMastDB.getPinMastList("Post = 'Mathilakam'").Tables[0].Rows);
+
+            PinMastDS stale = Fill(id);
+            stale.Tables[PinMast.TABLE].Rows[0]["PinCode"] = "680692";
+            DALException error = Assert.Throws<DALException>(() => pinMastDB.post(stale, EntryEnum.Modify));
+            Assert.Contains("deleted by other user", error.InnerException.Message);
+        }
+    }
+}
