@@ -1,0 +1,76 @@
+namespace Common
+{
+    // The accounting masters: accounts and groups (AcMast), sub-accounts, numbering series and masks.
+    internal static class AccountTables
+    {
+        internal const string AcMast = "AcMastId Account AccountK Name ShortAc Type:int AcParentId AcSuperId AcActId RefAcmastId"
+            + " DrCR:int BalSheet:int HasSubAc:int LinkSub:int BillToBill:int Inveffect:int ApplyTDS:int ShrinkType:int"
+            + " PartyRefType:int DpIntCalcType:int PrintOrder:int Pname IsClosed:int AcOpenDt:date NoMastId NoEntryType:int"
+            + " IsfromCenter:int NoLocId SecId Pfix Vcno:int Sfix Pzero PartyMastId BillmastId vatClassId VatHeadId"
+            + " LnsCalcTmpId PaySalDmdMastID UcId" + DataSetSchema.Posted;
+
+        internal const string LogMast = "LogMastId FactTableId FactTblName LogDesc" + DataSetSchema.Posted;
+    }
+
+    public partial class AccountDS
+    {
+        partial void AddTables()
+        {
+            DataSetSchema.AddTable(this, "AcMast", AccountTables.AcMast);
+            DataSetSchema.AddTable(this, "AcHdExtra", "AcHdExtraID AcMastId isExpandSubAc:int IsLnUsedMast:int" + DataSetSchema.Posted);
+            DataSetSchema.AddTable(this, "P20AcHdExtra", "P20AcHdExtraID AcMastId" + DataSetSchema.Posted);
+            DataSetSchema.AddTable(this, "LogMast", AccountTables.LogMast);
+        }
+    }
+
+    public partial class AccountGroupDS
+    {
+        partial void AddTables()
+        {
+            DataSetSchema.AddTable(this, "AcMast", AccountTables.AcMast);
+            DataSetSchema.AddTable(this, "LogMast", AccountTables.LogMast);
+        }
+    }
+
+    public partial class AclistDS
+    {
+        partial void AddTables()
+        {
+            DataSetSchema.AddTable(this, "AcList", "AcListId AcParentId AcMastId" + DataSetSchema.Posted);
+        }
+    }
+
+    public partial class SubAccountDS
+    {
+        partial void AddTables()
+        {
+            DataSetSchema.AddTable(this, "AcMast", AccountTables.AcMast);
+            DataSetSchema.AddTable(this, "AcExtra", "AcExtraId AcMastId AcSubBaseId AcSubParentId PriPartyMastId CollectorSubId"
+                + " ActiveType:int FreezeType:int HomeLocId MemberNo MemHdPfix MemShortAc BmrNo BmrDt:date LicExpDt:date" + DataSetSchema.Posted);
+            DataSetSchema.AddTable(this, "LogMast", AccountTables.LogMast);
+        }
+    }
+
+    public partial class NomastDS
+    {
+        partial void AddTables()
+        {
+            DataSetSchema.AddTable(this, "NoMast", "NoMastId Name Abrv NoGenCode NoMastType:int BrPrefixType:int SecId" + DataSetSchema.Posted);
+            DataSetSchema.AddTable(this, "NoConfig", "NoConfigId NoMastId Dt:date PrdTypeId Pfix Sfix NoEntryType:int ChkDupli:int"
+                + " SQFillType:int EnablePfix:int SQPosition:int SQSaparator" + DataSetSchema.Posted);
+            DataSetSchema.AddTable(this, "NoMastMask", "NoMastMaskId NoMastId NoMastType:int NoMaskId" + DataSetSchema.Posted);
+            DataSetSchema.AddTable(this, "LogMast", AccountTables.LogMast);
+        }
+    }
+
+    public partial class NoMaskDS
+    {
+        partial void AddTables()
+        {
+            DataSetSchema.AddTable(this, "NoMask", "NoMaskId Name NoGenCode NoWidth:int" + DataSetSchema.Posted);
+            DataSetSchema.AddTable(this, "NoMaskDet", "NoMaskDetId NoMaskId NoElementType:int NoElementOrd:int ElementWidth:int"
+                + " PrefixChar SqFillType:int Saparator SaparatorPosition:int" + DataSetSchema.Posted);
+            DataSetSchema.AddTable(this, "LogMast", AccountTables.LogMast);
+        }
+    }
+}
