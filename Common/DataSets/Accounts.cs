@@ -45,7 +45,9 @@ namespace Common
         partial void AddTables()
         {
             DataSetSchema.AddTable(this, "AcMast", AccountTables.AcMast);
-            DataSetSchema.AddTable(this, "AcExtra", "AcExtraId AcMastId AcSubBaseId AcSubParentId PriPartyMastId CollectorSubId"
+            DataSetSchema.AddTable(this, "AcExtra", "AcExtraId AcMastId Salute Prelation DoorNo Add1 Add2 Add3 Post PinCode villageId"
+                + " OfficePhoneCode OfficePhoneNo ResPhoneCode ResPhoneNo MobileNo Email ContactPerson BirthDt:date PartyNo TinNo EccNo"
+                + " CstNo GSTNO PanNo AadharIdNo VoterIdNo PassportNo DlNo RationCrdNo AcSubBaseId AcSubParentId PriPartyMastId CollectorSubId"
                 + " ActiveType:int FreezeType:int HomeLocId MemberNo MemHdPfix MemShortAc BmrNo BmrDt:date LicExpDt:date" + DataSetSchema.Posted);
             DataSetSchema.AddTable(this, "LogMast", AccountTables.LogMast);
         }

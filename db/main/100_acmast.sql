@@ -94,10 +94,39 @@ CREATE TABLE P20AcHdExtra (
 )
 GO
 
--- What a sub-account adds to its AcMast row; AcSubBaseId is the sub-account's own id.
+-- What a sub-account adds to its AcMast row: its own id (AcSubBaseId), status, member number and the
+-- holder's particulars as entered with the account (those of a party, when PartyMastId is set, are copied in).
 CREATE TABLE AcExtra (
     AcExtraId varchar(110) NOT NULL PRIMARY KEY,
     AcMastId varchar(100) NULL,
+    Salute nvarchar(20) NULL,
+    Prelation nvarchar(200) NULL,
+    DoorNo nvarchar(50) NULL,
+    Add1 nvarchar(200) NULL,
+    Add2 nvarchar(200) NULL,
+    Add3 nvarchar(200) NULL,
+    Post nvarchar(200) NULL,
+    PinCode varchar(20) NULL,
+    villageId varchar(50) NULL,
+    OfficePhoneCode varchar(10) NULL,
+    OfficePhoneNo varchar(30) NULL,
+    ResPhoneCode varchar(10) NULL,
+    ResPhoneNo varchar(30) NULL,
+    MobileNo varchar(30) NULL,
+    Email nvarchar(200) NULL,
+    ContactPerson nvarchar(200) NULL,
+    BirthDt datetime NULL,
+    PartyNo nvarchar(50) NULL,
+    TinNo varchar(30) NULL,
+    EccNo varchar(30) NULL,
+    CstNo varchar(30) NULL,
+    GSTNO varchar(30) NULL,
+    PanNo varchar(30) NULL,
+    AadharIdNo varchar(30) NULL,
+    VoterIdNo varchar(30) NULL,
+    PassportNo varchar(30) NULL,
+    DlNo varchar(30) NULL,
+    RationCrdNo varchar(30) NULL,
     AcSubBaseId varchar(100) NULL,
     AcSubParentId varchar(100) NULL,
     PriPartyMastId varchar(100) NULL,
@@ -287,7 +316,10 @@ SELECT a.AcMastId, a.Account, a.AccountK, a.Name, a.ShortAc, a.Type, a.AcParentI
     a.BalSheet, a.HasSubAc, a.LinkSub, a.Pfix, a.Vcno, a.Sfix, a.Pzero, a.Pname, a.PrintOrder, a.IsClosed,
     a.AcOpenDt, a.PartyMastId, a.NoMastId, a.UcId, a.SecId, l.Name AS BrName, l.BrPfix, x.AcSubBaseId,
     x.AcSubParentId, x.PriPartyMastId, x.CollectorSubId, x.ActiveType, x.FreezeType, x.HomeLocId, x.MemberNo,
-    x.MemHdPfix, x.MemShortAc, x.BmrNo, x.BmrDt, x.LicExpDt, a.LocId, a.mid AS MId, a.uid, a.R, a.T, a.TNo,
+    x.MemHdPfix, x.MemShortAc, x.BmrNo, x.BmrDt, x.LicExpDt, x.Salute, x.Prelation, x.DoorNo, x.Add1, x.Add2,
+    x.Add3, x.Post, x.PinCode, x.villageId, x.OfficePhoneCode, x.OfficePhoneNo, x.ResPhoneCode, x.ResPhoneNo,
+    x.MobileNo, x.Email, x.ContactPerson, x.BirthDt, x.PartyNo, x.TinNo, x.EccNo, x.CstNo, x.GSTNO, x.PanNo,
+    x.AadharIdNo, x.VoterIdNo, x.PassportNo, x.DlNo, x.RationCrdNo, a.LocId, a.mid AS MId, a.uid, a.R, a.T, a.TNo,
     a.EDT, a.PhId
 FROM AcMast a LEFT JOIN AcMast p ON p.AcMastId = a.AcParentId
     LEFT JOIN AcExtra x ON x.AcMastId = a.AcMastId AND x.R = 0
