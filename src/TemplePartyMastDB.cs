@@ -59,7 +59,7 @@ namespace DataAccess
         {
             string tranNo = TranDB.getTranNo();
             DataRow row = ds.Tables["PartyMastTemple"].Rows[0];
-            row["TranNo"] = tranNo;
+            row["TNo"] = tranNo;
         }
 
         public System.Data.DataSet getPlaceByPartyId(string paraPartyMastId)
