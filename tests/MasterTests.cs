@@ -107,6 +107,12 @@ namespace DataAccess.Tests
             Assert.Equal(name + "X", new AllmastDB().getNameByID(id));
             Assert.Equal(3, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM AllList WHERE R = 0 AND AllMastId = '" + id + "'")));
 
+            AllmastDS order = new AllmastDS();
+            new AllmastDB().getAllMastType(order, id);
+            order.Tables["Allmast"].Rows[0]["PrintOrder"] = 7;
+            new AllmastDB().postOrder(order, EntryEnum.Modify);
+            Assert.Equal(7, Convert.ToInt32(Scalar("SELECT PrintOrder FROM AllMast WHERE AllMastId = '" + id + "'")));
+
             Run("INSERT INTO Entity (EntityId, Name, EntityType, SoftwareIdList) VALUES ('" + entity + "', 'Castes', 77, NULL)");
             Assert.Equal(1, Count(new AllmastDB().getEntityList(77), "EntityId", entity));
         }
@@ -162,6 +168,11 @@ namespace DataAccess.Tests
             Assert.Empty(new AllmastDB().getRightVcTypeListByCondi(rightsSql, "#LOC1", "#SEC1").Tables[0].Rows);
             Run("INSERT INTO BillRight (BillRightId, AllMastId, BillLocId, BillSecId) VALUES ('" + Unique("BR") + "', '" + id + "', '#LOC1', '#ALL')");
             Assert.Single(new AllmastDB().getRightVcTypeListByCondi(rightsSql, "#LOC1", "#SEC1").Tables[0].Rows);
+
+            Run("INSERT INTO Tradeconfig (TradeconfigId, AllMastId, TaxRate, TradeHeadId, VatHeadId) VALUES ('" + Unique("TC") + "', '" + id + "', 5, '#SALES5', '#VAT5')");
+            Assert.Equal("#VAT5", new BillSetDB().getTradeConfigItAcmastId(id, 5).vatAcmastID);
+            new BillSetDB().updateLocalDevLayout(set["BillTypeSetId"].ToString(), "CashSale.rpt");
+            Assert.Equal("CashSale.rpt", new BillSetDB().getById(id).Tables[0].Rows[0]["RepName"]);
 
             back.Tables["Allmast"].Rows[0]["Pfix"] = "CX";
             new BillSetDB().post(back, EntryEnum.Modified);
