@@ -34,11 +34,11 @@ namespace DataAccess
                 }
                 using (IDbConnection connection = db.GetConnection())
                 {
-                    db.prepareDsForUpdation(ds, "AllMast", entry);
+                    db.prepareDsForUpdation(ds, "ConfigCategory", entry);
                     transaction = connection.BeginTransaction(IsolationLevel.ReadCommitted);
-                    db.TrackUpdate(ds, entry, transaction, "AllMast", "AllMastId");
-                    db.UpdateDataset(ds, entry, transaction, "AllMast", "AllMastId");
-                    db.UpdateDataForHO(ds, entry, transaction, "AllMast", "AllMastId");                    
+                    db.TrackUpdate(ds, entry, transaction, "ConfigCategory", "ConfigCategoryId");
+                    db.UpdateDataset(ds, entry, transaction, "ConfigCategory", "ConfigCategoryId");
+                    db.UpdateDataForHO(ds, entry, transaction, "ConfigCategory", "ConfigCategoryId");                    
                     transaction.Commit();
                 }
                 return true;

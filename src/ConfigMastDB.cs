@@ -661,7 +661,7 @@ namespace DataAccess
 
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
-                object obj = ds.Tables[0].Rows[0]["AnyValue"];
+                object obj = ds.Tables[0].Rows[0]["CharValue"];
                 configValue = obj == DBNull.Value || obj == null ? string.Empty : obj.ToString();
             }
             return configValue;
@@ -754,7 +754,7 @@ namespace DataAccess
 
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
-                object obj = ds.Tables[0].Rows[0]["AnyValue"];
+                object obj = ds.Tables[0].Rows[0]["CharValue"];
                 configValue = obj == DBNull.Value || obj == null ? string.Empty : obj.ToString();
             }
             return configValue;

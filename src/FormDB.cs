@@ -43,7 +43,8 @@ namespace DataAccess
             {
                 DataBase db = new DataBase();
                 //Temporary transaction number is replaced
-                this.replanceTranNo(formDS);
+                if (entry != EntryEnum.Modify)
+                    this.replanceTranNo(formDS);
 
                 db.prepareDsForUpdation(formDS, "Form", entry);
 

@@ -331,7 +331,7 @@ namespace DataAccess
         {
             string TnNo = string.Empty;
             TnNo = TranDB.getTranNo();
-            DataRow drow = menuDesignerItemDS.Tables["AppUser"].Rows[0];
+            DataRow drow = menuDesignerItemDS.Tables["Software"].Rows[0];
             drow["tno"] = TnNo;
         }
 
@@ -343,7 +343,7 @@ namespace DataAccess
         {
             string TnNo = string.Empty;
             TnNo = TranDB.getTranNo();
-            DataRow drow = menuItemDS.Tables["AppUser"].Rows[0];
+            DataRow drow = menuItemDS.Tables["Software"].Rows[0];
             drow["tno"] = TnNo;
         }
 

@@ -36,7 +36,8 @@ namespace DataAccess
             {
                 DataBase database = null;
                 database = new DataBase();
-                replanceTranNo(reportDetDS);
+                if (entry != EntryEnum.Modify)
+                    replanceTranNo(reportDetDS);
                 database.prepareDsForUpdation(reportDetDS, "Report", entry);
                 using (System.Data.IDbConnection connection = database.GetConnection())
                 {

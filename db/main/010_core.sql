@@ -194,6 +194,7 @@ CREATE TABLE UserConfig (
     ConfigMastID varchar(50) NULL,
     AppUserID varchar(50) NULL,
     RuleSetID varchar(50) NULL,
+    RolemastID varchar(50) NULL,
     AcActId varchar(50) NULL,
     AcMastId varchar(50) NULL,
     AcSuperId varchar(50) NULL,
