@@ -430,3 +430,7 @@ BEGIN
     WHERE R = 0
 END
 GO
+
+-- The administrator role that UserDB.hasAdminRole and GetPermissionByAppUserID look for.
+INSERT INTO Rolemast (RolemastID, RoleName, R, T) VALUES ('#ADMINROLE', 'ADMINISTRATOR', 0, 0)
+GO
