@@ -49,6 +49,9 @@ namespace Common
                 + " OfficePhoneCode OfficePhoneNo ResPhoneCode ResPhoneNo MobileNo Email ContactPerson BirthDt:date PartyNo TinNo EccNo"
                 + " CstNo GSTNO PanNo AadharIdNo VoterIdNo PassportNo DlNo RationCrdNo AcSubBaseId AcSubParentId PriPartyMastId CollectorSubId"
                 + " ActiveType:int FreezeType:int HomeLocId MemberNo MemHdPfix MemShortAc BmrNo BmrDt:date LicExpDt:date" + DataSetSchema.Posted);
+            DataSetSchema.AddTable(this, "AcOp", "AcOpId AcMastId BookBeginDT:date OpAmt:decimal OpCr:decimal OpDr:decimal OpInt:decimal"
+                + " OpPInt:decimal OpPaidInt:decimal OpActualInt:decimal OpIntDiff:decimal OpProduct:decimal OpDmd:decimal OpTDS:decimal"
+                + " OpTDSInt:decimal DivDue:decimal OpIntDt:date LastTranDt:date SecId" + DataSetSchema.Posted);
             DataSetSchema.AddTable(this, "LogMast", AccountTables.LogMast);
         }
     }
@@ -73,6 +76,53 @@ namespace Common
             DataSetSchema.AddTable(this, "NoMaskDet", "NoMaskDetId NoMaskId NoElementType:int NoElementOrd:int ElementWidth:int"
                 + " PrefixChar SqFillType:int Saparator SaparatorPosition:int" + DataSetSchema.Posted);
             DataSetSchema.AddTable(this, "LogMast", AccountTables.LogMast);
+        }
+    }
+
+    public partial class RepAcLinkDS
+    {
+        partial void AddTables()
+        {
+            DataSetSchema.AddTable(this, "RepAcLink", "RepAcLinkId AcMastId DispName DispNameK PrintOrder:int" + DataSetSchema.Posted);
+            DataSetSchema.AddTable(this, "RepAcLinkDet", "RepAcLinkDetId RepAcLinkId AcMastId AcHeadId" + DataSetSchema.Posted);
+        }
+    }
+
+    public partial class NarrationMastDS
+    {
+        partial void AddTables()
+        {
+            DataSetSchema.AddTable(this, "NarrationMast", "NarrationMastId NarrationU VcTypeId UN" + DataSetSchema.Posted);
+        }
+    }
+
+    public partial class CalcTmpDS
+    {
+        partial void AddTables()
+        {
+            DataSetSchema.AddTable(this, "CalcTmpM", "CalcTmpMId Dt:date TmpName UN" + DataSetSchema.Posted);
+            DataSetSchema.AddTable(this, "CalcTmpD", "CalcTmpDId CalcTmpMId CalcType:int PrcntRate:decimal Amount:decimal AmountType:int"
+                + " PrdSlabTrId AcMastId PrintOrder:int" + DataSetSchema.Posted);
+        }
+    }
+
+    public partial class PrdSlabTrDS
+    {
+        partial void AddTables()
+        {
+            DataSetSchema.AddTable(this, "PrdSlabTr", "PrdSlabTrId Name Dt:date PrdSlabTypeId GQOperatorID FLimit:decimal TLimit:decimal"
+                + " IntwlPrd:int IntwlPrdtype" + DataSetSchema.Posted);
+            DataSetSchema.AddTable(this, "PrdSlabTrDet", "PrdSlabTrDetId PrdSlabTrId Name FPrd:int TPrd:int FAmt:decimal TAmt:decimal"
+                + " Rate:decimal PrdSlSubType Provision1:decimal Provision2:decimal PrintOrder:int" + DataSetSchema.Posted);
+        }
+    }
+
+    public partial class TaxActDS
+    {
+        partial void AddTables()
+        {
+            DataSetSchema.AddTable(this, TaxAct_TABLE, "TaxActId Name TaxCode GS Remarks" + DataSetSchema.Posted);
+            DataSetSchema.AddTable(this, LogMast_TABLE, AccountTables.LogMast);
         }
     }
 }
