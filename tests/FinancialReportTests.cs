@@ -56,10 +56,19 @@ namespace DataAccess.Tests
         /// <summary>The books of these tests: accounts, a series, a bill type and the bills of the summary above.</summary>
         private sealed class Books
         {
-            public readonly string Sec = Unique("SEC"), Group, Cash, Bank, Capital, Sales, Rent, Debtors, Sub, Series, BillType, Cancelled;
+            public readonly string Sec = Unique("#S"), User = Id("AppUser"), Group, Cash, Bank, Capital, Sales, Rent, Debtors, Sub, Series, BillType, Cancelled;
 
             public Books()
             {
+                UserDS user = new UserDS();
+                Add(user, "AppUser", "AppUserID", User, "AppUserName", Unique("cashier"), "PrintOrder", 1, "TNo", TranDB.getTranNo());
+                Add(user, "LogMast", "LogMastId", Id("LogMast"), "FactTableId", User, "FactTblName", "AppUser");
+                new UserDB().post(user, EntryEnum.New);
+                LocDS sec = new LocDS();
+                Add(sec, "locSec", "LocSecId", Sec, "Name", "Books section", "BrPfix", "BK", "AcActId", "#HOAC", "IsLoc", 0, "IsSec", 1, "IsCore", 1,
+                    "YearStartDt", new DateTime(2026, 4, 1), "YearEndDt", new DateTime(2027, 3, 31), "EDT", DateTime.Now, "TNo", TranDB.getTranNo());
+                Add(sec, "LogMast", "LogMastId", Id("LogMast"), "FactTableId", Sec, "FactTblName", "LocSec");
+                new LocDB().post(sec, EntryEnum.New);
                 Group = Account(Unique("Books "), 1, "#ROOT", 1, null);
                 Cash = Account(Unique("Cash "), 2, Group, 1, "#ACACTCASH");
                 Bank = Account(Unique("Bank "), 2, Group, 1, "#ACACTBANK");
@@ -133,7 +142,8 @@ namespace DataAccess.Tests
                 VoucherDS ds = new VoucherDS();
                 string id = Id("Billmast"), tno = TranDB.getTranNo();
                 Add(ds, "Billmast", "BillmastId", id, "BillNo", Unique("BK"), "Pfix", "BK", "Vcno", 1, "NoMastId", Series, "NoEntryType", 0, "Dt", dt,
-                    "VcTypeId", "#3", "VcTypeSubId", BillType, "SecId", Sec, "Un", "admin", "AID", Settings.userInfo.userId, "ShrinkType", 0, "TNo", tno);
+                    "VcTypeId", "#3", "VcTypeSubId", BillType, "AcMastId", lines[0], "SecId", Sec, "Un", "admin", "AID", User, "ShrinkType", 0, "TNo", tno);
+                ds.Tables["Billmast"].Rows[0]["uid"] = User;
                 for (int i = 0; i < lines.Length; i += 4)
                 {
                     decimal amount = (decimal)lines[i + 3];
@@ -207,6 +217,168 @@ namespace DataAccess.Tests
             Assert.Equal(100m, accountDB.getClBalByActId("#ACACTBANK", "2026-04-30", Loc, books.Sec));
             Assert.Equal(1200m, accountDB.getOpBalByActId("#ACACTCASH", "2026-04-01", Loc, books.Sec));
             Assert.Equal(-200m, accountDB.getTotAcBalance(books.Debtors, null, null, Loc, books.Sec, false));
+        }
+
+        [Fact]
+        public void Job65_DayBookShowsCashAndAdjustmentTotalsWithoutTheCashLines()
+        {
+            AccountDB accountDB = new AccountDB();
+            DataSet book = accountDB.getDayBook("2026-04-01", "2026-04-30", Loc, books.Sec, null, Settings.userInfo.userId);
+            Assert.Equal(120m, Sum(book, "DR"));
+            Assert.Equal(500m, Sum(book, "CR"));
+            Assert.Equal(400m, Sum(book, "AJDR"));
+            Assert.Equal(400m, Sum(book, "AJCR"));
+            Assert.Equal(0, book.Tables[0].Select("ACMASTID = '" + books.Cash + "'").Length);
+            DataSet multi = accountDB.getMultiColumnDayBook("2026-04-01", "2026-04-30", Loc, books.Sec, null, null);
+            Assert.Equal(new[] { 500m, 120m, 100m, 0m, 420m, 900m },
+                new[] { "CDR", "CCR", "BDR", "BCR", "ODR", "OCR" }.Select(c => Sum(multi, c)).ToArray());
+        }
+
+        [Fact]
+        public void Job66_CashBookListsTheCashLinesAndTheirContraLines()
+        {
+            AccountDB accountDB = new AccountDB();
+            DataSet summary = accountDB.getCashChittaSummerised("2026-04-01", "2026-04-30", Loc, books.Sec, null, "Billmast.Dt");
+            Assert.Equal(500m, Sum(summary, "DR"));
+            Assert.Equal(120m, Sum(summary, "CR"));
+            DataSet detail = accountDB.getCashChittaDetail("2026-04-01", "2026-04-30", Loc, books.Sec, "Voucher.AcMastId <> ''", "Billmast.Dt");
+            Assert.Equal(120m, Sum(detail, "DR"));
+            Assert.Equal(500m, Sum(detail, "CR"));
+        }
+
+        [Fact]
+        public void Job67_DailySummaries()
+        {
+            AccountDB accountDB = new AccountDB();
+            DataSet byDay = accountDB.getTranSactionSummary("2026-04-01", "2026-04-30", Loc, books.Sec, null, null);
+            Assert.Equal(4, byDay.Tables[0].Rows.Count);
+            Assert.Equal(400m, Sum(byDay, "AJDR"));
+            DataTable byAc = accountDB.getAcDailyTransaction("2026-04-01", "2026-04-30", Loc, books.Sec, null, null).Tables[0];
+            Assert.Equal(300m, (decimal)Row(byAc, books.Sales)["AJCR"]);
+            Assert.Equal(100m, (decimal)Row(byAc, books.Debtors)["AJCR"]);
+            DataSet byBill = accountDB.getVchWiseDailyTransaction("2026-04-01", "2026-04-30", Loc, books.Sec, "1=1", null);
+            Assert.Equal(4, byBill.Tables[0].Rows.Count);
+            Assert.Equal(1020m, Sum(byBill, "CR"));
+            DataTable days = accountDB.getDayWiseTranbalList("2026-04-01", "2026-04-30", Loc, books.Sec, "AcMastId = '" + books.Cash + "'").Tables[0];
+            Assert.Equal(new[] { 500m, -120m }, days.Rows.Cast<DataRow>().Select(r => (decimal)r["AMOUNT"]).ToArray());
+        }
+
+        [Fact]
+        public void Job68_AccountLedgers()
+        {
+            AccountDB accountDB = new AccountDB();
+            DataSet ledger = accountDB.getAcLedger("2026-04-01", "2026-04-30", Loc, books.Sec, "Voucher.AcMastId = '" + books.Cash + "'", null);
+            Assert.Equal(new[] { 500m, 120m }, new[] { Sum(ledger, "Dr"), Sum(ledger, "Cr") });
+            DataTable multi = accountDB.getMultiAcLedger("2026-04-01", "2026-04-30", Loc, books.Sec, "voucher.AcMastId = '" + books.Cash + "'", null).Tables[0];
+            Assert.Equal(2, multi.Rows.Count);
+            Assert.All(multi.Rows.Cast<DataRow>(), r => Assert.Equal(1200m, (decimal)r["opbal"]));
+            DataTable group = accountDB.getAcGroupLedger("2026-04-30", Loc, books.Sec, books.Group, null, null).Tables[0];
+            Assert.Equal(1580m, (decimal)Row(group, books.Cash)["BAL"]);
+            Assert.Equal(4, Convert.ToInt32(Row(group, books.Cash)["RecNo"]));
+            Assert.Equal(0m, group.Rows.Cast<DataRow>().Sum(r => (decimal)r["BAL"]));
+            DataTable general = accountDB.getGeneralLedger("2026-04-01", "2026-04-30", Loc, books.Sec, OfBooks("Account.AcMastId"), null, true).Tables[0];
+            Assert.Equal(new[] { 500m, 0m }, general.Select("AcMastId = '" + books.Cash + "'").Select(r => (decimal)r["dr"]).ToArray());
+            DataTable byLoc = accountDB.getLedgerLocationwise(OfBooks("Account.AcMastId"), "2026-04-01", "2026-04-30", Loc, books.Sec).Tables[0];
+            Assert.Equal(new[] { 1200m, 500m, 120m, 1580m }, new[] { "OpBAL", "DrBAL", "CrBAL", "BAL" }.Select(c => (decimal)Row(byLoc, books.Cash)[c]).ToArray());
+        }
+
+        [Fact]
+        public void Job69_SubAccountLedgerAndBalances()
+        {
+            SubAccountDB subAccountDB = new SubAccountDB();
+            DataSet ledger = subAccountDB.getAcSubLedger("2026-04-01", "2026-04-30", Loc, books.Sec, "Voucher.AcSubId = '" + books.Sub + "'", null, "2");
+            Assert.Equal(new[] { 300m, 100m }, new[] { Sum(ledger, "Dr"), Sum(ledger, "Cr") });
+            Assert.Equal(2, subAccountDB.getAcSubLedgerSummary("2026-04-01", "2026-04-30", Loc, books.Sec, "Voucher.AcSubId = '" + books.Sub + "'", null, "1").Tables[0].Rows.Count);
+            Assert.Equal(300m, subAccountDB.getAcSubOpbal(books.Sub, books.Debtors, "2026-04-15", Loc, books.Sec));
+            Assert.Equal(200m, subAccountDB.getAcSubClbal(books.Sub, books.Debtors, "2026-04-30", Loc, books.Sec));
+            Assert.Equal(200m, (decimal)subAccountDB.getAcSubClbalByCondi("AcSub.AcMastId = '" + books.Sub + "'", "2026-04-30").Tables[0].Rows[0]["Bal"]);
+            DataTable passBook = subAccountDB.getMultiColPassBookStructure().Tables[0];
+            Assert.Empty(passBook.Rows);
+            Assert.True(passBook.Columns.Contains("BAL") && passBook.Columns.Contains("DrCR"));
+        }
+
+        [Fact]
+        public void Job70_LinkedAccountBalances()
+        {
+            AccountDB accountDB = new AccountDB();
+            Assert.Equal(200m, accountDB.getLinkedAcOpClBalance("AcSubSum.AcSubId = '" + books.Sub + "'", "AcSubSum.Dt <= '2026-04-30'", Loc, books.Sec));
+            Assert.Equal(300m, accountDB.getLinkedAcOpClBalance("AcSubSum.AcSubId = '" + books.Sub + "'", "AcSubSum.Dt <= '2026-04-15'", Loc, books.Sec));
+            DataRow head = accountDB.getLinkedAcHeadBalanceList("Account.AcMastId = '" + books.Debtors + "'").Tables[0].Rows[0];
+            Assert.Equal(new[] { 300m, 100m }, new[] { (decimal)head["Dr"], (decimal)head["Cr"] });
+            DataRow all = accountDB.getALLLinkedAcGroupBalanceList("Account.AcMastId = '" + books.Debtors + "' AND Voucher.R = 0").Tables[0].Rows[0];
+            Assert.Equal(300m, (decimal)all["Dr"]);
+        }
+
+        [Fact]
+        public void Job71_ReceiptsAndDisbursements()
+        {
+            AccountDB accountDB = new AccountDB();
+            DataTable rd = accountDB.getRandD("2026-04-01", "2026-04-30", Loc, books.Sec, books.Group, null, null).Tables[0];
+            Assert.Equal(4, rd.Rows.Count);
+            Assert.Equal(800m, (decimal)Row(rd, books.Sales)["Cr"]);
+            Assert.Equal(new[] { 300m, 100m }, new[] { (decimal)Row(rd, books.Debtors)["Dr"], (decimal)Row(rd, books.Debtors)["Cr"] });
+            Assert.Equal(800m, (decimal)Row(accountDB.getRandD("'" + books.Sales + "'", "2026-04-01", "2026-04-30", Loc, books.Sec).Tables[0], books.Sales)["Cr"]);
+            DataRow cash = Row(accountDB.getRandDOpCl("2026-04-01", "2026-04-30", Loc, books.Sec, books.Group, "#ACACTCASH").Tables[0], books.Cash);
+            Assert.Equal(new[] { 1m, 1200m, 500m, 120m, 1580m }, new[] { "IsOpCl", "OpBal", "Dr", "Cr", "ClBal" }.Select(c => Convert.ToDecimal(cash[c])).ToArray());
+            DataRow fromYear = Row(accountDB.getRandDOpClandFinStarttoToDt("2026-04-10", "2026-04-30", Loc, books.Sec, books.Group, null, null).Tables[0], books.Cash);
+            Assert.Equal(new[] { 1700m, 0m, 120m, 1580m, 500m }, new[] { "OpBal", "Dr", "Cr", "ClBal", "YrDr" }.Select(c => (decimal)fromYear[c]).ToArray());
+            DataRow linked = Row(accountDB.getRanddwithOpByLinkAc(books.Debtors, "2026-04-01", "2026-04-30", YearStart, Loc, books.Sec).Tables[0], books.Debtors);
+            Assert.Equal(200m, (decimal)linked["ClBal"]);
+            DataTable all = accountDB.getRanDALL("2026-04-01", "2026-04-30", "AcSum.SecId = '" + books.Sec + "'").Tables[0];
+            Assert.Equal(800m, (decimal)Row(all, books.Sales)["CR"]);
+            DataSet locs = new DataSet();
+            locs.Tables.Add().Columns.AddRange(new[] { new DataColumn("LocSecId"), new DataColumn("name") });
+            locs.Tables[0].Rows.Add(Loc, "Head Office");
+            Assert.Equal(800m, (decimal)Row(accountDB.getRanDALLWITHOP("2026-04-01", "2026-04-30", locs).Tables[0], books.Sales)["CR"]);
+        }
+
+        [Fact]
+        public void Job73_FinalAccounts()
+        {
+            AccountDB accountDB = new AccountDB();
+            DataSet sheet = accountDB.getBalSheet(YearStart, "2026-04-30", Loc, books.Sec, null, null);
+            Assert.Equal(680m, Sum(sheet, "Bal", OfBooks("AcMastId") + " OR AcMastId = '" + PL + "'"));
+            Assert.Equal(-680m, (decimal)sheet.Tables[1].Rows[0]["NetBal"]);
+            Assert.Equal(-800m, (decimal)Row(accountDB.getTradingAccount("2026-04-01", "2026-04-30", Loc, books.Sec, null, null).Tables[0], books.Sales)["Balance"]);
+            Assert.Equal(120m, (decimal)Row(accountDB.getPandL("2026-04-01", "2026-04-30", Loc, books.Sec, null, null).Tables[0], books.Rent)["Balance"]);
+            Assert.Equal(0m, (decimal)Row(accountDB.getBalSheetGroup(YearStart, "2026-04-30", Loc, books.Sec, null, null).Tables[0], books.Group)["BAL"]);
+            Assert.Equal(1580m, (decimal)Row(accountDB.getBalSheetAccount(YearStart, "2026-04-30", Loc, books.Sec, null, null).Tables[0], books.Cash)["BAL"]);
+            FinalAcDB finalAcDB = new FinalAcDB();
+            DataRow rent = Row(finalAcDB.turnOver(3, "2026-04-01", "2026-04-30", Loc, books.Sec).Tables[0], books.Rent);
+            Assert.Equal(new[] { 120m, 120m, 0m }, new[] { "Balance", "RandD_Dr", "RandD_Cr" }.Select(c => (decimal)rent[c]).ToArray());
+            Assert.Equal(1580m, (decimal)Row(finalAcDB.acBalance(OfBooks("account.acmastid"), "2026-04-30", Loc, books.Sec).Tables[0], books.Cash)["Balance"]);
+            DataRow cash = Row(finalAcDB.turnOverRandD(OfBooks("AcMastId"), "2026-04-01", "2026-04-30", Loc, books.Sec, true).Tables[0], books.Cash);
+            Assert.Equal(new[] { 380m, 500m, 120m }, new[] { "OpBal", "Dr", "Cr" }.Select(c => (decimal)cash[c]).ToArray());
+        }
+
+        [Fact]
+        public void Job75_SalesRegisterBreaksBillsIntoTheirOtherLines()
+        {
+            DataTable register = new AccountDB().getAcSalesRegWithTaxBreakUp("2026-04-01", "2026-04-30", Loc, books.Sec, null, null).Tables[0];
+            Assert.Equal(800m, register.Select("AcMastId = '" + books.Sales + "'").Sum(r => (decimal)r["Cr"]));
+            Assert.Empty(register.Select("AcMastId = '" + books.Cash + "' AND Dr > 0"));
+            Assert.Equal(0m, register.Rows.Cast<DataRow>().Sum(r => (decimal)r["VCr"]));
+        }
+
+        [Fact]
+        public void Job76_YearEndCarriesTheProfitForward()
+        {
+            FinalAcDB finalAcDB = new FinalAcDB();
+            DataTable carried = finalAcDB.getProfitNextYearList("SecId = '" + books.Sec + "'").Tables[0];
+            Assert.Equal(200m, (decimal)carried.Rows.Cast<DataRow>().Single()["Cr"]);
+            Assert.Equal(carried.Rows[0]["ywiseId"], finalAcDB.getProfitNextYearByDtLoc("2026-03-31", Loc));
+            Assert.Equal(200m, finalAcDB.opNetProfitAtYearStart(YearStart, "#ALL", books.Sec, YearStart));
+            Assert.Equal(new DateTime(2026, 4, 1), DateTime.Parse(finalAcDB.getYearstartDt("2026-06-01")));
+            Assert.True(int.Parse(finalAcDB.getTopFinYr()) >= 2027);
+            Assert.Contains(Loc, new CompanyDB().getPLTransfer().Tables[0].Rows.Cast<DataRow>().Select(r => r["LocSecId"].ToString()));
+
+            DataSet ywise = finalAcDB.getYwiseEmptyDS();
+            Add(ywise, "ywise", "ywiseId", Id("Ywise"), "AcMastId", PL, "Dt", new DateTime(2020, 3, 31), "Dr", 50m, "Cr", 0m, "SecId", books.Sec);
+            Assert.True(finalAcDB.post(ywise, EntryEnum.New));
+            Assert.Equal(-150m, new AccountDB().getClbal(PL, "2026-04-30", Loc, books.Sec));
+            finalAcDB.DeleteYwisebyLocid("2020-03-31", Loc);
+            Assert.Empty(finalAcDB.getProfitNextYearList("Dt = '2020-03-31'").Tables[0].Rows);
+            Assert.Equal(-200m, new AccountDB().getClbal(PL, "2026-04-30", Loc, books.Sec));
         }
     }
 }

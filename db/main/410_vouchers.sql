@@ -89,6 +89,7 @@ CREATE TABLE BillAdd (
     BillAddId varchar(50) NOT NULL PRIMARY KEY,
     BillmastId varchar(50) NULL,
     PartyBillNo varchar(50) NULL,
+    PartyDt datetime NULL,
     Name nvarchar(200) NULL,
     Add1 nvarchar(200) NULL,
     Add2 nvarchar(200) NULL,

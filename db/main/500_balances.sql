@@ -26,25 +26,6 @@ CREATE TABLE Ywise (
 )
 GO
 
--- Deposits of sub-accounts (date and amount), read beside the linked transactions of a party.
-CREATE TABLE Deposit (
-    DepositId varchar(50) NOT NULL PRIMARY KEY,
-    AcMastId varchar(100) NULL,
-    Dt datetime NULL,
-    DpAmt decimal(18, 2) NULL DEFAULT 0,
-    LocId varchar(50) NULL,
-    mid varchar(50) NULL,
-    uid varchar(50) NULL,
-    SlNo int NULL,
-    R int NOT NULL DEFAULT 0,
-    T int NOT NULL DEFAULT 0,
-    TNo varchar(30) NULL,
-    EDT datetime NULL,
-    CDT datetime NULL DEFAULT GETDATE(),
-    PhId varchar(20) NULL
-)
-GO
-
 -- Day-wise totals of an account per location and section.
 CREATE VIEW AcSum
 AS
