@@ -380,5 +380,23 @@ namespace DataAccess.Tests
             Assert.Empty(finalAcDB.getProfitNextYearList("Dt = '2020-03-31'").Tables[0].Rows);
             Assert.Equal(-200m, new AccountDB().getClbal(PL, "2026-04-30", Loc, books.Sec));
         }
+
+        [Fact]
+        public void DeletedBillsOtherPlacesAndMissingFiltersAreHandled()
+        {
+            AccountDB accountDB = new AccountDB();
+            // The deleted 999 bill counts in no balance, report or day book.
+            Assert.Equal(120m, accountDB.getClbal(books.Rent, "2026-04-30", Loc, books.Sec));
+            Assert.Equal(120m, (decimal)Row(accountDB.getRandD("2026-04-01", "2026-04-30", Loc, books.Sec, books.Group, null, null).Tables[0], books.Rent)["Dr"]);
+            Assert.Empty(accountDB.getDayBook("2026-04-25", "2026-04-25", Loc, books.Sec, null, Settings.userInfo.userId).Tables[0].Rows);
+            // Another location or section sees nothing; '#ALL' and a missing (null) filter see everything.
+            Assert.Equal(0m, accountDB.getClbal(books.Cash, "2026-04-30", "#LOCX", "#ALL"));
+            Assert.Equal(0m, accountDB.getClbal(books.Cash, "2026-04-30", Loc, "#SEC1"));
+            Assert.Equal(1580m, accountDB.getClbal(books.Cash, "2026-04-30", "#ALL", "#ALL"));
+            Assert.Equal(1580m, (decimal)Row(new FinalAcDB().getTrialBalance("2026-04-30", null, null, null, null).Tables[0], books.Cash)["Dr"]);
+            // A group's balance is the sum of the accounts under it; an account's is its own.
+            Assert.Equal(1580m, (decimal)Row(accountDB.getBalSheetAccount(YearStart, "2026-04-30", "#ALL", "#ALL", null, null).Tables[0], books.Cash)["BAL"]);
+            Assert.Equal(0m, (decimal)Row(accountDB.getBalSheetGroup(YearStart, "2026-04-30", "#ALL", "#ALL", null, null).Tables[0], books.Group)["BAL"]);
+        }
     }
 }
