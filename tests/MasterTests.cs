@@ -128,7 +128,7 @@ namespace DataAccess.Tests
 
             AllmastDS ds = new AllmastDS();
             new AllmastDB().fillByID(ds, id);
-            ds.Tables["Allmast"].Rows[0]["R"] = 5;
+            ds.Tables["Allmast"].Rows[0]["R"] = 2;
             new AllmastDB().post(ds, EntryEnum.Delete);
             Assert.Empty(new AllmastDB().getByEntityID(entity).Tables[0].Rows);
             Assert.Equal(0, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM AllList WHERE R = 0 AND AllMastId = '" + id + "'")));
@@ -227,7 +227,7 @@ namespace DataAccess.Tests
 
             back.Tables["Plcodemast"].Rows[0]["StrCode"] = "MR";
             new PLCodeMastDB().post(back, EntryEnum.Modify);
-            back.Tables["Plcodemast"].Rows[0]["R"] = 5;
+            back.Tables["Plcodemast"].Rows[0]["R"] = 2;
             new PLCodeMastDB().post(back, EntryEnum.Delete);
             Assert.Equal(string.Empty, new PLCodeMastDB().getPlCodeNameByID(id));
             new PLCodeMastDB().post(NewPlCode(name, "#SALUTE", "M"), EntryEnum.Insert);
@@ -268,7 +268,7 @@ namespace DataAccess.Tests
             PlaceMastDS ds = new PlaceMastDS();
             new PlaceMastDB().fillByID(ds, village);
             Assert.Equal(villageName, ds.Tables[LogMast.TABLE].Rows[0]["LogDesc"]);
-            ds.Tables[PlaceMast.TABLE].Rows[0]["R"] = 5;
+            ds.Tables[PlaceMast.TABLE].Rows[0]["R"] = 2;
             new PlaceMastDB().post(ds, EntryEnum.Delete);
             Assert.Empty(new PlaceMastDB().getVillageListByName(villageName).Tables[0].Rows);
             PostPlace(villageName, taluk);
@@ -299,7 +299,7 @@ namespace DataAccess.Tests
 
             PinMastDS back = new PinMastDS();
             new PinMastDB().fillByID(back, id);
-            back.Tables[PinMast.TABLE].Rows[0]["R"] = 5;
+            back.Tables[PinMast.TABLE].Rows[0]["R"] = 2;
             new PinMastDB().post(back, EntryEnum.Delete);
             Assert.Empty(new PinMastDB().getPinMastList("Post = '" + post + "'").Tables[0].Rows);
             Assert.Throws<DALException>(() => new PinMastDB().post(NewPin("680308", post), EntryEnum.New));
@@ -338,7 +338,7 @@ namespace DataAccess.Tests
             new VehicleMastDB().post(back, EntryEnum.Modify);
             Assert.Equal("KL-08-9999", new VehicleMastDB().getVehicleListByCondi("VehicleMastId = '" + id + "'").Tables[0].Rows[0]["VehicleNo"]);
 
-            back.Tables["VehicleMast"].Rows[0]["R"] = 5;
+            back.Tables["VehicleMast"].Rows[0]["R"] = 2;
             new VehicleMastDB().post(back, EntryEnum.Delete);
             Assert.Empty(new VehicleMastDB().getentityproperty(id).Tables[0].Rows);
         }
@@ -384,7 +384,7 @@ namespace DataAccess.Tests
             new CommentMastDB().fillByID(back, id);
             Assert.Equal(fact, back.Tables["CommentMast"].Rows[0]["FactTableId"]);
             Assert.Equal("Customer will pay next week", new CommentMastDB().getCommentList(fact).Tables[0].Rows[0]["Note"]);
-            back.Tables["CommentMast"].Rows[0]["R"] = 5;
+            back.Tables["CommentMast"].Rows[0]["R"] = 2;
             new CommentMastDB().post(back, EntryEnum.Delete);
             Assert.Empty(new CommentMastDB().getCommentList(fact).Tables[0].Rows);
         }

@@ -174,7 +174,7 @@ namespace DataAccess.Tests
             ds.Tables["locSec"].Rows[0]["Name"] = "Renamed";
             new LocDB().post(ds, EntryEnum.Modify);
             Assert.Equal("Renamed", new LocDB().getNameByID(id));
-            ds.Tables["locSec"].Rows[0]["R"] = 5;
+            ds.Tables["locSec"].Rows[0]["R"] = 2;
             new LocDB().post(ds, EntryEnum.Delete);
             Assert.Empty(new LocDB().getLocations("LocSecId = '" + id + "'").Tables[0].Rows);
         }
@@ -194,7 +194,7 @@ namespace DataAccess.Tests
             Assert.Equal(name, back.Tables["LogMast"].Rows[0]["LogDesc"]);
             Assert.Equal(1, Count(new LocKindDB().getKindListByCondi("T = 0"), "locKindId", id));
             Assert.Equal(1, Count(new LocDB().getKind(), "lockindId", id));
-            back.Tables["locKind"].Rows[0]["R"] = 5;
+            back.Tables["locKind"].Rows[0]["R"] = 2;
             new LocKindDB().post(back, EntryEnum.Delete);
             Assert.Empty(new LocKindDB().getentityproperty(id).Tables[0].Rows);
         }
