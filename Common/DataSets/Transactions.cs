@@ -8,6 +8,15 @@ namespace Common
         internal const string BillmastColumns = "BillmastId BillNo Pfix Vcno:int Sfix NoMastId NoEntryType:int Dt:date Tm VcTypeId VcTypeSubId"
             + " VoFormType:int AcMastId AcHeadId AcSubId RefNo TotDr:decimal TotCr:decimal FactTableId ProvTrMastId ShrinkType:int SecId"
             + " Un UcId Uc AID AP" + DataSetSchema.Posted;
+
+        /// <summary>Amounts and quantities start at 0, as in the database, so that sums over the rows add up.</summary>
+        internal static void ZeroAmounts(System.Data.DataSet ds)
+        {
+            foreach (System.Data.DataTable table in ds.Tables)
+                foreach (System.Data.DataColumn column in table.Columns)
+                    if (column.DataType == typeof(decimal))
+                        column.DefaultValue = 0m;
+        }
     }
 
     public partial class VoucherDS
@@ -34,6 +43,7 @@ namespace Common
                 + " Rate:decimal Amount:decimal Dr:decimal Cr:decimal RackId StockBookId WorkId Flag:int SecId" + DataSetSchema.Posted);
             DataSetSchema.AddTable(this, "CancelRule", "CancelRuleID FactId BillmastId Reason ReasonId" + DataSetSchema.Posted);
             DataSetSchema.AddTable(this, LogMast.TABLE, TransactionTables.LogMastColumns);
+            TransactionTables.ZeroAmounts(this);
         }
     }
 
@@ -46,6 +56,7 @@ namespace Common
             DataSetSchema.AddTable(this, "ProvTrDet", "ProvTrDetId ProvTrMastId BillmastId EffectCode IncomeExpAcMastID IncomeExpAcSubID"
                 + " BalsheetAcMastID BalsheetAcSubID Dr:decimal Cr:decimal" + DataSetSchema.Posted);
             DataSetSchema.AddTable(this, "BillMast", TransactionTables.BillmastColumns);
+            TransactionTables.ZeroAmounts(this);
         }
     }
 
@@ -57,6 +68,7 @@ namespace Common
             DataSetSchema.AddTable(this, "ItemLevelDet", "ItemLevelDetId ItemLevelMastId ItMastId Dt:date MinQty:decimal MinRatePer:decimal"
                 + " MaxQty:decimal MaxRatePer:decimal" + DataSetSchema.Posted);
             DataSetSchema.AddTable(this, LogMast.TABLE, TransactionTables.LogMastColumns);
+            TransactionTables.ZeroAmounts(this);
         }
     }
 
