@@ -261,8 +261,8 @@ namespace DataAccess
           acSubId = " And AcRefSum.AcSubId='" + QuoteSqlValue (acSubId) + "'";
         }
 
-      strCmd = "SELECT AcRefSum.AcMastId, AcRefSum.AcSubId, AcRefSum.AcRefMastid, AcRefSum.Bal FROM  "
-               + Settings.dbNoLockString + "  AcRefSum Where AcRefSum.AcMastId='"
+      strCmd = "SELECT AcRefSum.AcMastId, AcRefSum.AcSubId, AcRefSum.AcRefMastid, AcRefSum.Bal FROM  AcRefSum "
+               + Settings.dbNoLockString + " Where AcRefSum.AcMastId='"
                + QuoteSqlValue (acMastId) + "' " + acSubId + " And Bal<>0 and AcRefSum.AcRefMastid IS NULL";
       using(var cn = db.GetConnection())
         {

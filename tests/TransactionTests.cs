@@ -125,6 +125,7 @@ namespace DataAccess.Tests
             DataRow tot = voucherDB.getTotVouchers("BillmastId = '" + id + "'").Tables[0].Rows[0];
             Assert.Equal(250m, tot["totdr"]);
             Assert.Equal(250m, voucherDB.getVoucherTotCashAmount("BillmastId = '" + id + "'"));
+            Assert.Equal(id, voucherDB.getByCondi("Billmast.BillmastId = '" + id + "'").Tables[0].Rows[0]["BillmastId"]);
 
             back.Tables["Billmast"].Rows[0]["RefNo"] = "CHQ-1";
             back.Tables["Voucher"].Rows[1].Delete();
@@ -132,6 +133,160 @@ namespace DataAccess.Tests
             Assert.Equal("CHQ-1", Scalar("SELECT RefNo FROM Billmast WHERE BillmastId = '" + id + "'"));
             Assert.Equal(1, voucherDB.getNumberOfAcTransactions("BillmastId = '" + id + "'"));
             Assert.Equal(1, Scalar("SELECT COUNT(*) FROM Voucher WHERE BillmastId = '" + id + "' AND R = 5"));
+        }
+    
+        /// <summary>A numbering series for bills: prefix RC, duplicates checked over all time.</summary>
+        private static string NewSeries()
+        {
+            string id = Unique("#NM");
+            DataBase db = new DataBase();
+            using (IDbConnection cn = db.GetConnection())
+            {
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO NoMast (NoMastId, Name, Abrv, NoGenCode, BrPrefixType, R, T) VALUES ('" + id + "', 'Receipts', 'RC', 'N', 0, 0, 0)");
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO NoConfig (NoConfigId, NoMastId, Dt, PrdTypeId, Pfix, Sfix, NoEntryType, ChkDupli, R, T) " +
+                    "VALUES ('" + id + "C', '" + id + "', '2026-04-01', '#NR', 'RC', '', 0, 1, 0, 0)");
+            }
+            return id;
+        }
+
+        [Fact]
+        public void NumbersAreGivenAndDuplicatesAndMissingTNoRefused()
+        {
+            string series = NewSeries();
+            VoucherDS ds = NewBill("#1", new DateTime(2026, 6, 4), Unique("P"), 100m);
+            DataRow bill = ds.Tables["Billmast"].Rows[0];
+            bill["NoMastId"] = series;
+            bill["Vcno"] = 0;
+            Add(ds, "AcRefMast", "RefNo", "new", "BillDt", bill["Dt"], "BillAmt", 100m, "BillmastId", bill["BillmastId"]);
+            Add(ds, "AcRefDet", "AcRefMastId", ds.Tables["AcRefMast"].Rows[0]["AcRefMastId"], "RefType", 4, "BillmastId", bill["BillmastId"], "Cr", 100m);
+            Post(ds, EntryEnum.Normal);
+            Assert.Equal("RC1", Scalar("SELECT BillNo FROM Billmast WHERE BillmastId = '" + bill["BillmastId"] + "'"));
+            Assert.Equal("RC1", Scalar("SELECT RefNo FROM AcRefMast WHERE BillmastId = '" + bill["BillmastId"] + "'"));
+
+            VoucherDS dup = NewBill("#1", new DateTime(2026, 6, 5), Unique("P"), 100m);
+            DataRow manual = dup.Tables["Billmast"].Rows[0];
+            manual["NoMastId"] = series;
+            manual["NoEntryType"] = 1;
+            manual["BillNo"] = "RC1";
+            DALException refused = Assert.Throws<DALException>(() => Post(dup, EntryEnum.New));
+            Assert.StartsWith("Duplicate Number", refused.Message);
+            manual["BillNo"] = "RC2";
+            Post(dup, EntryEnum.New);
+
+            VoucherDS noTNo = NewBill("#1", new DateTime(2026, 6, 5), Unique("P"), 10m);
+            noTNo.Tables["Billmast"].Rows[0]["TNo"] = DBNull.Value;
+            Assert.Contains("TNO", Assert.ThrowsAny<Exception>(() => Post(noTNo, EntryEnum.New)).Message);
+        }
+
+        [Fact]
+        public void ProvisionsArePostedAsProvisionOrJournal()
+        {
+            ProvTrDS ds = new ProvTrDS();
+            DataRow mast = Add(ds, "ProvTrMast", "NoMastId", NewSeries(), "NoEntryType", 0, "Vcno", 0, "Dt", new DateTime(2026, 9, 30),
+                "FromDt", new DateTime(2026, 7, 1), "ToDt", new DateTime(2026, 9, 30), "VcTypeId", "#401", "SecId", "#SEC1");
+            mast["TNo"] = TranDB.getTranNo();
+            string id = mast["ProvTrMastId"].ToString();
+            Add(ds, "ProvTrDet", "ProvTrMastId", id, "EffectCode", "BD", "IncomeExpAcMastID", "#BADDEBT", "BalsheetAcMastID", "#PROV", "Dr", 120m);
+            Add(ds, "ProvTrDet", "ProvTrMastId", id, "EffectCode", "BD", "IncomeExpAcMastID", "#BADDEBT", "BalsheetAcMastID", "#PROV", "Dr", 30m);
+            ProvTranDB provTranDB = new ProvTranDB();
+            Assert.True(provTranDB.post(ds, EntryEnum.Add));
+
+            ProvTrDS back = new ProvTrDS();
+            provTranDB.fillByID(back, id);
+            Assert.Equal("RC1", back.Tables["ProvTrMast"].Rows[0]["BillNo"]);
+            Assert.Equal(2, back.Tables["ProvTrDet"].Rows.Count);
+            Assert.Equal(1, provTranDB.getProvisionMastList("ProvTrMast.ProvTrMastId = '" + id + "'").Tables[0].Rows.Count);
+            DataRow sum = new FinalAcDB().GetProvisionEntry("2026-07-01", "2026-09-30", "#LOC1", "#ALL", 1).Tables[0].Select("BalsheetAcMastID = '#PROV'")[0];
+            Assert.Equal(150m, Convert.ToDecimal(sum["Dr"]));
+
+            // A provision of type #403 is a journal bill: BillMast is its fact table.
+            ProvTrDS journal = new ProvTrDS();
+            DataRow jm = Add(journal, "ProvTrMast", "VcTypeId", "#403", "Dt", new DateTime(2026, 9, 30));
+            DataRow jb = Add(journal, "BillMast", "BillNo", Unique("J"), "NoEntryType", 0, "Dt", new DateTime(2026, 9, 30), "VcTypeId", "#403", "SecId", "#SEC1");
+            jb["TNo"] = TranDB.getTranNo();
+            jm["BillmastId"] = jb["BillmastId"];
+            jb["ProvTrMastId"] = jm["ProvTrMastId"];
+            Assert.True(provTranDB.post(journal, EntryEnum.New));
+            ProvTrDS jback = new ProvTrDS();
+            provTranDB.fillByID(jback, jb["BillmastId"].ToString(), "BillMastId");
+            Assert.Equal(jm["ProvTrMastId"], jback.Tables["ProvTrMast"].Rows[0]["ProvTrMastId"]);
+            Assert.Equal("#403", provTranDB.getentityproperty(jb["BillmastId"].ToString()).Tables[0].Rows[0]["VcTypeId"]);
+        }
+
+        [Fact]
+        public void CancelledBillLeavesTheListsAndKeepsItsReason()
+        {
+            VoucherDS ds = NewBill("#2", new DateTime(2026, 6, 6), Unique("P"), 75m);
+            string id = ds.Tables["Billmast"].Rows[0]["BillmastId"].ToString();
+            Post(ds, EntryEnum.New);
+
+            VoucherDS cancel = Fill(id);
+            cancel.Tables["Billmast"].Rows[0]["T"] = 1;
+            Add(cancel, "CancelRule", "FactId", id, "BillmastId", id, "Reason", "Entered twice");
+            Assert.True(new CancelRuleDB().post(cancel, "Billmast", "BillmastId", "UPDATE Voucher SET T = 1 WHERE BillmastId = '" + id + "'"));
+
+            VoucherDB voucherDB = new VoucherDB();
+            Assert.Equal(0, voucherDB.getNumberOfAcTransactions("BillmastId = '" + id + "'"));
+            Assert.Equal(0, Convert.ToInt32(voucherDB.getTotVouchers("BillmastId = '" + id + "'").Tables[0].Rows[0]["totno"]));
+            Assert.Equal(1, Scalar("SELECT COUNT(*) FROM CanceledBillMast WHERE BillmastId = '" + id + "'"));
+            Assert.Equal("Entered twice", Scalar("SELECT Reason FROM CancelRule WHERE FactId = '" + id + "' AND R = 0"));
+            Assert.Equal(2, Scalar("SELECT COUNT(*) FROM DACompany_P.dbo.BackLog WHERE FactId = '" + id + "'"));
+        }
+
+        [Fact]
+        public void BillWiseReferencesCarryTheirBalance()
+        {
+            string party = Unique("#SA"), head = "#CR" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            DataBase db = new DataBase();
+            using (IDbConnection cn = db.GetConnection())
+            {
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO AcMast (AcMastId, Account, Name, Type, AcParentId, R, T) VALUES ('" + head + "', 'Creditors', 'Creditors', 2, NULL, 0, 0)");
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO AcMast (AcMastId, Account, Name, Type, AcParentId, R, T) VALUES ('" + party + "', 'S-1', 'Supplier', 3, '" + head + "', 0, 0)");
+            }
+            VoucherDS bill = NewBill("#4", new DateTime(2026, 6, 1), party, 500m);
+            string billId = bill.Tables["Billmast"].Rows[0]["BillmastId"].ToString();
+            string refId = Add(bill, "AcRefMast", "RefNo", "INV-9", "BillDt", new DateTime(2026, 6, 1), "BillAmt", 500m, "AcMastId", head, "AcSubId", party, "BillmastId", billId)["AcRefMastId"].ToString();
+            Add(bill, "AcRefDet", "AcRefMastId", refId, "RefType", 4, "AcMastId", head, "AcSubId", party, "BillmastId", billId, "Cr", 500m);
+            Post(bill, EntryEnum.New);
+            VoucherDS pay = NewBill("#2", new DateTime(2026, 6, 20), party, 250m);
+            string payId = pay.Tables["Billmast"].Rows[0]["BillmastId"].ToString();
+            Add(pay, "AcRefDet", "AcRefMastId", refId, "AcMastId", head, "AcSubId", party, "BillmastId", payId, "Dr", 200m);
+            Add(pay, "AcRefDet", "AcMastId", head, "AcSubId", party, "BillmastId", payId, "Dr", 50m);   // on account
+            Post(pay, EntryEnum.New);
+
+            AcRefDB acRefDB = new AcRefDB();
+            DataTable pending = acRefDB.getAcRefPendingListByParty(head, party).Tables[0];
+            Assert.Equal(300m, pending.Rows[0]["Bal"]);
+            Assert.Equal("INV-9", pending.Rows[0]["RefNo"]);
+            Assert.Equal(-50m, acRefDB.getAcRefPendingOnAcListByParty(head, party).Tables[0].Rows[0]["Bal"]);
+            Assert.Equal(-50m, acRefDB.getBalOnAcByParty(head, party));
+            Assert.Equal(2, acRefDB.getReccountByAcRefMastId(refId));
+            Assert.Equal(party, acRefDB.getPendingList("", "AcRefDet.AcSubId = '" + party + "'").Tables[0].Rows[0]["AcSubId"]);
+            DataRow due = acRefDB.getAcRefWiseBalList("AcRefMast.AcSubId = '" + party + "'", "2026-06-30").Tables[0].Rows[0];
+            Assert.Equal(300m, due["Bal"]);
+            Assert.Equal(29, Convert.ToInt32(due["DiffDays"]));
+            Assert.Equal(0, acRefDB.getAcRefBalancedListByParty(head, party).Tables[0].Rows.Count);
+        }
+
+        [Fact]
+        public void EntryModeAndUncheckedBillsAreListedForAuthorisation()
+        {
+            VoucherDS ds = NewBill("#1", new DateTime(2026, 6, 7), Unique("P"), 60m);
+            string id = ds.Tables["Billmast"].Rows[0]["BillmastId"].ToString();
+            ds.Tables["Billmast"].Rows[0]["NoMastId"] = NewSeries();
+            ds.Tables["Billmast"].Rows[0]["Vcno"] = 0;
+            Assert.True(new VoucherDB().postEntryMode(ds, EntryEnum.New, 10));
+            AuthenticationLstDB authen = new AuthenticationLstDB();
+            Assert.Equal(1, authen.getTotAcAuthenMast("BillmastId = '" + id + "'"));
+            Assert.Null(new VoucherDB().getByBillNo("RC1" + id));
+
+            VoucherDS posted = NewBill("#1", new DateTime(2020, 1, 2), Unique("P"), 60m);
+            string postedId = posted.Tables["Billmast"].Rows[0]["BillmastId"].ToString();
+            Post(posted, EntryEnum.New);
+            Assert.Equal(1, Scalar("SELECT COUNT(*) FROM PostBillMast WHERE BillmastId = '" + postedId + "'"));
+            new VoucherDB().lockAllTransactions("2020-01-31", "#ALL");
+            Assert.Equal("#ADMIN", Scalar("SELECT UcId FROM Billmast WHERE BillmastId = '" + postedId + "'"));
+            Assert.Equal(0, Scalar("SELECT COUNT(*) FROM PostBillMast WHERE BillmastId = '" + postedId + "'"));
         }
     }
 }

@@ -750,3 +750,11 @@ BEGIN
     WHERE BillDet.BillmastId = @BillMastId AND BillDet.R = 0 AND BillDet.T = 0
 END
 GO
+
+-- The series of item codes that ServiceItMastDB.post numbers new service items from (#ITCODE is named in the
+-- code): automatic numbers IT1, IT2, ... for the whole company.
+INSERT INTO NoMast (NoMastId, Name, Abrv, NoGenCode, BrPrefixType, R, T) VALUES ('#ITCODE', 'Item code', 'IT', 'N', 0, 0, 0)
+GO
+INSERT INTO NoConfig (NoConfigId, NoMastId, Dt, PrdTypeId, Pfix, Sfix, NoEntryType, ChkDupli, R, T)
+VALUES ('#ITCODE1', '#ITCODE', '2000-01-01', '#NR', 'IT', '', 0, 0, 0, 0)
+GO
