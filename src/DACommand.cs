@@ -55,7 +55,7 @@ namespace DataAccess
             DataSet ds = new DataSet();
             using (IDbConnection dbConnection = db.GetConnection())
             {
-                ds = db.ExecuteDataset(dbConnection, CommandType.Text, "Select GQOperatorId,OperatorSymbol,OperatorName from GQOperator where GQOperator.R=0 and GQOperator.T=0 and GQOperatorID='#Opt1' or GQOperatorID='#Opt2'  ");
+                ds = db.ExecuteDataset(dbConnection, CommandType.Text, "Select GQOperatorId,OperatorSymbol,OperatorName from GQOperator where GQOperator.R=0 and GQOperator.T=0 and (GQOperatorID='#Opt1' or GQOperatorID='#Opt2')  ");
             }
             return ds;
         }

@@ -46,7 +46,7 @@ namespace DataAccess
 			string tranNo=string.Empty;
 			tranNo= TranDB.getTranNo();    // get TranNo from the function				
 			
-			DataRow myRow = ds.Tables["GQRptMast"].Rows[0];  
+			DataRow myRow = ds.Tables["MetaTable"].Rows[0];  
 			   
 			myRow["tno"] = tranNo;
 		}
@@ -55,7 +55,7 @@ namespace DataAccess
 		{
 			DataBase dataBase  = new DataBase();
 			string cmdString1  = "Select * from MetaTable Where R=0 and T=0 and MetaTableID='" + (metaTableID ?? string.Empty).Replace("'", "''") + "'" ;
-			string cmdString2  = "Select * from MetaField Where R=0 and T=0 and MataTableID='" + (metaTableID ?? string.Empty).Replace("'", "''") + "'" ;
+			string cmdString2  = "Select * from MetaField Where R=0 and T=0 and MetaTableID='" + (metaTableID ?? string.Empty).Replace("'", "''") + "'" ;
 			using (IDbConnection cnn = dataBase.GetConnection())
 			{
 				dataBase.FillDataset(cnn, System.Data.CommandType.Text, cmdString1, ds, new string [] {"MetaTable"});

@@ -124,6 +124,8 @@ namespace SqlServerStandIn
 
         static object CharLen(SqlType t) => Types.IsString(t) || Types.IsBinary(t) ? (object)(long)t.Size : DBNull.Value;
 
+        static readonly HashSet<string> resolving = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
         /// <summary>Tables (U) and views (V) of a database with their columns.</summary>
         static IEnumerable<(TableDef Table, string Kind)> Objects(Translator tx, Engine e, string db)
         {
@@ -131,9 +133,12 @@ namespace SqlServerStandIn
             foreach (var n in e.TableNames(db)) { var t = e.FindTable(db, n); if (t != null) yield return (t, "U"); }
             foreach (var v in e.Objects(db, "V"))
             {
+                string key = db + "|" + (string)v[0];
+                if (!resolving.Add(key)) continue;   // a view over the catalog does not list itself while it is being read
                 TableDef t = null;
                 try { t = tx.ResolveTable(new SchemaObjectName { Identifiers = { new Identifier { Value = db }, new Identifier { Value = "dbo" }, new Identifier { Value = (string)v[0] } } }); }
                 catch (TsqlError) { }
+                finally { resolving.Remove(key); }
                 if (t != null) yield return (t, "V");
             }
         }
@@ -158,6 +163,9 @@ namespace SqlServerStandIn
                 return Virtual(name, new[] { ("name", Name), ("database_id", Types.Int), ("create_date", Types.DateTime), ("compatibility_level", TinyInt), ("collation_name", Name),
                     ("state", TinyInt), ("state_desc", Types.NVarChar(60)), ("recovery_model_desc", Types.NVarChar(60)), ("is_read_only", Types.Bit) }, rows);
             }
+            if (s == "sys" && n == "extended_properties")   // descriptions are not kept (sp_addextendedproperty does nothing)
+                return Virtual(name, new[] { ("class", TinyInt), ("class_desc", Types.NVarChar(60)), ("major_id", Types.Int), ("minor_id", Types.Int),
+                    ("name", Name), ("value", Types.NVarChar(4000)) }, new List<object[]>());
             if (s == "sys" && n == "master_files")
             {
                 var rows = new List<object[]>();
