@@ -139,7 +139,7 @@ namespace DataAccess
             string strSql ="SELECT CONSTRAINT_NAME "  
                   +"FROM INFORMATION_SCHEMA.TABLE_CONSTRAINTS "
                   +" WHERE CONSTRAINT_TYPE = 'PRIMARY KEY' AND TABLE_NAME = '" + quoteValue(tablename) + "'" +
-                  " AND TABLE_SCHEMA ='"+Settings.dbFuncPfix+"'";
+                  " AND TABLE_SCHEMA ='"+Settings.dbFuncPfix.TrimEnd('.')+"'";
             DataBase db=new DataBase();
                 object obj;
                 using(IDbConnection conn=db.GetConnection())

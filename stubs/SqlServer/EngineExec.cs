@@ -266,6 +266,8 @@ namespace SqlServerStandIn
                 case SetTransactionIsolationLevelStatement _: case SetIdentityInsertStatement _: case SetRowCountStatement _: case SetTextSizeStatement _:
                 case SetStatisticsStatement _: case SetErrorLevelStatement _: case WaitForStatement _: case SetOffsetsStatement _:
                     break;
+                case AlterIndexStatement ai: new Translator(this).ResolveTable(ai.OnName); break;   // SQLite keeps no index pages or statistics to tend
+                case UpdateStatisticsStatement us: new Translator(this).ResolveTable(us.SchemaObjectName); break;
                 case CreateTableStatement ct: CreateTable(ct); break;
                 case AlterTableAddTableElementStatement at: AlterTableAdd(at); break;
                 case AlterTableAlterColumnStatement _: case AlterTableDropTableElementStatement _: AlterTable(st); break;

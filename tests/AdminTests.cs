@@ -1,0 +1,204 @@
+using System;
+using System.Configuration;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using Common;
+using DataAccess.RDBMS;
+using Xunit;
+
+namespace DataAccess.Tests
+{
+    /// <summary>Jobs 85-91: maintenance, health, upgrades, licence records, support calls, the RDBMS layer and TestDB.</summary>
+    [Collection("db")]
+    public class AdminTests
+    {
+        public AdminTests(StandIn standIn)
+        {
+            StandIn.LogIn();
+        }
+
+        private static object Scalar(string sql)
+        {
+            return new DALHelper().excuteAnySqlCommandString(sql).Tables[0].Rows[0][0];
+        }
+
+        private static string NewId()
+        {
+            return Guid.NewGuid().ToString("N");
+        }
+
+        [Fact]
+        public void MaintenancePurgesDeletedRowsOnly()
+        {
+            string id = NewId();
+            foreach (int r in new[] { 0, 2, 5, 10 })
+                AdminReportTests.Sql("INSERT INTO Metacol (MetaColId, AllMastId, R) VALUES ('" + id + r + "', '" + id + "', " + r + ")");
+            MaintenanceDB maintenanceDB = new MaintenanceDB();
+            maintenanceDB.reorganizeandreindex();
+            maintenanceDB.deleteDeletedRecords();
+            Assert.Equal(new[] { 0, 10 }, new DALHelper().excuteAnySqlCommandString("SELECT R FROM Metacol WHERE AllMastId = '" + id + "' ORDER BY R")
+                .Tables[0].Rows.Cast<DataRow>().Select(row => (int)row["R"]));
+
+            // the audit trail of a modified master is cleaned by a filter, in the _P database
+            ReportDS rpt = new ReportDS();
+            string rptId = (string)AdminReportTests.AddRow(rpt, "GQRptMast", "GQRptMastId", null, "ReportName", AdminReportTests.Unique("Audited"))["GQRptMastId"];
+            new ReportDB().post(rpt, EntryEnum.New);
+            rpt.Tables["GQRptMast"].Rows[0]["Remark"] = "changed";
+            new ReportDB().post(rpt, EntryEnum.Modify);
+            string count = "SELECT COUNT(*) FROM DACompany_P.dbo.BackLog WHERE FactId = '" + rptId + "'";
+            Assert.Equal(2, Scalar(count));   // New and Modify each leave a before-image
+            maintenanceDB.cleanBackLog("FactId = '" + rptId + "'");
+            Assert.Equal(0, Scalar(count));
+        }
+
+        [Fact]
+        public void HealthAndSchedulersAreReported()
+        {
+            DALHelper helper = new DALHelper();
+            Assert.Equal(string.Empty, helper.getLastBackUpDate());
+            Assert.Equal(string.Empty, helper.getLastBackUpLogDate("DACompany"));
+            Assert.Empty(helper.getDbRestoreStatus("DACompany").Tables[0].Rows);
+            Assert.Equal("ONLINE", helper.getDataBaseStatus());
+            Assert.Equal("ONLINE", helper.getPhotoDataBaseStatus());
+            Assert.True(helper.getDataBaseSize("DACompany") >= 0);
+            Assert.NotEqual("None..", helper.getDataBaseLogSize("DACompany"));
+            Assert.Equal("None..", helper.getDataBaseLogSize("NoSuchDb"));
+            Assert.Matches(@"^\d+\.\d", helper.getSQLServerVersion());
+            Assert.NotEqual(string.Empty, helper.getSQLServerEdition());
+            Assert.Equal("Execution successfully completed", helper.getDBCC_CheckDB("DACompany"));
+            Assert.Equal("Execution successfully completed", helper.getDBCC_FREEPROCCACHE("DACompany"));
+            Assert.Equal("Execution successfully completed", helper.getDBCC_DROPCLEANBUFFERS("DACompany"));
+            Assert.Contains("NoSuchDb", helper.getDBCC_CheckDB("NoSuchDb"));   // an error comes back as text
+
+            decimal before = helper.getCheckSumOfTable("dbo.GQOperator");
+            Assert.Equal(before, helper.getCheckSumOfTable("GQOperator"));
+            string id = NewId();
+            AdminReportTests.Sql("INSERT INTO ScheduleMast (ScheduleMastId, Name, Status) VALUES ('" + id + "', 'Backup', 'Running')");
+            AdminReportTests.Sql("INSERT INTO SMSMast (SMSMastId, Name, LastExDt) VALUES ('" + id + "', 'Reminders', '2026-05-02 10:30')");
+            Assert.Equal("Running", helper.getScheduleStatus(id));
+            Assert.Equal(new DateTime(2026, 5, 2, 10, 30, 0), DateTime.Parse(helper.getLastScheduleRunDt(id)));
+            Assert.Throws<NullReferenceException>(() => helper.getScheduleStatus("no such schedule"));
+        }
+
+        [Fact]
+        public void UpgradeChecksReadTheSchema()
+        {
+            VersionTestDB versionTestDB = new VersionTestDB();
+            SupportLogDS probe = new SupportLogDS();
+            string id = (string)AdminReportTests.AddRow(probe, "SupportLog", "SupportLogId", "000000000001")["SupportLogId"];
+            Assert.True(versionTestDB.insertAndTestDataSet(probe));
+            Assert.Equal(0, Scalar("SELECT COUNT(*) FROM SupportLog WHERE SupportLogId = '" + id + "'"));   // rolled back
+            probe.Tables[0].Columns.Add("NoSuchColumn");
+            probe.Tables[0].Rows[0].SetAdded();
+            Assert.Throws<DALException>(() => versionTestDB.insertAndTestDataSet(probe));
+
+            Assert.Contains(versionTestDB.getDBTableList().Tables[0].Rows.Cast<DataRow>(), r => "SupportLog".Equals(r[0]));
+            Assert.Contains(versionTestDB.getTableList().Tables[0].Rows.Cast<DataRow>(), r => "InstallerNote".Equals(r[0]));
+            Assert.Contains(versionTestDB.getInvalidEDTDescTableList().Tables[0].Rows.Cast<DataRow>(), r => "SupportLog".Equals(r[0]));
+            Assert.NotEqual(string.Empty, versionTestDB.getPrimaryKeyCONSTRAINT_NAME("SupportLog"));
+            Assert.DoesNotContain(versionTestDB.getForBranchTableList().Tables[0].Rows.Cast<DataRow>(), r => !((string)r[0]).EndsWith("ForBranch", StringComparison.OrdinalIgnoreCase));
+            DataTable shape = versionTestDB.getForBranchSourceTable("SupportLog").Tables[0];
+            Assert.Empty(shape.Rows);
+            Assert.True(shape.Columns.Contains("SupportTeamId"));
+
+            Settings.softwareInfo.softwareId = "#SW" + id;
+            AdminReportTests.Sql("INSERT INTO SoftwareModule (SoftwareModuleId, SoftwareId, RefDsClassName) VALUES ('" + id + "a', '#SW" + id + "', 'SupportLogDS')");
+            AdminReportTests.Sql("INSERT INTO SoftwareModule (SoftwareModuleId, SoftwareId, RefDsClassName) VALUES ('" + id + "b', '#OTHER', 'ReportDS')");
+            DataRow[] modules = versionTestDB.getSoftDsModulesAsPerSoftwareID().Tables[0].Rows.Cast<DataRow>().ToArray();
+            Assert.Contains(modules, r => (id + "a").Equals(r["SOFTWAREMODULEID"]));
+            Assert.DoesNotContain(modules, r => (id + "b").Equals(r["SOFTWAREMODULEID"]));
+
+            OneTimeScriptDB scripts = new OneTimeScriptDB();
+            Assert.False(scripts.isScriptUpdated(id + ".sql"));
+            AdminReportTests.Sql("INSERT INTO OneTimeScript (OneTimeScriptId, ScriptName) VALUES ('" + id + "', '" + id + ".sql')");
+            Assert.True(scripts.isScriptUpdated(id + ".sql"));
+
+            CompanyDB companyDB = new CompanyDB();
+            Assert.Null(companyDB.getMajorVer("CompanyId = 'no such company'"));
+            Assert.Null(companyDB.getScriptVer("CompanyId = 'no such company'"));
+            Assert.NotNull(companyDB.getVersionDt());
+        }
+
+        [Fact]
+        public void InstallerNoteIsPostedAndRead()
+        {
+            InstallerNoteDB noteDB = new InstallerNoteDB();
+            InstallerNoteDS ds = new InstallerNoteDS();
+            string id = (string)AdminReportTests.AddRow(ds, "InstallerNote", "InstallerNoteId", TranDB.getTranNo(), "ModuleId", "#ACC", "DevDesc", "Run the new scripts")["InstallerNoteId"];
+            Assert.True(noteDB.post(ds, EntryEnum.New));
+            Assert.Equal(id, noteDB.getLastInstallerNoteId());
+            Assert.Contains(noteDB.getInstallerNoteList().Tables[0].Rows.Cast<DataRow>(), r => id.Equals(r["InstallerNoteId"]));
+
+            InstallerNoteDS back = new InstallerNoteDS();
+            noteDB.fillByID(back, id);
+            back.Tables["InstallerNote"].Rows[0]["DevDesc"] = "Run the new scripts twice";
+            Assert.True(noteDB.post(back, EntryEnum.Modify));
+            Assert.Equal("Run the new scripts twice", noteDB.fillDsByID(id).Tables[0].Rows[0]["DevDesc"]);
+            Assert.Equal("#ACC", noteDB.getEntityProperty(id).Tables[0].Rows[0]["ModuleId"]);
+            Assert.NotEqual(DBNull.Value, noteDB.fillDsByID(id).Tables[0].Rows[0]["EDT"]);
+        }
+
+        [Fact]
+        public void UnregisteredCompanyIsRefused()
+        {
+            Assert.Equal(string.Empty, new AmcRenewalDB().getAmcDueDate());
+            CompanyDB companyDB = new CompanyDB();
+            Assert.Throws<FormatException>(() => companyDB.getUserLmt());
+            Assert.Throws<InvalidCastException>(() => companyDB.getMAC_Address());
+            Assert.Empty(DALHelper.GetAuthorisedSettings(Environment.MachineName, "001122334455").Tables[0].Rows);
+
+            string userCount = "AppUserID LIKE 'Lmt%'";
+            int users = new UserDB().getTotUser(userCount);
+            string id = "Lmt" + NewId();
+            AdminReportTests.Sql("INSERT INTO AppUser (AppUserID, AppUserName, IsInActive) VALUES ('" + id + "', '" + id + "', 0)");
+            AdminReportTests.Sql("INSERT INTO AppUser (AppUserID, AppUserName, IsInActive) VALUES ('" + id + "x', '" + id + "x', 1)");
+            Assert.Equal(users + 1, new UserDB().getTotUser(userCount));
+        }
+
+        [Fact]
+        public void SupportCallIsLoggedOnlyWhenNew()
+        {
+            SupportLogDB supportLogDB = new SupportLogDB();
+            SupportLogDS ds = new SupportLogDS();
+            DataRow row = AdminReportTests.AddRow(ds, SupportLogDS.SupportLog_TABLE, SupportLogDS.SupportLogId_FLD, null,
+                "SupportTeamId", new CompanyDB().getSupportTeamId(), "CallDt", new DateTime(2026, 5, 4), "ContactName", "Asha", "Subject", "Printer");
+            Assert.Throws<DALException>(() => supportLogDB.post(ds, EntryEnum.New));   // no TNo
+            row["TNo"] = TranDB.getTranNo();
+            Assert.True(supportLogDB.post(ds, EntryEnum.New));
+            string subject = "SELECT Subject FROM SupportLog WHERE SupportLogId = '" + row["SupportLogId"] + "'";
+            Assert.Equal("Printer", Scalar(subject));
+
+            row["Subject"] = "Scanner";
+            Assert.True(supportLogDB.post(ds, EntryEnum.Modify));
+            Assert.Equal("Printer", Scalar(subject));   // only a new call is written
+        }
+
+        [Fact]
+        public void DatabaseLayerAndDeveloperChecks()
+        {
+            Assert.Equal("SqlServer", ConfigurationManager.AppSettings["DatabaseType"]);
+            BaseClassDB layer = BaseClassHelper.GetRDBMSLayer();
+            Assert.IsType<SqlServerDB>(layer);
+            string connection = ConfigurationManager.ConnectionStrings["DefaultDB"].ConnectionString;
+            using (IDbConnection cn = layer.Connection(connection))
+            {
+                IDbCommand command = layer.commmand();
+                IDataParameter id = new SqlParameter("@id", "#Opt1");
+                layer.prepareCmd(command, cn, null, CommandType.Text, "SELECT OperatorSymbol FROM GQOperator WHERE GQOperatorId = @id", new[] { id });
+                Assert.Equal("=", layer.cmdExecuteScalar(command));
+                DataSet ds = new DataSet();
+                layer.FillDataSet(ds, new[] { "GQOperator" }, command);
+                Assert.Equal("=", ds.Tables["GQOperator"].Rows[0][0]);
+                Assert.Throws<ArgumentNullException>(() => layer.prepareCmd(layer.commmand(), cn, null, CommandType.Text, string.Empty, null));
+            }
+
+            TestDB testDB = new TestDB();
+            string cust = NewId();
+            Assert.Equal(string.Empty, testDB.getConStrByCustID(cust));
+            AdminReportTests.Sql("INSERT INTO AisCust (AisCustId, ConStr) VALUES ('" + cust + "', '" + connection + "')");
+            Assert.Equal(connection, testDB.getConStrByCustID(cust));
+            Assert.Equal("#COMPANY", testDB.getCompDetails(connection).Tables[0].Rows[0]["CompanyId"]);
+        }
+    }
+}
