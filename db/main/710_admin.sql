@@ -172,3 +172,46 @@ BEGIN
     DEALLOCATE tbls
 END
 GO
+
+-- Rebuilds the account tree (AcList) from AcMast as AccountDB.post builds it: one row per ancestor of each live
+-- account, Slno 1 for its parent, 2 for the parent's parent, and so on up to the root.
+CREATE PROCEDURE GenerateAcTree
+AS
+BEGIN
+    DECLARE @depth int
+    DELETE FROM AcList
+    INSERT INTO AcList (AcListId, AcParentId, AcMastId, Slno, T, R, TNo, EDT, LocId)
+    SELECT AcMastId + '_1', AcParentId, AcMastId, 1, 0, 0, TNo, EDT, LocId FROM AcMast WHERE R = 0
+    SET @depth = 1
+    WHILE @depth < 100 AND EXISTS (SELECT AcList.AcListId FROM AcList INNER JOIN AcMast ON AcMast.AcMastId = AcList.AcParentId
+        WHERE AcList.Slno = @depth AND AcMast.R = 0 AND ISNULL(AcMast.AcParentId, '') <> '')
+    BEGIN
+        INSERT INTO AcList (AcListId, AcParentId, AcMastId, Slno, T, R, TNo, EDT, LocId)
+        SELECT AcList.AcMastId + '_' + CAST(@depth + 1 AS varchar(10)), AcMast.AcParentId, AcList.AcMastId, @depth + 1, 0, 0, AcList.TNo, AcList.EDT, AcList.LocId
+        FROM AcList INNER JOIN AcMast ON AcMast.AcMastId = AcList.AcParentId
+        WHERE AcList.Slno = @depth AND AcMast.R = 0 AND ISNULL(AcMast.AcParentId, '') <> ''
+        SET @depth = @depth + 1
+    END
+END
+GO
+
+-- Rebuilds the generic-master tree (AllList) from AllMast the same way (AllmastDB.prepareAllList).
+CREATE PROCEDURE GenerateAllTree
+AS
+BEGIN
+    DECLARE @depth int
+    DELETE FROM AllList
+    INSERT INTO AllList (AllListId, AllParentId, AllMastId, Slno, T, R, TNo, EDT, LocId)
+    SELECT AllMastId + '_1', AllParentId, AllMastId, 1, 0, 0, TNo, EDT, LocId FROM AllMast WHERE R = 0
+    SET @depth = 1
+    WHILE @depth < 100 AND EXISTS (SELECT AllList.AllListId FROM AllList INNER JOIN AllMast ON AllMast.AllMastId = AllList.AllParentId
+        WHERE AllList.Slno = @depth AND AllMast.R = 0 AND ISNULL(AllMast.AllParentId, '') <> '')
+    BEGIN
+        INSERT INTO AllList (AllListId, AllParentId, AllMastId, Slno, T, R, TNo, EDT, LocId)
+        SELECT AllList.AllMastId + '_' + CAST(@depth + 1 AS varchar(10)), AllMast.AllParentId, AllList.AllMastId, @depth + 1, 0, 0, AllList.TNo, AllList.EDT, AllList.LocId
+        FROM AllList INNER JOIN AllMast ON AllMast.AllMastId = AllList.AllParentId
+        WHERE AllList.Slno = @depth AND AllMast.R = 0 AND ISNULL(AllMast.AllParentId, '') <> ''
+        SET @depth = @depth + 1
+    END
+END
+GO
