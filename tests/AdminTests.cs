@@ -50,6 +50,14 @@ namespace DataAccess.Tests
             Assert.Equal(2, Scalar(count));   // New and Modify each leave a before-image
             maintenanceDB.cleanBackLog("FactId = '" + rptId + "'");
             Assert.Equal(0, Scalar(count));
+
+            // the generic-master tree is rebuilt with a row per ancestor, nearest first
+            AdminReportTests.Sql("INSERT INTO AllMast (AllMastId, AllParentId) VALUES ('" + id + "g', '')");
+            AdminReportTests.Sql("INSERT INTO AllMast (AllMastId, AllParentId) VALUES ('" + id + "p', '" + id + "g')");
+            AdminReportTests.Sql("INSERT INTO AllMast (AllMastId, AllParentId) VALUES ('" + id + "c', '" + id + "p')");
+            maintenanceDB.rebuildAllTree();
+            Assert.Equal(new[] { "1:" + id + "p", "2:" + id + "g" }, new DALHelper().excuteAnySqlCommandString("SELECT SlNo, AllParentId FROM AllList WHERE AllMastId = '" + id + "c' ORDER BY SlNo")
+                .Tables[0].Rows.Cast<DataRow>().Select(row => row[0] + ":" + row[1]));
         }
 
         [Fact]
