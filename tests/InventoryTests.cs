@@ -120,5 +120,150 @@ namespace DataAccess.Tests
             Assert.Equal(15m, stock.getAccountingStock(item, "#LOC1", "2026-05-31").Tables[0].Rows[0]["BalQty"]);
             Assert.Null(new VoucherDB().getByBillNo(sale.Tables["Billmast"].Rows[0]["BillNo"].ToString()));
         }
+    
+        [Fact]
+        public void ItemsUnitsAndVatClassesAreLookedUp()
+        {
+            string name = Unique("Nut"), code = Unique("N"), item = NewItem(name, code);
+            InvDALHelperDB inv = new InvDALHelperDB();
+            string found;
+            Assert.Equal(item, inv.getListByCodeOrItName(name.Substring(0, 9), out found).Tables[0].Rows[0]["ItMastId"]);
+            Assert.Equal("ITNAME", found);
+            Assert.Equal(item, inv.getListByCodeOrItName(code, out found).Tables[0].Rows[0]["ItMastId"]);
+            Assert.Equal("CITCODE", found);
+            Assert.Equal(name, inv.getIdItemNameByCodeORItname(code).Tables[0].Rows[0]["ItName"]);
+            Assert.Equal(name, inv.getIdItemNameByCodeORItname(name).Tables[0].Rows[0]["ItName"]);
+
+            VoucherDS bill = NewBill("#4", new DateTime(2026, 7, 1), Unique("P"), 30m, item, 3, 10);
+            Post(bill, EntryEnum.New);
+            string barcode = bill.Tables["ItRefMast"].Rows[0]["Barcode"].ToString();
+            Assert.Equal(item, inv.getItemListByBarCode(barcode).Tables[0].Rows[0]["ItmastId"]);
+            Assert.Equal(3m, inv.getItBarCodeTrackNoList(barcode, "#LOC1").Tables[0].Rows[0]["PhyBalQty"]);
+
+            Exec("INSERT INTO Unit (UnitId, UnitName, R, T) VALUES ('" + item + "U', 'Box', 0, 0)");
+            Exec("INSERT INTO ItUnit (ItUnitId, ItMastId, UnitId, R, T) VALUES ('" + item + "IU', '" + item + "', '" + item + "U', 0, 0)");
+            Exec("INSERT INTO VatITclass (VatItClassId, Name, TaxRate, SaleClassId, PurchaseClassId, R, T) VALUES ('" + item + "V', 'VAT 12.5', 12.75, '#VS1275', '#VP1275', 0, 0)");
+            Assert.Equal("Box", inv.getMultiUnit(item).Tables[0].Rows[0]["UnitName"]);
+            Assert.Equal(0, inv.getHasMultiUnit(item));
+            Assert.Equal("#VS1275", inv.getVatItClassId(12.75, "#3"));
+            Assert.Equal("#VP1275", inv.getVatItClassId(12.75, "#4"));
+
+            // The re-order post saves only new items: any other entry leaves the item as it was.
+            DataSet order = new DataSet();
+            new InvDALHelperDB().fillItemMaster(order, item);
+            order.Tables[0].PrimaryKey = new[] { order.Tables[0].Columns["ItMastId"] };
+            order.Tables[0].Rows[0]["ItName"] = "Renamed";
+            Assert.True(inv.postOrder(order, EntryEnum.Modify));
+            Assert.Equal(name, inv.getItNameByItmastId(item));
+
+            string cons = Unique("CI");
+            Exec("INSERT INTO ConsItem (ConsItemID, CitCode, ItName, Type, R, T) VALUES ('" + cons + "', '" + cons + "', 'Paper " + cons + "', 2, 0, 0)");
+            ConsItemDALHelperDB consDB = new ConsItemDALHelperDB();
+            Assert.Equal(cons, consDB.getCNItemListByCodeOrItName("Paper " + cons, out found).Tables[0].Rows[0]["ConsItemID"]);
+            Assert.Equal("Paper " + cons, consDB.getByConsItemID(cons).Tables[0].Rows[0]["ItName"]);
+        }
+
+        [Fact]
+        public void ServiceItemIsNumberedEditedAndDuplicateNameRefused()
+        {
+            Settings.userInfo.today = "2026-06-01";
+            string name = Unique("Repair");
+            ServiceItMastDB serviceDB = new ServiceItMastDB();
+            ServiceItMastDS ds = NewServiceItem(name);
+            Assert.True(serviceDB.post(ds, EntryEnum.New, "#LOC1"));
+            string id = ds.Tables["ItMast"].Rows[0]["ItMastId"].ToString();
+            Assert.StartsWith("HO", id);   // the location prefix, then the number
+            Assert.Equal(id, ds.Tables["ItMast"].Rows[0]["CitCode"]);
+
+            ServiceItMastDS back = new ServiceItMastDS();
+            serviceDB.fillByID(back, id);
+            Assert.Equal(name, back.Tables["ItMast"].Rows[0]["ItName"]);
+            Assert.Equal(name, ds.Tables["LogMast"].Rows[0]["LogDesc"]);
+            DataRow log = back.Tables["LogMast"].Rows[0];   // the blank row fillByID adds: its first description
+            log["LogMastId"] = new ControlDB().NewPrimaryId("LogMast");
+            Stamp(log);
+            back.Tables["ItMast"].Rows[0]["SaleRate"] = 450m;
+            Assert.True(serviceDB.post(back, EntryEnum.Modify, "#LOC1"));
+            Assert.Equal(name, serviceDB.getItemName(id));
+            Assert.Equal(id, serviceDB.getServiceItemList("ItMast.ItMastId = '" + id + "'").Tables[0].Rows[0]["ItMastID"]);
+
+            Exception refused = Assert.ThrowsAny<Exception>(() => serviceDB.post(NewServiceItem(name), EntryEnum.New, "#LOC1"));
+            Assert.Equal("DUPLICATE ITEM NAME", refused.Message);
+        }
+
+        private static ServiceItMastDS NewServiceItem(string name)
+        {
+            ServiceItMastDS ds = new ServiceItMastDS();
+            DataRow row = Add(ds, "ItMast", "ItName", name, "Type", 2, "SaleRate", 400m);
+            row["TNo"] = TranDB.getTranNo();
+            Add(ds, LogMast.TABLE, "FactTableId", row["ItMastId"], "FactTblName", "ItMast");
+            return ds;
+        }
+
+        [Fact]
+        public void StockLevelsLatestPerItemAndLocation()
+        {
+            string item = NewItem(Unique("Pipe"), Unique("P"));
+            ItemLevelDB levelDB = new ItemLevelDB();
+            string first = PostLevel(item, new DateTime(2026, 4, 1), 5m, 50m);
+            PostLevel(item, new DateTime(2026, 8, 1), 8m, 80m);
+
+            ItemLevelDS back = new ItemLevelDS();
+            levelDB.fillByID(back, first);
+            Assert.Equal(5m, back.Tables["ItemLevelDet"].Rows[0]["MinQty"]);
+            Assert.Equal(first, back.Tables["LogMast"].Rows[0]["LogDesc"]);
+            Assert.Equal(8m, levelDB.getMinStockLevel(item, "#LOC1").Tables[0].Rows[0]["MinQty"]);
+            Assert.Equal(80m, levelDB.getMaxStockLevel(item, "#LOC1").Tables[0].Rows[0]["MaxQty"]);
+            DataRow[] asOnJune = levelDB.getMinStockLevelList("'#LOC1'", "2026-06-30").Tables[0].Select("itmastid = '" + item + "'");
+            Assert.Single(asOnJune);
+            Assert.Equal(5m, asOnJune[0]["minqty"]);
+            Assert.Equal(item, levelDB.getItemnNoValueListByItemLevelMastId(first).Tables[0].Rows[0]["ItmastId"]);
+        }
+
+        private static string PostLevel(string item, DateTime dt, decimal min, decimal max)
+        {
+            ItemLevelDS ds = new ItemLevelDS();
+            DataRow mast = Add(ds, "ItemLevelMast", "Dt", dt, "RefNo", "LVL");
+            mast["TNo"] = TranDB.getTranNo();
+            Add(ds, "ItemLevelDet", "ItemLevelMastId", mast["ItemLevelMastId"], "ItMastId", item, "Dt", dt, "MinQty", min, "MaxQty", max);
+            Add(ds, LogMast.TABLE, "FactTableId", mast["ItemLevelMastId"], "FactTblName", "ItemLevelMast");
+            Assert.True(new ItemLevelDB().post(ds, EntryEnum.New));
+            return mast["ItemLevelMastId"].ToString();
+        }
+
+        [Fact]
+        public void ClassificationsBatchesAndTrackNumbersAreBrowsed()
+        {
+            string p = Unique("PP");
+            Exec("INSERT INTO PipeProduct (PipeProductId, Name, Code, StockCount, Type, R, T) VALUES ('" + p + "', 'GI pipe', '" + p + "', 'P', 2, 0, 0)");
+            Exec("INSERT INTO PipeDim (PipeDimId, Name, Code, Type, R, T) VALUES ('" + p + "D', 'Round', '" + p + "', 2, 0, 0)");
+            Exec("INSERT INTO PipeSize (PipeSizeId, Name, Code, SizePara, PipeDimId, Type, R, T) VALUES ('" + p + "S', '25 mm', '" + p + "', 25, '" + p + "D', 2, 0, 0)");
+            Exec("INSERT INTO MakeMast (MakeMastId, Name, Code, Type, R, T) VALUES ('" + p + "M', 'Tata', '" + p + "', 2, 0, 0)");
+            string item = NewItem(Unique("GI"), Unique("G"));
+            Exec("UPDATE ItMast SET PipeProductId = '" + p + "', PipeDimId = '" + p + "D', PipeSizeId = '" + p + "S', MakeMastId = '" + p + "M', PipeMtr = 6, PipeTon = 0.02 WHERE ItMastId = '" + item + "'");
+
+            ItemClassDB classDB = new ItemClassDB();
+            Assert.Equal("P", classDB.getProductByCondi("Code = '" + p + "'", "Name").Tables[0].Rows[0]["StockCount"]);
+            Assert.Equal(p + "D", classDB.getSizeByCondi("Code = '" + p + "'", "Name").Tables[0].Rows[0]["dimId"]);
+            Assert.Equal(p, classDB.getDimTree().Tables[0].Select("PipeDimId = '" + p + "D'")[0]["productId"]);
+            Assert.Equal(item, new InvDALHelperDB().getItAllListByCondi("ItMastId = '" + item + "'").Tables[0].Rows[0]["ItMastID"]);
+            Assert.Equal("GI pipe", new InvDALHelperDB().getByItMastID(item).Tables[0].Rows[0]["ProductName"]);
+
+            // Pipes are counted in pieces; the statement gives metres and tonnes from the piece count.
+            Post(NewBill("#4", new DateTime(2026, 7, 2), Unique("P"), 1000m, item, 10, 100), EntryEnum.New);
+            DataRow pipes = new StockDB().GetAccountedQtyLocWise("ItAll.ItMastId = '" + item + "'", "ITALL.ITNAME", "", "ITALL.ITNAME", "2026-07-31").Tables[0].Rows[0];
+            Assert.Equal(60m, Convert.ToDecimal(pipes["BalMQty"]));
+            Assert.Equal(0.2m, Convert.ToDecimal(pipes["BalTQty"]));
+
+            string batch = Unique("BT");
+            Exec("INSERT INTO ItSub (ItSubId, ItMastId, BatchNo, ExpDt, R, T, TNo) VALUES ('" + batch + "', '" + item + "', '" + batch + "', '2027-01-31', 0, 0, '1')");
+            ItBatchDB batchDB = new ItBatchDB();
+            Assert.Equal(batch, batchDB.getBatchListByItMastId(item).Tables[0].Rows[0]["BatchNo"]);
+            Assert.Equal(batch, batchDB.getByBatchNo(batch));
+            Assert.Single(batchDB.getItBacthList().Tables[0].Select("ItSubId = '" + batch + "'"));
+            DataRow lot = batchDB.getItTrackNoList(item, "#LOC1", null).Tables[0].Rows[0];
+            Assert.Equal(10m, lot["PhyBalQty"]);
+            Assert.Equal(lot["ItRefmastId"], batchDB.getItTrackNoListByTrackNo(item, "#LOC1", lot["TrackNo"].ToString()).Tables[0].Rows[0]["ITREFMASTID"]);
+        }
     }
 }
