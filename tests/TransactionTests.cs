@@ -288,5 +288,41 @@ namespace DataAccess.Tests
             Assert.Equal("#ADMIN", Scalar("SELECT UcId FROM Billmast WHERE BillmastId = '" + postedId + "'"));
             Assert.Equal(0, Scalar("SELECT COUNT(*) FROM PostBillMast WHERE BillmastId = '" + postedId + "'"));
         }
+    
+        [Fact]
+        public void CancelledDeletedAndAuthorisationListsNameTheMenuAndBillType()
+        {
+            string menu = Unique("#MI"), type = Unique("#VT");
+            DataBase db = new DataBase();
+            using (IDbConnection cn = db.GetConnection())
+            {
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO MenuItem (MenuItemID, MenuName, FormId, AuthenticationModule, R, T) VALUES ('" + menu + "', 'Receipt', 'Receipt', '1', 0, 0)");
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO AllMast (AllMastId, Name, Pfix, Type, R, T) VALUES ('" + type + "', 'Cash receipt', 'CR', 2, 0, 0)");
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO BillTypeSet (BillTypeSetId, AllMastId, R, T) VALUES ('" + type + "S', '" + type + "', 0, 0)");
+            }
+            VoucherDS cancelled = NewBill("#1", new DateTime(2026, 6, 8), Unique("P"), 40m), deleted = NewBill("#1", new DateTime(2026, 6, 8), Unique("P"), 40m);
+            foreach (VoucherDS ds in new[] { cancelled, deleted })
+            {
+                ds.Tables["Billmast"].Rows[0]["VcTypeSubId"] = type;
+                ds.Tables["Billmast"].Rows[0]["mid"] = menu;
+                ds.Tables["LogMast"].Rows[0]["mid"] = menu;
+                Post(ds, EntryEnum.New);
+            }
+            string cId = cancelled.Tables["Billmast"].Rows[0]["BillmastId"].ToString(), dId = deleted.Tables["Billmast"].Rows[0]["BillmastId"].ToString();
+            VoucherDS c = Fill(cId);
+            c.Tables["Billmast"].Rows[0]["T"] = 1;
+            new CancelRuleDB().post(c, "Billmast", "BillmastId", "UPDATE Voucher SET T = 1 WHERE BillmastId = '" + cId + "'");
+            VoucherDS d = Fill(dId);
+            d.Tables["Billmast"].Rows[0]["R"] = 5;
+            Post(d, EntryEnum.Delete);
+
+            CancelRuleDB cancelRuleDB = new CancelRuleDB();
+            DataRow listed = cancelRuleDB.getCancelTranMastlst("CanceledBillMast.BillmastId = '" + cId + "'").Tables[0].Rows[0];
+            Assert.Equal("Cash receipt", listed["VcTypeSubName"]);
+            Assert.Equal("Receipt", listed["MenuName"]);
+            Assert.Empty(cancelRuleDB.getCancelTranMastlst("CanceledBillMast.BillmastId = '" + dId + "'").Tables[0].Rows);
+            Assert.Single(cancelRuleDB.getDeletedTranMastlst("DeletedBillMast.BillmastId = '" + dId + "'").Tables[0].Rows);
+            Assert.Single(new AuthenticationLstDB().getAuthenMastlst("FactTableId = '" + cId + "'").Tables[0].Rows);
+        }
     }
 }
