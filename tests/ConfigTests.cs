@@ -74,7 +74,7 @@ namespace DataAccess.Tests
             Assert.Equal(4, configMastDB.getConfigMastNByID(id));
             string condi = "ConfigMast.ConfigMastID = '" + id + "'";
             Assert.Equal("GEN", configMastDB.getConfigMastListByCondi(condi, "ConfigName").Tables[0].Rows[0]["ConfigType"]);
-            ds.Tables["ConfigMast"].Rows[0]["R"] = 5;
+            ds.Tables["ConfigMast"].Rows[0]["R"] = 2;
             configMastDB.post(ds, EntryEnum.Delete);
             Assert.Empty(configMastDB.getConfigMastListByCondi(condi, "ConfigName").Tables[0].Rows);
         }

@@ -61,7 +61,7 @@ namespace DataAccess.Tests
         {
             UserDS ds = new UserDS();
             Add(ds, "AppUser", "AppUserID", id, "AppUserName", name, "fullname", "Full " + name, "PassWord", password, "HomeLocId", "#LOC1",
-                "HOmeSecId", "#SEC1", "IsInActive", 0, "IsOnlyView", 0, "PrintOrder", 1, "TNo", TranDB.getTranNo());
+                "HOmeSecId", "#SEC1", "IsAllLoc", 1, "IsAllSec", 0, "IsInActive", 0, "IsOnlyView", 0, "PrintOrder", 1, "TNo", TranDB.getTranNo());
             Log(ds, id, "AppUser");
             return ds;
         }
@@ -90,6 +90,9 @@ namespace DataAccess.Tests
             Assert.Equal("TRUE", listed["isinactiveTF"]);
             Assert.Equal("Head Office", listed["LocSecName"]);
             Assert.Contains(id, Column(userDB.getAppUsers("#LOC1"), "appuserid"));
+            Assert.Equal("#LOC1", userDB.getHomeLocIdByUserName(name));
+            Assert.Equal(1, userDB.getIsAllLoc(id));
+            Assert.Equal(0, userDB.getIsAllSec(id));
 
             userDB.updateIsInActive(id);
             Assert.Equal("FALSE", userDB.getUserList("AppUser.AppUserId = '" + id + "'").Tables[0].Rows[0]["isinactiveTF"]);
@@ -115,12 +118,13 @@ namespace DataAccess.Tests
 
             UserDS gone = new UserDS();
             userDB.fillByID(gone, id);
-            gone.Tables["AppUser"].Rows[0]["R"] = 5;
+            gone.Tables["AppUser"].Rows[0]["R"] = 2;
             userDB.post(gone, EntryEnum.Delete);
             Assert.Empty(userDB.getUserList("AppUser.AppUserId = '" + id + "'").Tables[0].Rows);
             Assert.Null(userDB.getByUserName(name));
             userDB.fillByID(gone = new UserDS(), id);
-            Assert.Equal(DBNull.Value, gone.Tables["AppUser"].Rows[0]["AppUserName"]);
+            gone.Tables["AppUser"].Rows[0]["fullname"] = "Stale";
+            Assert.Contains("deleted by other user", Assert.Throws<DALException>(() => userDB.post(gone, EntryEnum.Modify)).Message);
             PostUser(name, "pw");
         }
     
@@ -226,7 +230,7 @@ namespace DataAccess.Tests
         {
             string sw = U("SW"), account = U("AC");
             string[] menus = Menus(sw, 3);
-            string roleId = PostRole(U("role"), menus[1], 1, 0, 0), userId = PostUser(U("usr"), "pw");
+            string roleName = U("role"), roleId = PostRole(roleName, menus[1], 1, 0, 0), userId = PostUser(U("usr"), "pw");
             Assign(userId, new[] { roleId }, new object[] { menus[2], 1, 1, 0 }, menus[2], account);
 
             UserMenuItemDS ds = new UserMenuItemDS();
@@ -238,6 +242,8 @@ namespace DataAccess.Tests
             Assert.Equal(new[] { roleId }, Column(new UserDB().getUserRolemast(userId), "RolemastID"));
             Assert.Equal(menus[2], new AcPermissionDB().getAcPermissionByFactId(account).Tables[0].Rows[0]["MenuItemId"]);
             Assert.NotNull(new UserRoleDB().checkUserRoleByRoleId(roleId));
+            Assert.Equal(roleName, new AcPermissionDB().getNameByRolemastId(roleId));
+            Assert.Contains(roleId, Column(new AcPermissionDB().getRolemast(), "RolemastID"));
             DataSet admin = new UserMenuItemDB().getAdminMenuItem("M", sw);
             Assert.Equal(menus, Column(admin, "MenuItemID"));
             Assert.Equal(Column(admin, "MenuItemID"), Column(new UserRoleDB().getAdminMenuItem(sw), "MenuItemID"));
@@ -341,7 +347,7 @@ namespace DataAccess.Tests
             pakageDB.post(ds, EntryEnum.Modify);
             Assert.Equal(new[] { id }, Column(pakageDB.getPakageListByCondi("PakageMast.Name LIKE '" + name + "%'", "Name"), "PakageMastId"));
 
-            ds.Tables["PakageMast"].Rows[0]["R"] = 5;
+            ds.Tables["PakageMast"].Rows[0]["R"] = 2;
             pakageDB.post(ds, EntryEnum.Delete);
             Assert.Empty(pakageDB.getPakageListByCondi("PakageMast.Name LIKE '" + name + "%'", "Name").Tables[0].Rows);
         }
