@@ -191,6 +191,7 @@ namespace DataAccess.Tests
             Assert.Equal(roleId, roleDB.getByRoleName(name));
             Assert.Contains(roleId, Column(roleDB.getRoles(), "RolemastID"));
             Assert.Single(roleDB.getRolemastListByCondi("Rolemast.RoleName = '" + name + "'", "RoleName").Tables[0].Rows);
+            Assert.Equal(new[] { "0", "1", "2" }, Column(roleDB.getYesNoDeny(), "IntCode"));
             Assert.True(roleDB.isAssignedMenu(roleId, menus[1]));
             Assert.False(roleDB.isAssignedMenu(roleId, menus[2]));
             DataSet newMenus = roleDB.getNewMenuItems(sw);
@@ -244,6 +245,13 @@ namespace DataAccess.Tests
             Assert.NotNull(new UserRoleDB().checkUserRoleByRoleId(roleId));
             Assert.Equal(roleName, new AcPermissionDB().getNameByRolemastId(roleId));
             Assert.Contains(roleId, Column(new AcPermissionDB().getRolemast(), "RolemastID"));
+            string entity = U("#EN"), master = U("AM");
+            Sql("INSERT INTO Entity (EntityId, Name, R, T) VALUES (@p0, @p1, 0, 0)", entity, "Entity " + entity);
+            Sql("INSERT INTO AllMast (AllMastId, Name, EntityId, Type, R, T) VALUES (@p0, 'Caste A', @p1, 2, 0, 0)", master, entity);
+            AllPermissionDB allPermissionDB = new AllPermissionDB();
+            Assert.Equal(new[] { entity }, Column(allPermissionDB.getAllPermissionAct("AllMast", "EntityId = '" + entity + "'", "allact"), "EntityId"));
+            Assert.Equal(new[] { master }, Column(allPermissionDB.getAllPermissionAct("AllMast", "EntityId = '" + entity + "'", "allmast"), "AllMastId"));
+            Assert.Equal("Caste A", allPermissionDB.getNameByAllMastId(master));
             DataSet admin = new UserMenuItemDB().getAdminMenuItem("M", sw);
             Assert.Equal(menus, Column(admin, "MenuItemID"));
             Assert.Equal(Column(admin, "MenuItemID"), Column(new UserRoleDB().getAdminMenuItem(sw), "MenuItemID"));
@@ -291,7 +299,7 @@ namespace DataAccess.Tests
             Add(ds, "MenuDesignerItem", "MenuDesignerItemID", group, "SoftwareId", sw, "MenuName", "Masters", "AppUserID", "#ADMIN",
                 "Type", 1, "RightsFor", "M", "PrintOrder", 1);
             Add(ds, "MenuDesignerItem", "MenuDesignerItemID", item, "SoftwareId", sw, "MenuName", "Users", "AppUserID", "#ADMIN",
-                "ParentId", group, "Type", 2, "RightsFor", "M", "FormId", "WinUI." + item, "FormType", 3, "MISelect", 1, "PrintOrder", 2);
+                "ParentId", group, "MenuHeadId", group, "Type", 2, "RightsFor", "M", "FormId", "WinUI." + item, "FormType", 3, "MISelect", 1, "PrintOrder", 2);
             Log(ds, sw, "Software");
             MenuMastDB menuMastDB = new MenuMastDB();
             menuMastDB.post(ds, EntryEnum.Create);
@@ -311,6 +319,7 @@ namespace DataAccess.Tests
             Assert.Equal("WinUI." + item, menuMastDB.getClassName(item));
             Assert.Equal("WinUI." + item, menuMastDB.getFormIDByMenuItemId(item));
             Assert.Equal("Masters", menuMastDB.getMenuParentName(item));
+            Assert.Equal(new[] { item }, Column(new UserDB().getSubPremissionByMenuHeadId(group), "MenuItemID"));
             Settings.softwareInfo.softwareId = sw;
             try
             {

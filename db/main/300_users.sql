@@ -434,3 +434,17 @@ GO
 -- The administrator role that UserDB.hasAdminRole and GetPermissionByAppUserID look for.
 INSERT INTO Rolemast (RolemastID, RoleName, R, T) VALUES ('#ADMINROLE', 'ADMINISTRATOR', 0, 0)
 GO
+
+-- The codes of a right that GetPermissionByAppUserID and its kin interpret (the #YESNODENY pick-list).
+INSERT INTO PLCodeMast (PLCodeMastId, PLCodeName, PLEntityId, PLCode, IntCode, Type, R, T)
+VALUES ('#YESNODENY', 'YES / NO / DENY', '#YESNODENY', NULL, 0, 1, 0, 0)
+GO
+INSERT INTO PLCodeMast (PLCodeMastId, PLCodeName, PLParentId, PLEntityId, PLCode, IntCode, Type, R, T)
+VALUES ('#YESNODENY0', 'NO', '#YESNODENY', '#YESNODENY', 'N', 0, 2, 0, 0)
+GO
+INSERT INTO PLCodeMast (PLCodeMastId, PLCodeName, PLParentId, PLEntityId, PLCode, IntCode, Type, R, T)
+VALUES ('#YESNODENY1', 'YES', '#YESNODENY', '#YESNODENY', 'Y', 1, 2, 0, 0)
+GO
+INSERT INTO PLCodeMast (PLCodeMastId, PLCodeName, PLParentId, PLEntityId, PLCode, IntCode, Type, R, T)
+VALUES ('#YESNODENY2', 'DENY', '#YESNODENY', '#YESNODENY', 'D', 2, 2, 0, 0)
+GO
