@@ -202,6 +202,16 @@ namespace DataAccess.Tests
             Assert.Equal(10, configMastDB.getAcConfigNByAcMastID(setting, account, userId));
             Value(setting, 11, "AcMastId", account, "AppUserID", userId);
             Assert.Equal(11, configMastDB.getAcConfigNByAcMastID(setting, account, userId));
+            string grouped = U("AC");
+            Sql("INSERT INTO AcMast (AcMastId, Account, Type, AcActId, AcSuperId, R, T) VALUES (@p0, 'Cash', 2, @p1, @p1, 0, 0)", grouped, act);
+            Assert.Equal(9, configMastDB.getAcConfigNByAcMastID(setting, grouped, userId));
+            Assert.Equal(8, configMastDB.getAcConfigNByAcMastID(setting, grouped, U("US")));
+            Assert.Throws<IndexOutOfRangeException>(() => configMastDB.getAcConfigNByAcMastID(setting, U("AC"), userId));
+            Sql("INSERT INTO AcAct (AcActId, Name, R, T) VALUES (@p0, 'Cash in hand', 0, 0)", act);
+            AcPermissionDB acPermissionDB = new AcPermissionDB();
+            Assert.Equal(new[] { act }, Column(acPermissionDB.getAcPermissionAct("AcMast", "AcMastId = '" + grouped + "'", "acact"), "acactId"));
+            Assert.Equal(new[] { grouped }, Column(acPermissionDB.getAcPermissionAct("AcMast", "AcActId = '" + act + "'", "acmast"), "AcMastId"));
+            Assert.Equal("Cash", acPermissionDB.getNameByAcMastId(grouped));
 
             Value(setting, 14, "ConfigLocId", "#LOC3");
             Assert.Equal(14, configMastDB.getAcConfigNByLocID(setting, "#LOC3"));

@@ -127,26 +127,6 @@ CREATE TABLE UserConfigForBranch (
 )
 GO
 
--- SMS / mail senders and the last entry each has sent.
-CREATE TABLE SMSMast (
-    SMSMastId varchar(50) NOT NULL PRIMARY KEY,
-    Name nvarchar(200) NULL,
-    InnerLEDt datetime NULL,
-    InnerLTNo varchar(30) NULL,
-    LastExDt datetime NULL,
-    LocId varchar(50) NULL,
-    mid varchar(50) NULL,
-    uid varchar(50) NULL,
-    SlNo int NULL,
-    R int NOT NULL DEFAULT 0,
-    T int NOT NULL DEFAULT 0,
-    TNo varchar(30) NULL,
-    EDT datetime NULL,
-    CDT datetime NULL DEFAULT GETDATE(),
-    PhId varchar(20) NULL
-)
-GO
-
 -- The settings (all, one, or built-in or not) with the rule set's value where it has one, else the default.
 CREATE PROCEDURE GetConfigAll @ruleSetId varchar(50), @configMastId varchar(50) = NULL, @inBuilt int = NULL
 AS
