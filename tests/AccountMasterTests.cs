@@ -98,9 +98,20 @@ namespace DataAccess.Tests
             Assert.Single(accountDB.getAccountListByCondi("Account.AcMastId = '" + id + "'").Tables[0].Select("AccountPfix = '" + name + "'"));
             Assert.Single(accountDB.getByParetId(grp).Tables[0].Rows);
 
+            Assert.Contains(accountDB.getAcTopTree().Tables[0].Rows.Cast<DataRow>(), r => r["AcMastId"].ToString() == grp && r["acparentid"] == DBNull.Value);
+            Assert.Single(accountDB.populateSerial().Tables[0].Select("AcMastId = '" + id + "' AND AccountPfix = 'CA'"));
+
+
             ds.Tables["AcMast"].Rows[0]["Account"] = name + " A/c";
             Assert.True(accountDB.post(ds, EntryEnum.Modify));
             Assert.Equal(name + " A/c", accountDB.getAcNameByID(id));
+
+            // re-ordering writes the print order only when asked to insert
+            DataSet order = new DataSet();
+            accountDB.getAcMastType(order, id);
+            order.Tables["AcMast"].Rows[0]["PrintOrder"] = 7;
+            Assert.True(accountDB.postOrder(order, EntryEnum.Insert));
+            Assert.Equal(7, Count("SELECT PrintOrder FROM AcMast WHERE AcMastId = '" + id + "'"));
 
             ds = new AccountDS();
             accountDB.fillByID(ds, id);
@@ -161,6 +172,26 @@ namespace DataAccess.Tests
             Assert.Equal(id, subAccountDB.getIdAcNameDSByAccountOrTypedText(head, null, "SB1", name, null).Tables[0].Rows[0]["AcMastId"]);
             string found;
             Assert.Single(subAccountDB.getListByAccountOrName(head, null, name, out found, 1).Tables[0].Rows);
+            Assert.Equal(name, subAccountDB.getSubAccountProperties(id).Tables[0].Rows[0]["name"]);
+            Assert.Equal(id, subAccountDB.getAcsubidByTypedTextSP("1", null, "SB", head).Tables[0].Rows[0]["AcMastId"]);
+        }
+
+        [Fact]
+        public void Job05_ActivitiesAndLinkedSubAccountLookUps()
+        {
+            string act = Id("AcAct"), branchAct = Id("AcAct"), superId = Id("AcMast");
+            using (IDbConnection cn = db.GetConnection())
+            {
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO AcAct (AcActId, Name, AcSuperId, Type, R, T) VALUES ('" + act + "', 'Loans', '" + superId + "', 1, 0, 0)");
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO AcAct (AcActId, Name, AcSuperId, Type, R, T) VALUES ('" + branchAct + "', 'Branch', NULL, 2, 0, 0)");
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO AcLinkHasSub (AcLinkHasSubId, AcMastId, AcHeadId, AllowClosedAc, R, T) VALUES ('" + act + "', 'A', 'H', 1, 0, 0)");
+            }
+            AcActDB acActDB = new AcActDB();
+            Assert.Single(acActDB.getAcActNameList().Tables[0].Select("acactid = '" + act + "'"));
+            Assert.Single(acActDB.getBySuperId(superId).Tables[0].Select("acactid = '" + act + "'"));
+            Assert.Single(acActDB.getHoBranchAct().Tables[0].Select("AcActId = '" + branchAct + "'"));
+            Assert.Empty(acActDB.getHoBranchAct().Tables[0].Select("AcActId = '" + act + "'"));
+            Assert.Equal(1, new AcLinkHasSubDB().getAllowClosedAc("A", "H"));
         }
 
         [Fact]
