@@ -246,10 +246,15 @@ namespace DataAccess.Tests
             Assert.Single(ds.Tables["NoConfig"].Rows);
             string name = Uniq("Fixed deposits");
             ds.Tables["NoMast"].Rows[0]["Name"] = name;
+            ds.Tables["NoMast"].Rows[0]["NoMastType"] = 3;
             Set(ds.Tables["NoMastMask"].Rows[0], "NoMastMaskId", Id("NoMastMask"), "NoMaskId", maskId, "SlNo", 1);
             Assert.True(nomastDB.post(ds, EntryEnum.Modify));
             Assert.Equal(series, nomastDB.getByName(name));
             Assert.Equal("LS", nomastDB.getNoGenCode(series));
+            using (IDbConnection cn = db.GetConnection())
+                db.ExecuteNonQuery(cn, CommandType.Text, "IF NOT EXISTS (SELECT * FROM PLCodeMast WHERE PLEntityId = '#NOMASTTYPE' AND IntCode = 3) "
+                    + "INSERT INTO PLCodeMast (PLCodeMastId, PLCodeName, PLEntityId, IntCode, Type, R, T) VALUES ('" + Id("PLCodeMast") + "', 'Deposit', '#NOMASTTYPE', 3, 2, 0, 0)");
+            Assert.Single(nomastDB.getNoMastListByCondi("NoMast.NoMastId = '" + series + "'").Tables[0].Rows);
             Assert.Equal(0, nomastDB.getBrPrefixTypeByNoMastId(series));
             Assert.Single(nomastDB.getNoMastList(0).Tables[0].Select("nomastid = '" + series + "'"));
             Assert.Equal(maskId, noMaskDB.getNoMaskIDByNoMastID(series));

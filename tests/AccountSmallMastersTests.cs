@@ -187,6 +187,7 @@ namespace DataAccess.Tests
             back.Tables[0].Rows[0]["UN"] = "ADMIN";
             Assert.True(narrationDB.post(back, EntryEnum.Modify));
             Assert.Equal(2, narrationDB.getNarration("NarrationU = '" + text + "'").Tables[0].Rows.Count);
+            Assert.Equal("ALL", narrationDB.getNarrationMastList("NarrationMast.NarrationMastId = '" + id + "'").Tables[0].Rows[0]["VctypeName"]);
         }
 
         [Fact]
@@ -240,6 +241,8 @@ namespace DataAccess.Tests
             Assert.Equal(5m, Convert.ToDecimal(slabDB.getAmountSlab(newer, 10000m).Tables[0].Rows[0]["Rate"]));
             Assert.Equal(6.5m, Convert.ToDecimal(slabDB.getAmountSlab(newer, 250000m).Tables[0].Rows[0]["Rate"]));
             Assert.Equal(2, slabDB.getPrdSlabs(newer).Tables[0].Rows.Count);
+            Exec("INSERT INTO AllMast (AllMastId, Name, R, T) VALUES ('" + type + "', 'Deposit interest', 0, 0)");
+            Assert.Equal(new[] { newer, older }, slabDB.getPrdSlabTrList("PrdSlabTypeId = '" + type + "'").Tables[0].Rows.Cast<DataRow>().Select(r => r["PrdSlabTrId"]));
         }
 
         [Fact]
@@ -277,6 +280,12 @@ namespace DataAccess.Tests
             Exec("INSERT INTO TaxSection (TaxSectionId, SectionName, Type, R, T) VALUES ('" + section + "', '194C', 2, 1, 0)");
             Assert.Single(new TDSPartyClassDB().getTDSPartyClassList("TDSPartyClassId = '" + cls + "'").Tables[0].Rows);
             Assert.Empty(new TaxSectionDB().getTaxSectionList("TaxSectionId = '" + section + "'").Tables[0].Rows);
+
+            string sub = Id("AcMast"), party = Id("PartyMast");
+            Assert.False(new SubAccountDB().isTDSDeductedAccount(sub));
+            Exec("INSERT INTO VoTDS (VoTDSId, AcSubId, PartyMastId, PriPartyMastId, TdsCr, R, T) VALUES ('" + Id("VoTDS") + "', '" + sub + "', 'P', '" + party + "', 150, 0, 0)");
+            Assert.True(new SubAccountDB().isTDSDeductedAccount(sub));
+            Assert.True(new PartyDB().isTDSDeductedParty(party));
         }
 
         [Fact]

@@ -355,6 +355,33 @@ CREATE TABLE TaxSection (
 )
 GO
 
+-- The tax deducted at source on a voucher line, by sub-account and party (PriPartyMastId: the primary holder).
+CREATE TABLE VoTDS (
+    VoTDSId varchar(50) NOT NULL PRIMARY KEY,
+    BillMastId varchar(100) NULL,
+    VoucherId varchar(100) NULL,
+    AcMastId varchar(100) NULL,
+    AcSubId varchar(100) NULL,
+    PartyMastId varchar(100) NULL,
+    PriPartyMastId varchar(100) NULL,
+    TDSNatureId varchar(50) NULL,
+    TaxSectionId varchar(50) NULL,
+    Dt datetime NULL,
+    TdsDr decimal(18, 2) NULL DEFAULT 0,
+    TdsCr decimal(18, 2) NULL DEFAULT 0,
+    LocId varchar(50) NULL,
+    mid varchar(50) NULL,
+    uid varchar(50) NULL,
+    SlNo int NULL,
+    R int NOT NULL DEFAULT 0,
+    T int NOT NULL DEFAULT 0,
+    TNo varchar(30) NULL,
+    EDT datetime NULL,
+    CDT datetime NULL DEFAULT GETDATE(),
+    PhId varchar(20) NULL
+)
+GO
+
 -- One cash-denomination register per location and day: opening and closing cash, as booked and as counted.
 CREATE TABLE Denomi (
     DenomiId varchar(50) NOT NULL PRIMARY KEY,
