@@ -18,6 +18,23 @@ CREATE TABLE ScheduleMast (
 )
 GO
 
+-- A message (SMS) scheduler: when it last ran, and the entry time and TNo it has sent up to.
+CREATE TABLE SMSMast (
+    SMSMastId varchar(50) NOT NULL PRIMARY KEY,
+    Name nvarchar(200) NULL,
+    LastExDt datetime NULL,
+    InnerLEDt datetime NULL,
+    InnerLTNo varchar(30) NULL,
+    LocId varchar(50) NULL,
+    R int NOT NULL DEFAULT 0,
+    T int NOT NULL DEFAULT 0,
+    TNo varchar(30) NULL,
+    EDT datetime NULL,
+    CDT datetime NULL DEFAULT GETDATE(),
+    PhId varchar(20) NULL
+)
+GO
+
 -- The upgrade scripts already run on this database, by file name.
 CREATE TABLE OneTimeScript (
     OneTimeScriptId varchar(50) NOT NULL PRIMARY KEY,
