@@ -44,7 +44,7 @@ namespace DataAccess.Tests
             return table;
         }
 
-        private static void Exec(string sql)
+        internal static void Exec(string sql)
         {
             DataBase db = new DataBase();
             using (IDbConnection cn = db.GetConnection())
@@ -121,6 +121,90 @@ namespace DataAccess.Tests
             Assert.Null(new VoucherDB().getByBillNo(sale.Tables["Billmast"].Rows[0]["BillNo"].ToString()));
         }
     
+        /// <summary>A bill type under a voucher group (#1 receipts, #3 sales, #4 purchases), the group made the first time.</summary>
+        internal static string BillType(string group, string name)
+        {
+            string type = Unique("#VT");
+            Exec("IF NOT EXISTS (SELECT * FROM AllMast WHERE AllMastId = '" + group + "') INSERT INTO AllMast (AllMastId, Name, Pfix, Type, R, T) VALUES ('" + group + "', 'Group " + group + "', '', 1, 0, 0)");
+            Exec("INSERT INTO AllMast (AllMastId, Name, Pfix, AllParentId, Type, R, T) VALUES ('" + type + "', '" + name + "', 'BT', '" + group + "', 2, 0, 0)");
+            Exec("INSERT INTO BillTypeSet (BillTypeSetId, AllMastId, R, T) VALUES ('" + type + "S', '" + type + "', 0, 0)");
+            return type;
+        }
+
+        private static VoucherDS Typed(VoucherDS ds, string type)
+        {
+            ds.Tables["Billmast"].Rows[0]["VcTypeSubId"] = type;
+            foreach (DataRow row in ds.Tables["ItRefDet"].Rows)
+                row["VcTypeSubId"] = type;
+            return ds;
+        }
+
+        [Fact]
+        public void ItemLedgersListEachBillAndLot()
+        {
+            string item = NewItem(Unique("Valve"), Unique("V")), party = Unique("P");
+            string purchase = BillType("#4", "Credit purchase"), sales = BillType("#3", "Cash sale");
+            VoucherDS first = Typed(NewBill("#4", new DateTime(2026, 5, 1), party, 500m, item, 10, 50), purchase);
+            Add(first, "BillAdd", "BillmastId", BillId(first), "PartyBillNo", "INV-77", "Name", "Supplier One");
+            Post(first, EntryEnum.New);
+            Post(Typed(NewBill("#4", new DateTime(2026, 5, 10), party, 280m, item, 5, 56), purchase), EntryEnum.New);
+            VoucherDS sale = Typed(NewBill("#3", new DateTime(2026, 5, 15), Unique("P"), 280m, item, 4, 70), sales);
+            Post(sale, EntryEnum.New);
+            StockDB stock = new StockDB();
+
+            // By hand: 10 @ 50 on 1 May (INV-77), 5 @ 56 on 10 May, 4 @ 70 sold on 15 May, in that order.
+            DataTable ledger = stock.getItLedger(item, "#LOC1", "2026-05-01", "2026-05-31").Tables[0];
+            Assert.Equal(3, ledger.Rows.Count);
+            Assert.Equal(new object[] { 10m, 5m, 0m }, new[] { ledger.Rows[0]["PurchQty"], ledger.Rows[1]["PurchQty"], ledger.Rows[2]["PurchQty"] });
+            Assert.Equal(4m, ledger.Rows[2]["SalesQty"]);
+            Assert.Equal(280m, ledger.Rows[2]["Amount"]);
+            Assert.Equal("INV-77", ledger.Rows[0]["PartyBillNo"]);
+            Assert.Equal("Credit purchase", ledger.Rows[0]["VctypeName"]);
+            Assert.Equal("Cash sale", ledger.Rows[2]["VctypeName"]);
+            Assert.Equal(2, stock.getItLedger(item, "#ALL", "2026-05-05", "2026-05-31").Tables[0].Rows.Count);
+            Assert.Empty(stock.getItLedger(item, "#SEC9", "2026-05-01", "2026-05-31").Tables[0].Rows);
+
+            // The lot ledger: the sale came out of the first lot, which keeps 10 - 4 = 6.
+            string lot = first.Tables["ItRefMast"].Rows[0]["ItRefMastId"].ToString();
+            DataTable lots = stock.getItRefLedger(item, "#LOC1", "2026-05-01", "2026-05-31", null).Tables[0];
+            Assert.Equal(3, lots.Rows.Count);
+            Assert.Equal(sale.Tables["Billmast"].Rows[0]["BillNo"], lots.Rows[2]["Billno"]);
+            DataTable firstLot = stock.getItRefLedger(item, "#ALL", "2026-05-01", "2026-05-31", lot).Tables[0];
+            Assert.Equal(2, firstLot.Rows.Count);
+            Assert.Equal(first.Tables["ItRefMast"].Rows[0]["TrackNo"], firstLot.Rows[0]["TrackNo"]);
+            Assert.Equal(6m, (decimal)firstLot.Compute("SUM(PurchQty)", null) - (decimal)firstLot.Compute("SUM(SalesQty)", null));
+
+            // In and out per voucher group: 15 bought for 780, 4 sold for 280; only the purchases when asked.
+            DataTable inOut = stock.getItInAndOut("VoucherBillTypeGrp.VoucherBillTypeId", "ItAll.ItMastId = '" + item + "'", "LocSec.LocSecId = '#LOC1'", "1=1", "", "", "2026-05-01", "2026-05-31").Tables[0];
+            Assert.Equal(2, inOut.Rows.Count);
+            DataRow bought = inOut.Select("VoucherBillTypeId = '#4'")[0], sold = inOut.Select("VoucherBillTypeId = '#3'")[0];
+            Assert.Equal(15m, bought["PurchQty"]);
+            Assert.Equal(780m, bought["Dr"]);
+            Assert.Equal(4m, sold["SalesQty"]);
+            Assert.Equal(280m, sold["Cr"]);
+            Assert.Single(stock.getItInAndOut("VoucherBillTypeGrp.VoucherBillTypeId", "ItAll.ItMastId = '" + item + "'", "1=1", "billmast.VcTypeId = '#3'", "", "", "2026-05-01", "2026-05-31").Tables[0].Rows);
+        }
+
+        [Fact]
+        public void PurchasesOfEachPartyOnTheDayAreSummed()
+        {
+            string item = NewItem(Unique("Hose"), Unique("H")), party = Unique("P"), other = Unique("P");
+            Post(NewBill("#4", new DateTime(2026, 5, 20), party, 70m, item, 3, 10, item, 2, 20), EntryEnum.New);
+            Post(NewBill("#4", new DateTime(2026, 5, 20), party, 20m, item, 4, 5), EntryEnum.New);
+            Post(NewBill("#4", new DateTime(2026, 5, 21), party, 99m, item, 9, 11), EntryEnum.New);
+            Post(NewBill("#3", new DateTime(2026, 5, 20), other, 50m, item, 1, 50), EntryEnum.New);
+
+            DataSet parties = new DataSet();
+            parties.Tables.Add().Columns.Add("acsubid");
+            parties.Tables[0].Rows.Add(party);
+            parties.Tables[0].Rows.Add(other);
+            new TradeRepDB().fillDSAsonDtPartyWisePurchase(parties, "2026-05-20", "Qty", "Amt");
+            // By hand: 30 + 40 + 20 bought from the party on 20 May; the other party only bought from us.
+            Assert.Equal(90.0, parties.Tables[0].Rows[0]["Amt"]);
+            Assert.Equal(0.0, parties.Tables[0].Rows[0]["Qty"]);
+            Assert.Equal(DBNull.Value, parties.Tables[0].Rows[1]["Amt"]);
+        }
+
         [Fact]
         public void ItemsUnitsAndVatClassesAreLookedUp()
         {

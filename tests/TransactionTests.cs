@@ -67,7 +67,7 @@ namespace DataAccess.Tests
                 Add(ds, "BillDet", "BillmastId", id, "ItMastId", item, "Dt", dt, "VcTypeId", vcTypeId, "Qty", qty, "Rate", rate, "Amount", qty * rate,
                     purchase ? "PurchQty" : "SalesQty", qty, purchase ? "Dr" : "Cr", qty * rate);
                 Add(ds, "ItRefDet", "ItRefMastId", refId, "ItRefBaseId", refId, "ItMastId", item, "BillmastId", id, "Dt", dt, "VcTypeId", vcTypeId,
-                    "VcTypeSubId", vcTypeId, "AcSubId", partyAc, "Qty", qty, "Rate", rate, "Amount", qty * rate, "WorkId", "#T", "SecId", Settings.locationInfo.SecID,
+                    "VcTypeSubId", vcTypeId, "AcSubId", partyAc, "Qty", qty, "Rate", rate, "Amount", qty * rate, "WorkId", "#T", "Flag", 0, "SecId", Settings.locationInfo.SecID,
                     purchase ? "PurchQty" : "SalesQty", qty, purchase ? "PhyPurchQty" : "PhySalesQty", qty);
             }
             Add(ds, LogMast.TABLE, "FactTableId", id, "FactTblName", "Billmast");
@@ -323,6 +323,110 @@ namespace DataAccess.Tests
             Assert.Empty(cancelRuleDB.getCancelTranMastlst("CanceledBillMast.BillmastId = '" + dId + "'").Tables[0].Rows);
             Assert.Single(cancelRuleDB.getDeletedTranMastlst("DeletedBillMast.BillmastId = '" + dId + "'").Tables[0].Rows);
             Assert.Single(new AuthenticationLstDB().getAuthenMastlst("FactTableId = '" + cId + "'").Tables[0].Rows);
+        }
+
+        [Fact]
+        public void BillIsReadBackWithItsPartyAndMemberNumber()
+        {
+            string head = Unique("#H"), party = Unique("#S"), member = Unique("PM");
+            InventoryTests.Exec("INSERT INTO AcMast (AcMastId, Account, Type, Pfix, R, T) VALUES ('" + head + "', 'Savings', 2, 'SB ', 0, 0)");
+            InventoryTests.Exec("INSERT INTO PartyMast (PartyMastId, Name, MemberNo, R, T) VALUES ('" + member + "', 'Ravi', 'MEM-5', 0, 0)");
+            InventoryTests.Exec("INSERT INTO AcMast (AcMastId, Account, Name, Type, AcParentId, Pfix, Pzero, Vcno, Sfix, PartyMastId, R, T) "
+                + "VALUES ('" + party + "', 'SB-7', 'Ravi', 3, '" + head + "', 'M', '00', 7, 'X', '" + member + "', 0, 0)");
+            VoucherDS ds = NewBill("#1", new DateTime(2026, 6, 9), party, 100m);
+            DataRow line = ds.Tables["Voucher"].Rows[1];
+            line["AcMastId"] = head;
+            line["AcHeadId"] = head;
+            string id = ds.Tables["Billmast"].Rows[0]["BillmastId"].ToString();
+            Add(ds, "Voucher", "BillmastId", id, "Dt", new DateTime(2026, 6, 9), "VcTypeId", "#1", "AcMastId", "#IS", "Dr", 0m, "Cr", 0m);
+            Post(ds, EntryEnum.New);
+
+            // The #IS line is left out; the party's number is the head's prefix, then its own prefix, zeros, number and suffix.
+            DataTable bill = new VoucherDB().getByBillID(id).Tables[0];
+            Assert.Equal(2, bill.Rows.Count);
+            Assert.Equal("#C", bill.Rows[0]["acmastid"]);
+            Assert.Equal("", bill.Rows[0]["Pmno"]);
+            Assert.Equal("SB M007X", bill.Rows[1]["acno"]);
+            Assert.Equal("Savings", bill.Rows[1]["achead"]);
+            Assert.Equal("SB-7", bill.Rows[1]["AccNo"]);
+            Assert.Equal("Ravi", bill.Rows[1]["PartyName"]);
+            Assert.Equal("MEM-5", bill.Rows[1]["Pmno"]);
+            Assert.Equal("Bill of " + party, bill.Rows[1]["narration"]);
+        }
+
+        private static string NewMenu()
+        {
+            string menu = Unique("#MI");
+            InventoryTests.Exec("INSERT INTO MenuItem (MenuItemID, MenuName, FormId, AuthenticationModule, R, T) VALUES ('" + menu + "', 'Cash book', 'CashBook', '1', 0, 0)");
+            return menu;
+        }
+
+        [Fact]
+        public void CashierListsTheCashReceiptsAndPaymentsToPass()
+        {
+            string menu = NewMenu(), receipt = InventoryTests.BillType("#1", "Cash receipt"), payment = InventoryTests.BillType("#2", "Cash payment");
+            string[] ids = new string[3];
+            int[] flags = { -1, 0, 0 };   // a receipt waiting for the cashier, one already passed, a payment
+            for (int i = 0; i < 3; i++)
+            {
+                VoucherDS ds = NewBill(i < 2 ? "#1" : "#2", new DateTime(2026, 6, 10), Unique("P"), 30m);
+                DataRow bill = ds.Tables["Billmast"].Rows[0];
+                bill["VcTypeSubId"] = i < 2 ? receipt : payment;
+                bill["mid"] = menu;
+                bill["T"] = flags[i];
+                ids[i] = bill["BillmastId"].ToString();
+                Post(ds, EntryEnum.New);
+            }
+            string condi = "CashierVerify.BillmastId IN ('" + string.Join("', '", ids) + "')";
+            AuthenticationLstDB authen = new AuthenticationLstDB();
+            DataTable pending = authen.getCashierVeifyList(condi).Tables[0];
+            Assert.Equal(2, pending.Rows.Count);
+            Assert.Equal("Cash receipt", pending.Select("BillmastId = '" + ids[0] + "'")[0]["VcTypeSubName"]);
+            Assert.Equal("Cash book", pending.Select("BillmastId = '" + ids[2] + "'")[0]["MenuName"]);
+            Assert.Equal(2, authen.getTotPendingCashierVerify(condi));
+
+            InventoryTests.Exec("INSERT INTO UndoRule (UndoRuleId, FactId, FactMid, Reason, Un, R, T, EDT) VALUES ('" + ids[1] + "U', '" + ids[1] + "', '" + menu + "', 'Wrong head', 'admin', 0, 0, GETDATE())");
+            DataRow undone = authen.getUndoRulelst("UndoRule.FactId = '" + ids[1] + "'").Tables[0].Rows[0];
+            Assert.Equal("Wrong head", undone["Reason"]);
+            Assert.Equal("CashBook", undone["FormID"]);
+        }
+
+        [Fact]
+        public void MastersWaitingForAuthorisationAreCountedAndDetailed()
+        {
+            string head = AccountMasterTests.NewAccount(AccountMasterTests.Uniq("Deposits"), 2, AccountMasterTests.NewAccount(AccountMasterTests.Uniq("Members"), 1, "#ROOT"));
+            string series = AccountMasterTests.NewSeries("LS", "DP");
+            SubAccountDS waiting = AccountMasterTests.SubAccount(head, series, AccountMasterTests.Uniq("Asha")), posted = AccountMasterTests.SubAccount(head, series, AccountMasterTests.Uniq("Mini"));
+            Assert.True(new SubAccountDB().postEntryMode(waiting, EntryEnum.New, 10));
+            Assert.True(new SubAccountDB().post(posted, EntryEnum.New));
+            AuthenticationLstDB authen = new AuthenticationLstDB();
+            Assert.Equal(1, authen.getTotAcAuthenAcMast("AcParentId = '" + head + "'"));
+            string party = Unique("PM");
+            InventoryTests.Exec("INSERT INTO PartyMast (PartyMastId, PartyNo, Name, R, T) VALUES ('" + party + "', 'P-1', 'Asha', 10, 0)");
+            InventoryTests.Exec("INSERT INTO PartyMast (PartyMastId, PartyNo, Name, R, T) VALUES ('" + party + "L', 'P-2', 'Asha', 0, 0)");
+            Assert.Equal(1, authen.getTotAcAuthenPartyMast("PartyMastId LIKE '" + party + "%'"));
+
+            // The rules that a change waiting for authorisation answered, with their names; a change through a menu without authorisation has none.
+            string menu = NewMenu(), rule = Unique("#CM");
+            VoucherDS bill = NewBill("#1", new DateTime(2026, 6, 11), Unique("P"), 10m), plain = NewBill("#1", new DateTime(2026, 6, 11), Unique("P"), 10m);
+            bill.Tables[LogMast.TABLE].Rows[0]["mid"] = menu;
+            Post(bill, EntryEnum.New);
+            Post(plain, EntryEnum.New);
+            InventoryTests.Exec("INSERT INTO ConfigMast (ConfigMastID, ConfigName, ErrorMessage, R, T) VALUES ('" + rule + "', 'Cash limit', 'Cash over 10,000', 0, 0)");
+            foreach (VoucherDS ds in new[] { bill, plain })
+                InventoryTests.Exec("INSERT INTO LogDet (LogDetId, LogMastId, FactTableId, ConfigMastId, Response, Remark, R, T) VALUES ('" + ds.Tables[LogMast.TABLE].Rows[0]["LogMastId"]
+                    + "D', '" + ds.Tables[LogMast.TABLE].Rows[0]["LogMastId"] + "', '" + ds.Tables["Billmast"].Rows[0]["BillmastId"] + "', '" + rule + "', 'Y', 'Approved by phone', 0, 0)");
+            DataRow[] details = authen.getAuthenDetlst().Tables[0].Select("ConfigMastId = '" + rule + "'");
+            Assert.Single(details);
+            Assert.Equal("Cash limit", details[0]["Name"]);
+            Assert.Equal("Cash over 10,000", details[0]["ErrorMessage"]);
+
+            // Photos and signatures waiting for verification are kept in the second database.
+            InventoryTests.Exec("INSERT INTO DACompany_P.dbo.PhotoMast (PhotoMastId, PartyMastId, PartyNo, Name, ImageCode, R, T, EDT) VALUES ('" + party + "P', '" + party + "', 'P-1', 'Asha', 'P', 0, 0, '2026-06-01')");
+            InventoryTests.Exec("INSERT INTO DACompany_P.dbo.PhotoMast (PhotoMastId, PartyMastId, PartyNo, Name, ImageCode, R, T, EDT) VALUES ('" + party + "S', '" + party + "', 'P-1', 'Asha', 'S', 0, 0, '2026-06-02')");
+            DataTable photos = authen.getPhotoSignAuthList("PartyMastId = '" + party + "'").Tables[0];
+            Assert.Equal(new object[] { "SIGN", "PHOTO" }, new[] { photos.Rows[0]["ImageType"], photos.Rows[1]["ImageType"] });
+            Assert.Equal("ShareUI.PhotoMastDetail", photos.Rows[0]["FormId"]);
         }
     }
 }
