@@ -362,7 +362,7 @@ namespace DataAccess.Tests
         }
 
         [Fact]
-        public void CashierListsTheCashReceiptsAndPaymentsToPass()
+        public void BillsWaitingForTheCashierOrAuthorisationAreListed()
         {
             string menu = NewMenu(), receipt = InventoryTests.BillType("#1", "Cash receipt"), payment = InventoryTests.BillType("#2", "Cash payment");
             string[] ids = new string[3];
@@ -384,6 +384,20 @@ namespace DataAccess.Tests
             Assert.Equal("Cash receipt", pending.Select("BillmastId = '" + ids[0] + "'")[0]["VcTypeSubName"]);
             Assert.Equal("Cash book", pending.Select("BillmastId = '" + ids[2] + "'")[0]["MenuName"]);
             Assert.Equal(2, authen.getTotPendingCashierVerify(condi));
+            // Posted and not yet verified: the passed receipt and the payment; the receipt at the cashier is not posted yet.
+            DataTable unverified = authen.getAcPostlist(condi.Replace("CashierVerify", "PostBillMast")).Tables[0];
+            Assert.Equal(2, unverified.Rows.Count);
+            Assert.Empty(unverified.Select("BillmastId = '" + ids[0] + "'"));
+
+            VoucherDS entered = NewBill("#1", new DateTime(2026, 6, 10), Unique("P"), 30m);
+            entered.Tables["Billmast"].Rows[0]["VcTypeSubId"] = receipt;
+            entered.Tables["Billmast"].Rows[0]["mid"] = menu;
+            entered.Tables["Billmast"].Rows[0]["Un"] = "clerk";
+            Assert.True(new VoucherDB().postEntryMode(entered, EntryEnum.New, 10));
+            DataRow proposed = authen.getAcAuthenMastlst("AuthenBillMast.BillmastId = '" + entered.Tables["Billmast"].Rows[0]["BillmastId"] + "'").Tables[0].Rows[0];
+            Assert.Equal("Cash receipt", proposed["VcTypeSubName"]);
+            Assert.Equal("clerk", proposed["UN"]);
+            Assert.Equal("VERIFY", proposed["AUTHSTATUS"]);
 
             InventoryTests.Exec("INSERT INTO UndoRule (UndoRuleId, FactId, FactMid, Reason, Un, R, T, EDT) VALUES ('" + ids[1] + "U', '" + ids[1] + "', '" + menu + "', 'Wrong head', 'admin', 0, 0, GETDATE())");
             DataRow undone = authen.getUndoRulelst("UndoRule.FactId = '" + ids[1] + "'").Tables[0].Rows[0];
