@@ -183,6 +183,12 @@ namespace DataAccess.Tests
             Assert.Equal(4m, sold["SalesQty"]);
             Assert.Equal(280m, sold["Cr"]);
             Assert.Single(stock.getItInAndOut("VoucherBillTypeGrp.VoucherBillTypeId", "ItAll.ItMastId = '" + item + "'", "1=1", "billmast.VcTypeId = '#3'", "", "", "2026-05-01", "2026-05-31").Tables[0].Rows);
+
+            // A stock verification (#28) on 20 May finds one short: it shows -1, and the stock that day is 15 - 4 - 1 = 10.
+            Post(NewBill("#28", new DateTime(2026, 5, 20), Unique("P"), 0m, item, 1, 52), EntryEnum.New);
+            DataRow verified = stock.getStockVerification("ItAll.ItMastId = '" + item + "'", "2026-05-16", "2026-05-31").Tables[0].Rows[0];
+            Assert.Equal(-1m, verified["RBalQty"]);
+            Assert.Equal(10m, Convert.ToDecimal(verified["BalQty"]));
         }
 
         [Fact]
