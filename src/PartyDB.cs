@@ -261,16 +261,17 @@ namespace DataAccess
             
             //If Communication Address
 
+            string categoryCondi = " AND AddressAll.AddcategoryId = '" + addCatergory + "' ";
             if (addCatergory == "#CA")
             {
                 //append the Category id
-                strsqlJoin = strsqlJoin + " AND PartyAll.ComAddressId = AddressAll.AddcategoryId ";
+                categoryCondi = " AND PartyAll.ComAddressId = AddressAll.AddcategoryId ";
             }
           
 
             strsqlJoin = strsqlJoin + " INNER JOIN AddressAll  " +
            Common.Settings.dbNoLockString +
-               "  ON PartyAll.PartyMastId = AddressAll.PartyMastId LEFT OUTER JOIN AddressAllK  " +
+               "  ON PartyAll.PartyMastId = AddressAll.PartyMastId" + categoryCondi + "LEFT OUTER JOIN AddressAllK  " +
             Common.Settings.dbNoLockString +
                "  ON AddressAll.AddressId = AddressAllK.AddressID  WHERE " +
                condstring +

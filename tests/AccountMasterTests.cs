@@ -327,5 +327,61 @@ namespace DataAccess.Tests
             DALException noNumber = Assert.Throws<DALException>(() => subAccountDB.post(SubAccount(head, noConfig, Uniq("None")), EntryEnum.New));
             Assert.Equal("Invalid Number (Number is Empty)", noNumber.InnerException.Message);
         }
+
+        [Fact]
+        public void SubAccountOfAPartyShowsThePartysParticularsAndOthersThoseEnteredWithIt()
+        {
+            string head = NewAccount(Uniq("Deposits"), 2, NewAccount(Uniq("Members"), 1, "#ROOT"));
+            string series = NewSeries("LS", "PD"), party = Id("PartyMast");
+            using (IDbConnection cn = db.GetConnection())
+            {
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO PartyMast (PartyMastId, PartyNo, Name, PanNo) VALUES ('" + party + "', 'P-" + party + "', 'Ravi', 'ABCDE1234F')");
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO Address (AddressId, PartyMastId, AddCategoryId, Add1, MobileCode, MobileNo, FaxNo) VALUES ('" + Id("Address")
+                    + "', '" + party + "', '#PA', 'Party Road', '+91', '9447000001', '0487-2000')");
+            }
+            SubAccountDB subAccountDB = new SubAccountDB();
+            SubAccountDS ofParty = SubAccount(head, series, "Ravi");
+            ofParty.Tables["AcMast"].Rows[0]["PartyMastId"] = party;
+            Set(ofParty.Tables["AcExtra"].Rows[0], "AcExtraId", ofParty.Tables["AcExtra"].Rows[0]["AcExtraId"], "AcMastId", ofParty.Tables["AcMast"].Rows[0]["AcMastId"],
+                "Add1", "Old Road", "Add2", "Ward 4", "GSTNO", "32ABCDE1234F1Z5", "AddProofType", "Passport");
+            Assert.True(subAccountDB.post(ofParty, EntryEnum.New));
+            SubAccountDS own = SubAccount(head, series, "Mini");
+            Set(own.Tables["AcExtra"].Rows[0], "AcExtraId", own.Tables["AcExtra"].Rows[0]["AcExtraId"], "AcMastId", own.Tables["AcMast"].Rows[0]["AcMastId"],
+                "Add1", "Own Road", "TinNo", "TIN-9");
+            Assert.True(subAccountDB.post(own, EntryEnum.New));
+
+            DataRow p = subAccountDB.getSubAccountProperties(ofParty.Tables["AcMast"].Rows[0]["AcMastId"].ToString()).Tables[0].Rows[0];
+            Assert.Equal(new object[] { "Party Road", "Ward 4", "P-" + party, "ABCDE1234F" }, new[] { "add1", "add2", "PartyNo", "panno" }.Select(c => p[c]).ToArray());
+            DataTable detail = subAccountDB.getByAcParentIDDetail(head, "1=1", "ORDER BY AcSub.Vcno").Tables[0];
+            Assert.Equal(new object[] { "Party Road", "+91", "0487-2000", "32ABCDE1234F1Z5" }, new[] { "ADD1", "MOBILECODE", "FAXNO", "TAXNO" }.Select(c => detail.Rows[0][c]).ToArray());
+            Assert.Equal(new object[] { "Own Road", DBNull.Value, "TIN-9" }, new[] { "ADD1", "FAXNO", "TAXNO" }.Select(c => detail.Rows[1][c]).ToArray());
+            DataTable all = subAccountDB.getSubAcBalStatus("AcSubAll.AcParentId = '" + head + "'", "2026-04-30", "#ALL", null).Tables[0];
+            Assert.Equal(new object[] { "Passport", DBNull.Value }, all.Rows.Cast<DataRow>().Select(r => r["AddProofType"]).ToArray());
+        }
+
+        [Fact]
+        public void PeriodSlabsAreListedWithTheNameOfTheirSubTypeUntilDeleted()
+        {
+            string subType = Id("AllMast");
+            using (IDbConnection cn = db.GetConnection())
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO AllMast (AllMastId, Name, R, T) VALUES ('" + subType + "', 'Senior citizen', 0, 0)");
+            PrdSlabTrDB slabDB = new PrdSlabTrDB();
+            PrdSlabTrDS ds = new PrdSlabTrDS();
+            string id = Id("PrdSlabTr"), tno = TranDB.getTranNo();
+            Add(ds, "PrdSlabTr", "PrdSlabTrId", id, "Name", Uniq("Provisions"), "Dt", new DateTime(2026, 4, 1), "PrdSlabTypeId", Id("SlabType"), "TNo", tno);
+            Add(ds, "PrdSlabTrDet", "PrdSlabTrDetId", Id("PrdSlabTrDet"), "PrdSlabTrId", id, "Name", "Sub-standard", "PrdSlSubType", subType,
+                "Provision1", 10m, "Provision2", 15m, "PrintOrder", 1, "TNo", tno);
+            Add(ds, "PrdSlabTrDet", "PrdSlabTrDetId", Id("PrdSlabTrDet"), "PrdSlabTrId", id, "Name", "Doubtful", "Provision1", 25m, "PrintOrder", 2, "TNo", tno);
+            Assert.True(slabDB.post(ds, EntryEnum.New));
+            DataTable list = slabDB.getPrdSlabTrDetListBycondi("PrdSlabTr.PrdSlabTrId = '" + id + "'").Tables[0];
+            Assert.Equal(new object[] { "Senior citizen", DBNull.Value }, list.Rows.Cast<DataRow>().OrderBy(r => r["Name"].ToString() == "Doubtful").Select(r => r["PrdSlSubTypeName"]).ToArray());
+            Assert.Equal(10m, Convert.ToDecimal(list.Select("Name = 'Sub-standard'")[0]["Provision1"]));
+
+            PrdSlabTrDS back = new PrdSlabTrDS();
+            slabDB.fillByID(back, id);
+            back.Tables["PrdSlabTr"].Rows[0]["R"] = 2;
+            Assert.True(slabDB.post(back, EntryEnum.Delete));
+            Assert.Empty(slabDB.getPrdSlabTrDetListBycondi("PrdSlabTr.PrdSlabTrId = '" + id + "'").Tables[0].Rows);
+        }
     }
 }

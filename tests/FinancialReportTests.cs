@@ -99,13 +99,14 @@ namespace DataAccess.Tests
                 Assert.True(new FinalAcDB().post(ywise, EntryEnum.New));
             }
 
-            private string Account(string name, int type, string parent, int balSheet, string actId, string id = null)
+            public string Account(string name, int type, string parent, int balSheet, string actId, string id = null, int linkSub = 0, string vatClassId = null)
             {
                 AccountDS ds = new AccountDS();
                 id = id ?? Id("AcMast");
                 string tno = TranDB.getTranNo();
                 Add(ds, "AcMast", "AcMastId", id, "Account", name, "Name", name, "Type", type, "AcParentId", parent, "AcSuperId", Group ?? id,
-                    "AcActId", actId ?? "#ACACTGENERAL", "BalSheet", balSheet, "Pfix", name.Substring(0, 2), "Pname", name, "PrintOrder", 1, "TNo", tno);
+                    "AcActId", actId ?? "#ACACTGENERAL", "BalSheet", balSheet, "Pfix", name.Substring(0, 2), "Pname", name, "PrintOrder", 1, "TNo", tno,
+                    "LinkSub", linkSub, "vatClassId", vatClassId);
                 Add(ds, "AcHdExtra", "AcHdExtraID", "x", "AcMastId", id, "TNo", tno);
                 Add(ds, "P20AcHdExtra", "P20AcHdExtraID", "x", "AcMastId", id, "TNo", tno);
                 Add(ds, "LogMast", "LogMastId", Id("LogMast"), "FactTableId", id, "FactTblName", "AcMast", "TNo", tno);
@@ -136,19 +137,19 @@ namespace DataAccess.Tests
                 return id;
             }
 
-            /// <summary>Posts a bill; each line is account, sub-account, contra account and amount (debit above nought).</summary>
+            /// <summary>Posts a bill; each line is account (or account and head), sub-account, contra account and amount (debit above nought).</summary>
             public string Bill(DateTime dt, params object[] lines)
             {
                 VoucherDS ds = new VoucherDS();
                 string id = Id("Billmast"), tno = TranDB.getTranNo();
                 Add(ds, "Billmast", "BillmastId", id, "BillNo", Unique("BK"), "Pfix", "BK", "Vcno", 1, "NoMastId", Series, "NoEntryType", 0, "Dt", dt,
-                    "VcTypeId", "#3", "VcTypeSubId", BillType, "AcMastId", lines[0], "SecId", Sec, "Un", "admin", "AID", User, "ShrinkType", 0, "TNo", tno);
+                    "VcTypeId", "#3", "VcTypeSubId", BillType, "AcMastId", (lines[0] as string[])?[0] ?? lines[0], "SecId", Sec, "Un", "admin", "AID", User, "ShrinkType", 0, "TNo", tno);
                 ds.Tables["Billmast"].Rows[0]["uid"] = User;
                 for (int i = 0; i < lines.Length; i += 4)
                 {
                     decimal amount = (decimal)lines[i + 3];
                     Add(ds, "Voucher", "VoucherId", Id("Voucher"), "BillmastId", id, "Dt", dt, "VcTypeId", "#3", "VcTypeSubId", BillType,
-                        "AcMastId", lines[i], "AcHeadId", lines[i], "AcSubId", lines[i + 1], "DescAcMastId", lines[i + 2],
+                        "AcMastId", (lines[i] as string[])?[0] ?? lines[i], "AcHeadId", (lines[i] as string[])?[1] ?? lines[i], "AcSubId", lines[i + 1], "DescAcMastId", lines[i + 2],
                         "Dr", Math.Max(amount, 0m), "Cr", Math.Max(-amount, 0m), "SecId", Sec);
                 }
                 Add(ds, "Narration", "NarrationId", Id("Narration"), "BillmastId", id, "Narration", "Books");
@@ -397,6 +398,128 @@ namespace DataAccess.Tests
             // A group's balance is the sum of the accounts under it; an account's is its own.
             Assert.Equal(1580m, (decimal)Row(accountDB.getBalSheetAccount(YearStart, "2026-04-30", "#ALL", "#ALL", null, null).Tables[0], books.Cash)["BAL"]);
             Assert.Equal(0m, (decimal)Row(accountDB.getBalSheetGroup(YearStart, "2026-04-30", "#ALL", "#ALL", null, null).Tables[0], books.Group)["BAL"]);
+        }
+
+        private static void Run(string sql)
+        {
+            DataBase db = new DataBase();
+            using (IDbConnection cn = db.GetConnection())
+                db.ExecuteNonQuery(cn, CommandType.Text, sql);
+        }
+
+        [Fact]
+        public void Job69_SubAccountStatusMultiLedgerAndReceiptsReadAcSubAll()
+        {
+            SubAccountDB subAccountDB = new SubAccountDB();
+            DataTable status = subAccountDB.getSubAcBalStatus("AcSubAll.AcMastId = '" + books.Sub + "'", "2026-04-30", "#ALL", null).Tables[0];
+            Assert.Equal(200m, (decimal)status.Rows.Cast<DataRow>().Single()["BAL"]);
+            Assert.Equal(books.Debtors, status.Rows[0]["AcParentId"]);
+            // a balance condition is put on the closing balance
+            Assert.Single(subAccountDB.getSubAcBalStatus("AcSubAll.AcMastId = '" + books.Sub + "'", "2026-04-30", "LedgBalance.Bal > 150", null).Tables[0].Rows);
+            Assert.Empty(subAccountDB.getSubAcBalStatus("AcSubAll.AcMastId = '" + books.Sub + "'", "2026-04-30", "LedgBalance.Bal > 250", null).Tables[0].Rows);
+
+            DataTable ledger = subAccountDB.getMultiAcSubLedger("2026-04-15", "2026-04-30", Loc, books.Sec, "voucher.acmastid = '" + books.Debtors + "'", null, "2").Tables[0];
+            Assert.Equal(new[] { 300m }, ledger.Rows.Cast<DataRow>().Select(r => (decimal)r["OPBAL"]).Distinct().ToArray());
+            Assert.Equal(100m, (decimal)ledger.Rows.Cast<DataRow>().Single()["Cr"]);
+
+            DataRow rd = subAccountDB.getSubAcRandDWithOpBal("AcSubAll", "'" + books.Debtors + "'", "2026-04-15", "2026-04-30", Loc, books.Sec, null, null).Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal(new[] { 300m, 0m, 100m }, new[] { "OPBAL", "DR", "CR" }.Select(c => (decimal)rd[c]).ToArray());
+            Assert.Empty(subAccountDB.getSubAcRandDWithOpBal("AcSubAll", "'" + books.Debtors + "'", "2026-04-01", "2026-04-30", "#LOCX", "#ALL", null, null).Tables[0].Rows);
+        }
+
+        [Fact]
+        public void Job70_LinkedAccountBalancesDetailsAndLinkedLists()
+        {
+            AccountDB accountDB = new AccountDB();
+            DataTable detail = accountDB.getLinkedAcBalanceDetail("AcSubSum.AcSubId = '" + books.Sub + "' AND AcSubSum.AcMastId = '" + books.Debtors + "'",
+                "voucher.dt >= '2026-04-15' AND voucher.dt <= '2026-04-30'", "1=1", "2026-04-15", "2026-04-30", Loc, books.Sec, null).Tables[0];
+            Assert.Equal(300m, detail.Rows.Cast<DataRow>().Sum(r => (decimal)r["opBal"]));
+            DataRow receipt = detail.Rows.Cast<DataRow>().Single(r => (decimal)r["cr"] > 0);
+            Assert.Equal(new DateTime(2026, 4, 20), Convert.ToDateTime(receipt["LastReceiptDt"]));
+
+            // a loan sub-account whose interest (a linked account) is posted under the loan head
+            string loans = books.Account(Unique("Loans "), 2, books.Group, 1, null), loan = books.Account(Unique("Loan "), 3, loans, 1, null);
+            string interest = books.Account(Unique("Interest "), 2, books.Group, 3, null, linkSub: 1);
+            books.Bill(new DateTime(2026, 5, 5), new[] { loans, loans }, loan, books.Cash, 1000m, books.Cash, null, loans, -1000m);
+            books.Bill(new DateTime(2026, 5, 6), books.Cash, null, interest, 30m, new[] { interest, loans }, loan, books.Cash, -30m);
+            DataRow bal = accountDB.getLinkedAcBalance("Voucher.AcMastId = '" + interest + "'", "1=1", "2026-05-31", Loc, books.Sec, null).Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { loans, loan, 30m, -30m, accountDB.getAcNameByID(loans) }, new[] { "AcHeadId", "AcSubId", "Cr", "Bal", "AcParentName" }.Select(c => bal[c]).ToArray());
+            Assert.Empty(accountDB.getLinkedAcBalance("Voucher.AcMastId = '" + interest + "'", "1=1", "2026-05-31", "#LOCX", "#ALL", null).Tables[0].Rows);
+
+            DataTable party = accountDB.getLinkedTranListPartyWise("voucher.AcSubId = '" + loan + "'", null).Tables[0];
+            Assert.Equal(new[] { 1000m, 30m }, party.Rows.Cast<DataRow>().Select(r => (decimal)r["Dr"] + (decimal)r["Cr"]).OrderByDescending(x => x).ToArray());
+
+            DataRow linked = new LinkListDB().getLinkedListByAcMastID(loan, "2026-05-01", "2026-05-31", YearStart, Loc, books.Sec).Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { interest, 30m, 30m, 0m }, new[] { "AcMastId", "ClBal", "Cr", "OpBal" }.Select(c => linked[c]).ToArray());
+        }
+
+        [Fact]
+        public void JournalListAndVoucherPrintShowTheSubAccountAndItsSecondLanguageName()
+        {
+            Run("INSERT INTO AcMastK (AcMastKId, AcMastId, Lang, NameK, R, T) VALUES ('" + Unique("K") + "', '" + books.Sub + "', 'KN', 'Sub K', 0, 0)");
+            Settings.generalSetting.lang = "KN";
+            try
+            {
+                DataTable journal = new AccountDB().getJournalList("Voucher.AcSubId = '" + books.Sub + "'", "Billmast.Dt <= '2026-04-30'", null).Tables[0];
+                Assert.Equal(new[] { 300m, 100m }, journal.Rows.Cast<DataRow>().Select(r => (decimal)r["Dr"] + (decimal)r["Cr"]).ToArray());
+                Assert.All(journal.Rows.Cast<DataRow>(), r => Assert.Equal("Sub K", r["NameK"]));
+                VoucherDB voucherDB = new VoucherDB();
+                string bill = journal.Rows[0]["BillmastId"].ToString();
+                DataTable print = voucherDB.getVoucherTranPrintData("Billmast.BillmastId = '" + bill + "'", null).Tables[0];
+                Assert.Equal(new object[] { books.Debtors, "Sub K" }, new[] { "AcMastId", "NameK" }.Select(c => print.Rows[0][c]).ToArray());
+                Assert.Equal(2, print.Rows.Count);
+                DataTable iso = voucherDB.getVoucherTranPrintDataWithISO(null, "Billmast.BillmastId = '" + bill + "'", null).Tables[0];
+                Assert.Equal(new object[] { "Head Office", 0 }, new[] { "LocSecName", "ISFLAG" }.Select(c => iso.Rows[0][c]).ToArray());
+            }
+            finally
+            {
+                Settings.generalSetting.lang = string.Empty;
+            }
+        }
+
+        [Fact]
+        public void LocationAndSectionWiseBalancesListTheLocationsWithASecondLanguageName()
+        {
+            Run("INSERT INTO LocSecK (LocSecKId, LocSecId, Lang, NameK, R, T) VALUES ('" + Unique("LK") + "', '" + Loc + "', 'KN', 'HO K', 0, 0)");
+            Run("INSERT INTO LocSecK (LocSecKId, LocSecId, Lang, NameK, R, T) VALUES ('" + Unique("LK") + "', '" + books.Sec + "', 'KN', 'Books K', 0, 0)");
+            AccountDB accountDB = new AccountDB();
+            DataRow loc = Row(accountDB.getLocWiseBalance(books.Cash, "2026-04-30", books.Sec).Tables[0], Loc, "LocSecId");
+            Assert.Equal(new object[] { 1580m, "HO K" }, new[] { "CLBAL", "LocNameK" }.Select(c => loc[c]).ToArray());
+            DataTable bySec = accountDB.getSecWiseBalance(books.Cash, YearStart, "2026-04-30", Loc, null).Tables[0];
+            Assert.Equal(1580m, (decimal)Row(bySec, books.Sec, "LocSecId")["clBAL"]);
+            Assert.Equal(0m, (decimal)Row(bySec, Loc, "LocSecId")["clBAL"]);
+            DataRow rd = Row(accountDB.getLocWiseRandDWithOp(books.Cash, "2026-04-10", "2026-04-30", books.Sec).Tables[0], Loc, "LocSecId");
+            Assert.Equal(new[] { 1700m, 0m, 120m }, new[] { "OPBAL", "DR", "CR" }.Select(c => (decimal)rd[c]).ToArray());
+            Assert.Empty(accountDB.getLocWiseBalance(books.Cash, "2026-04-30", books.Sec).Tables[0].Select("LocSecId = '" + books.Sec + "'"));
+        }
+
+        [Fact]
+        public void DayBookSummariesInterBranchLinesAndTheSalesTaxSummary()
+        {
+            AccountDB accountDB = new AccountDB();
+            DataTable byAc = accountDB.getDayBookForGalsaZa1("2026-04-01", "2026-04-30", Loc, books.Sec, null, null).Tables[0];
+            DataRow sales = byAc.Rows.Cast<DataRow>().Single(r => (string)r["ACCOUNT"] == accountDB.getAcNameByID(books.Sales));
+            Assert.Equal(new[] { 2m, 500m, 300m }, new[] { "TOTVCH", "CR", "AJCR" }.Select(c => Convert.ToDecimal(sales[c])).ToArray());
+            Assert.Equal(new[] { 120m, 500m, 400m, 400m }, new[] { "DR", "CR", "AJDR", "AJCR" }.Select(c => byAc.Rows.Cast<DataRow>().Sum(r => (decimal)r[c])).ToArray());
+            DataTable byType = accountDB.getDayBookForGalsaZa("2026-04-01", "2026-04-30", Loc, books.Sec, null, null).Tables[0];
+            Assert.Equal(byAc.Rows.Count + 1, byType.Rows.Count);
+
+            string bill = books.Bill(new DateTime(2026, 5, 2), "#IS", null, books.Cash, 50m, books.Cash, null, "#IS", -50m);
+            DataRow inter = accountDB.getInterSoleDayBook("2026-05-02", Loc).Tables[0].Rows.Cast<DataRow>().Single(r => (string)r["BillmastId"] == bill);
+            Assert.Equal(new object[] { 50m, "HO", "HO" }, new[] { "Dr", "BrPfix", "ConLocBrPfix" }.Select(c => inter[c]).ToArray());
+            // the voucher print of a bill with inter-branch lines
+            Assert.Single(new VoucherDB().getVoucherTranPrintDataWithISO("Voucher.LocId = '" + Loc + "'", "Billmast.BillmastId = '" + bill + "'", null).Tables[0].Rows);
+            Assert.Empty(new VoucherDB().getVoucherTranPrintDataWithISO("Voucher.LocId = '" + Loc + "'", "Billmast.BillmastId = '" + books.Cancelled + "'", null).Tables[0].Rows);
+
+            string sale = Unique("VS"), output = Unique("VO"), group = Unique("G");
+            Run("INSERT INTO VatClass (VatClassId, Name, VatType, TaxGroup, R, T) VALUES ('" + sale + "', 'Sales 5', 'SALE', '" + group + "', 0, 0)");
+            Run("INSERT INTO VatClass (VatClassId, Name, VatType, TaxGroup, R, T) VALUES ('" + output + "', 'Output 5', 'OUTPUT', '" + group + "', 0, 0)");
+            string sales5 = books.Account(Unique("Sales5 "), 2, books.Group, 2, null, vatClassId: sale);
+            string vat5 = books.Account(Unique("Vat5 "), 2, books.Group, 1, null, vatClassId: output);
+            books.Bill(new DateTime(2026, 5, 3), books.Cash, null, sales5, 105m, sales5, null, books.Cash, -100m, vat5, null, books.Cash, -5m);
+            DataRow tax = accountDB.getSummerisedAcSalesWithTaxBreakUp("2026-05-01", "2026-05-31", Loc, books.Sec,
+                "Account.AcMastId IN ('" + sales5 + "', '" + vat5 + "')", null).Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { -100m, -5m }, new[] { "Amount", "Vamount" }.Select(c => tax[c]).ToArray());
         }
     }
 }

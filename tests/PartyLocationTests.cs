@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Common;
 using Xunit;
 using static DataAccess.Tests.MasterTests;
@@ -223,6 +224,51 @@ namespace DataAccess.Tests
             Assert.Equal(1, new UserDB().getIsAllLoc(byLocation));
             Assert.Equal(0, new UserDB().getIsSelectedView(byLocation));
             Assert.ThrowsAny<Exception>(() => new UserDB().getIsSelectedEntry(Unique("#NOUSER")));
+        }
+
+        [Fact]
+        public void APartysShareAccountGivesItsMemberNumberAddressesAndHeads()
+        {
+            string partyNo = Unique("M"), id = AddParty(partyNo, Unique("Sita"), 0, 0);
+            Run("UPDATE PartyMast SET ComAddressId = '#CA' WHERE PartyMastId = '" + id + "'");
+            Run("INSERT INTO Address (AddressId, PartyMastId, AddCategoryId, Name, Add1, Post, PinCode) VALUES ('" + Unique("#A") + "', '" + id + "', '#CA', 'Sita', 'Office Lane', 'Kochi', '682001')");
+            string head = AccountMasterTests.NewAccount(AccountMasterTests.Uniq("Shares"), 2, AccountMasterTests.NewAccount(AccountMasterTests.Uniq("Capital"), 1, "#ROOT"));
+            SubAccountDS share = AccountMasterTests.SubAccount(head, AccountMasterTests.NewSeries("LS", "SH"), "Sita");
+            share.Tables["AcMast"].Rows[0]["PartyMastId"] = id;
+            share.Tables["AcMast"].Rows[0]["AcSuperId"] = "#ACMASSHARECAPITAL";
+            Assert.True(new SubAccountDB().post(share, EntryEnum.New));
+            string acId = share.Tables["AcMast"].Rows[0]["AcMastId"].ToString();
+
+            // the share account's number becomes the party's member number, and the party is found by it
+            Assert.True(new PartyDB().updatePartyMemberNo(head));
+            Assert.Equal("SH1", new SubAccountDB().getSubAccountProperties(acId).Tables[0].Rows[0]["MemberNo"]);
+            Assert.Equal(partyNo, new PartyDB().getPartyNoByMemberNo(head, "SH1"));
+            Assert.Equal(string.Empty, new PartyDB().getPartyNoByMemberNo(head, "SH2"));
+
+            DataTable permanent = new PartyDB().getPermanentAddress("AcSub.AcMastId = '" + acId + "'").Tables[0];
+            Assert.Equal(new object[] { "Main Road", 0m }, new[] { "Add1", "BAL" }.Select(c => permanent.Rows[0][c]).ToArray());
+            Assert.Equal("Office Lane", new PartyDB().getCommunicationAddress("AcSub.AcMastId = '" + acId + "'").Tables[0].Rows[0]["Add1"]);
+            DataRow heads = new PartyDB().getPartyHeadFeatureByID(id).Tables[0].Rows[0];
+            Assert.Equal(new object[] { head, acId }, new[] { "AcHeadId", "AcSubId" }.Select(c => heads[c]).ToArray());
+        }
+
+        [Fact]
+        public void TdsDeductedPartiesAndSelfHelpGroupCircles()
+        {
+            string deducted = Unique("#P"), primary = Unique("#P"), refunded = Unique("#P");
+            Run("INSERT INTO VoTDS (VoTDSId, PartyMastId, PriPartyMastId, TdsCr) VALUES ('" + Unique("#T") + "', '" + deducted + "', '" + primary + "', 12.5)");
+            Run("INSERT INTO VoTDS (VoTDSId, PartyMastId, TdsCr, TdsDr) VALUES ('" + Unique("#T") + "', '" + refunded + "', 0, 12.5)");
+            Assert.True(new PartyDB().isTDSDeductedParty(deducted));
+            Assert.True(new PartyDB().isTDSDeductedParty(primary));
+            Assert.False(new PartyDB().isTDSDeductedParty(refunded));
+
+            string centre = Unique("#C"), code = Unique("C"), animator = AccountMasterTests.NewAccount(AccountMasterTests.Uniq("Animator"), 2, "#ROOT");
+            Run("INSERT INTO shgCentre (shgCentreId, Name) VALUES ('" + centre + "', 'Town centre')");
+            Run("INSERT INTO ShgCircle (ShgCircleId, Code, shgCentreId, AnimatorAcSubId) VALUES ('" + Unique("#S") + "', '" + code + "', '" + centre + "', '" + animator + "')");
+            Run("INSERT INTO ShgCircle (ShgCircleId, Code, shgCentreId, R) VALUES ('" + Unique("#S") + "', '" + code + "X', '" + centre + "', 2)");
+            DataTable circles = new AllmastDB().getSHGCircles().Tables[0];
+            Assert.Equal("Town centre", circles.Select("Code = '" + code + "'")[0]["Center"]);
+            Assert.Empty(circles.Select("Code = '" + code + "X'"));
         }
     }
 }

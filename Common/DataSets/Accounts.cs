@@ -47,7 +47,7 @@ namespace Common
             DataSetSchema.AddTable(this, "AcMast", AccountTables.AcMast);
             DataSetSchema.AddTable(this, "AcExtra", "AcExtraId AcMastId Salute Prelation DoorNo Add1 Add2 Add3 Post PinCode villageId"
                 + " OfficePhoneCode OfficePhoneNo ResPhoneCode ResPhoneNo MobileNo Email ContactPerson BirthDt:date PartyNo TinNo EccNo"
-                + " CstNo GSTNO PanNo AadharIdNo VoterIdNo PassportNo DlNo RationCrdNo AcSubBaseId AcSubParentId PriPartyMastId CollectorSubId"
+                + " CstNo GSTNO PanNo AadharIdNo VoterIdNo PassportNo DlNo RationCrdNo AddProofType AcSubBaseId AcSubParentId PriPartyMastId CollectorSubId"
                 + " ActiveType:int FreezeType:int HomeLocId MemberNo MemHdPfix MemShortAc BmrNo BmrDt:date LicExpDt:date" + DataSetSchema.Posted);
             DataSetSchema.AddTable(this, "AcOp", "AcOpId AcMastId BookBeginDT:date OpAmt:decimal OpCr:decimal OpDr:decimal OpInt:decimal"
                 + " OpPInt:decimal OpPaidInt:decimal OpActualInt:decimal OpIntDiff:decimal OpProduct:decimal OpDmd:decimal OpTDS:decimal"

@@ -127,6 +127,7 @@ CREATE TABLE AcExtra (
     PassportNo varchar(30) NULL,
     DlNo varchar(30) NULL,
     RationCrdNo varchar(30) NULL,
+    AddProofType nvarchar(50) NULL,
     AcSubBaseId varchar(100) NULL,
     AcSubParentId varchar(100) NULL,
     PriPartyMastId varchar(100) NULL,
