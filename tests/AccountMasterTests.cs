@@ -332,12 +332,15 @@ namespace DataAccess.Tests
         public void SubAccountOfAPartyShowsThePartysParticularsAndOthersThoseEnteredWithIt()
         {
             string head = NewAccount(Uniq("Deposits"), 2, NewAccount(Uniq("Members"), 1, "#ROOT"));
-            string series = NewSeries("LS", "PD"), party = Id("PartyMast");
+            string series = NewSeries("LS", "PD"), party = Id("PartyMast"), address = Id("Address");
             using (IDbConnection cn = db.GetConnection())
             {
                 db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO PartyMast (PartyMastId, PartyNo, Name, PanNo) VALUES ('" + party + "', 'P-" + party + "', 'Ravi', 'ABCDE1234F')");
-                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO Address (AddressId, PartyMastId, AddCategoryId, Add1, MobileCode, MobileNo, FaxNo) VALUES ('" + Id("Address")
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO Address (AddressId, PartyMastId, AddCategoryId, Add1, MobileCode, MobileNo, FaxNo) VALUES ('" + address
                     + "', '" + party + "', '#PA', 'Party Road', '+91', '9447000001', '0487-2000')");
+                foreach (string lang in new[] { "KN", "HI" })
+                    db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO AddressK (AddressKId, AddressId, PartyMastId, Lang, NameK, Add1K) VALUES ('" + Id("AddressK") + "', '" + address
+                        + "', '" + party + "', '" + lang + "', 'Ravi " + lang + "', 'Road " + lang + "')");
             }
             SubAccountDB subAccountDB = new SubAccountDB();
             SubAccountDS ofParty = SubAccount(head, series, "Ravi");
@@ -355,8 +358,21 @@ namespace DataAccess.Tests
             DataTable detail = subAccountDB.getByAcParentIDDetail(head, "1=1", "ORDER BY AcSub.Vcno").Tables[0];
             Assert.Equal(new object[] { "Party Road", "+91", "0487-2000", "32ABCDE1234F1Z5" }, new[] { "ADD1", "MOBILECODE", "FAXNO", "TAXNO" }.Select(c => detail.Rows[0][c]).ToArray());
             Assert.Equal(new object[] { "Own Road", DBNull.Value, "TIN-9" }, new[] { "ADD1", "FAXNO", "TAXNO" }.Select(c => detail.Rows[1][c]).ToArray());
-            DataTable all = subAccountDB.getSubAcBalStatus("AcSubAll.AcParentId = '" + head + "'", "2026-04-30", "#ALL", null).Tables[0];
-            Assert.Equal(new object[] { "Passport", DBNull.Value }, all.Rows.Cast<DataRow>().Select(r => r["AddProofType"]).ToArray());
+            // the second-language particulars: the party's in the language asked for, else the account's own name
+            using (IDbConnection cn = db.GetConnection())
+                db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO AcMastK (AcMastKId, AcMastId, Lang, NameK) VALUES ('" + Id("AcMastK") + "', '"
+                    + own.Tables["AcMast"].Rows[0]["AcMastId"] + "', 'KN', 'Mini KN')");
+            Settings.generalSetting.lang = "KN";
+            try
+            {
+                DataTable all = subAccountDB.getSubAcBalStatus("AcSubAll.AcParentId = '" + head + "'", "2026-04-30", "#ALL", null).Tables[0];
+                Assert.Equal(new object[] { "Passport", DBNull.Value }, all.Rows.Cast<DataRow>().Select(r => r["AddProofType"]).ToArray());
+                Assert.Equal(new object[] { "Ravi KN", "Road KN", "Mini KN", DBNull.Value }, all.Rows.Cast<DataRow>().SelectMany(r => new[] { r["NameK"], r["Add1K"] }).ToArray());
+            }
+            finally
+            {
+                Settings.generalSetting.lang = string.Empty;
+            }
         }
 
         [Fact]

@@ -239,8 +239,11 @@ namespace DataAccess.Tests
             Assert.True(new SubAccountDB().post(share, EntryEnum.New));
             string acId = share.Tables["AcMast"].Rows[0]["AcMastId"].ToString();
 
-            // the share account's number becomes the party's member number, and the party is found by it
+            // the share account's number becomes the party's member number, and the party is found by it; its surety gets the account
+            string surety = Unique("#SU");
+            Run("INSERT INTO Surity (SurityId, PartyMastId) VALUES ('" + surety + "', '" + id + "')");
             Assert.True(new PartyDB().updatePartyMemberNo(head));
+            Assert.Equal(acId, Scalar("SELECT AcSubId FROM Surity WHERE SurityId = '" + surety + "'"));
             Assert.Equal("SH1", new SubAccountDB().getSubAccountProperties(acId).Tables[0].Rows[0]["MemberNo"]);
             Assert.Equal(partyNo, new PartyDB().getPartyNoByMemberNo(head, "SH1"));
             Assert.Equal(string.Empty, new PartyDB().getPartyNoByMemberNo(head, "SH2"));
