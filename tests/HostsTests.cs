@@ -1,4 +1,7 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
@@ -11,9 +14,94 @@ namespace DataAccess.Tests
     [Collection("db")]
     public class HostsTests
     {
+        /// <summary>The port in tests/App.config's proxy setting: the cloud connection service's stand-in listens there.</summary>
+        private const int ConnAuthPort = 14348;
+
         public HostsTests(StandIn standIn)
         {
             StandIn.LogIn();
+        }
+
+        /// <summary>Starts a stand-in and waits until it says it is listening.</summary>
+        internal static Process Start(string fileName, string arguments)
+        {
+            Process process = Process.Start(new ProcessStartInfo(fileName, arguments) { UseShellExecute = false, RedirectStandardOutput = true });
+            string line;
+            while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("listening"))
+            {
+            }
+            if (line == null)
+                throw new InvalidOperationException(fileName + " " + arguments + " did not start.");
+            return process;
+        }
+
+        internal static void Stop(Process process)
+        {
+            process.Kill();
+            process.WaitForExit();
+        }
+
+        internal static string StubPath(string stub, string framework, string file)
+        {
+            return Path.Combine(StandIn.Root, "stubs", stub, "bin", "Debug", framework, file);
+        }
+
+        /// <summary>The cloud connection service's stand-in for software DA and the customer, giving the _P database.</summary>
+        private static Process StartConnAuth(string customer)
+        {
+            string conn = "Data Source=127.0.0.1," + StandIn.Port + ";Initial Catalog=DACompany_P;User ID=sa;Password=sa;Pooling=false";
+            return Start("dotnet", "\"" + StubPath("ConnAuth", "net10.0", "ConnAuth.dll") + "\" " + ConnAuthPort +
+                " DA " + customer + " \"" + conn + "\" #CLOUDLOC SHARED_SECRET_PLACEHOLDER SALT_PLACEHOLDER");
+        }
+
+        /// <summary>DataBase keeps the cloud connection string for the whole process; the tests start each time without one.</summary>
+        private static void ForgetCloudConnection()
+        {
+            typeof(DataBase).GetField("cloudConKey", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>Job 1, cloud branch: the connection string comes from the connection service.</summary>
+        [Fact]
+        public void CloudClientGetsItsConnectionFromTheService()
+        {
+            Process connAuth = StartConnAuth("C001");
+            try
+            {
+                string app, customer;
+                Assert.True(DataBase.isCloudClient(out app, out customer, "CloudDB"));
+                Assert.Equal("C001", customer);
+                DataBase db = new DataBase("CloudDB");
+                Assert.Equal("DACompany_P", db.getDataBaseName());
+                Assert.Equal("#CLOUDLOC", Common.Settings.userInfo.cloudLocID);
+            }
+            finally
+            {
+                ForgetCloudConnection();
+                Stop(connAuth);
+            }
+        }
+
+        [Fact]
+        public void CloudServiceRefusesAnUnknownCustomer()
+        {
+            Process connAuth = StartConnAuth("C002");
+            try
+            {
+                Assert.StartsWith("ERR: unknown customer C001", DataBase.getCloudConFromServer("DA", "C001", true));
+                Assert.Throws<Exception>(() => new DataBase("CloudDB")); // CloudDB names customer C001
+            }
+            finally
+            {
+                ForgetCloudConnection();
+                Stop(connAuth);
+            }
+        }
+
+        [Fact]
+        public void CloudServiceThatDoesNotAnswer()
+        {
+            ForgetCloudConnection();
+            Assert.Throws<WebException>(() => new DataBase("CloudDB"));
         }
 
         /// <summary>Job 85: SMO lists the databases that the server holds.</summary>

@@ -16,11 +16,24 @@ namespace DataAccess.Tests
         private readonly Process server;
         private readonly string dataDir;
 
-        public StandIn()
+        /// <summary>The folder of DataAccess.slnx.</summary>
+        public static readonly string Root = FindRoot();
+
+        private static string FindRoot()
         {
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "DataAccess.slnx")))
                 root = Path.GetDirectoryName(root);
+            return root;
+        }
+
+        public StandIn()
+        {
+            // Mono: System.Web's HttpUtility (DataBase's cloud request) looks up its encoder in the web configuration,
+            // which then replaces this process's configuration and its connection strings; naming the default encoder
+            // first keeps that from happening.
+            System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
+            string root = Root;
             dataDir = Path.Combine(Path.GetTempPath(), "dataaccess-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dataDir);
             string scripts = string.Join(" ",
