@@ -174,6 +174,7 @@ namespace DataAccess
                 WebResponse resp = req.GetResponse();
                 StreamReader sr = new StreamReader(resp.GetResponseStream());
                 cloudConNString = sr.ReadToEnd();
+                resp.Close();
 
                 if (!string.IsNullOrEmpty(cloudConNString))
                 {
