@@ -36,9 +36,10 @@ namespace DataAccess.Tests
             string root = Root;
             dataDir = Path.Combine(Path.GetTempPath(), "dataaccess-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dataDir);
-            string scripts = string.Join(" ",
-                Directory.GetFiles(Path.Combine(root, "db", "main"), "*.sql").OrderBy(f => f).Select(f => "DACompany=\"" + f + "\"")
-                .Concat(Directory.GetFiles(Path.Combine(root, "db", "p"), "*.sql").OrderBy(f => f).Select(f => "DACompany_P=\"" + f + "\"")));
+            // DACompany is the branch's (or the only) database; DAHeadOffice is the head office's (stubs/HeadOffice).
+            string scripts = string.Join(" ", new[] { "DACompany", "DAHeadOffice" }.SelectMany(db =>
+                Directory.GetFiles(Path.Combine(root, "db", "main"), "*.sql").OrderBy(f => f).Select(f => db + "=\"" + f + "\"")
+                .Concat(Directory.GetFiles(Path.Combine(root, "db", "p"), "*.sql").OrderBy(f => f).Select(f => db + "_P=\"" + f + "\""))));
             var start = new ProcessStartInfo("dotnet",
                 "\"" + Path.Combine(root, "stubs", "SqlServer", "bin", "Debug", "net10.0", "SqlServer.dll") + "\" " + Port + " \"" + dataDir + "\" " + scripts)
             {
