@@ -116,6 +116,19 @@ namespace DataAccess.Tests
             Assert.Equal("Post " + id, vpn.getUpdateDSDataForHoByID(dataForHoId).Tables[PinMast.TABLE].Rows[0][PinMast.POST_FLD]);
         }
 
+        /// <summary>Job 81, _P side: the branch's audit rows (DataPForHO) reach the head office's _P database.</summary>
+        [Fact]
+        public void QueuedBranchBackLogReachesTheHeadOffice()
+        {
+            string id = PostInBranch();
+            string backLogId = (string)Execute("DACompany_P", "SELECT FactTableId FROM DataPForHO WHERE IsSync = 0 AND TNo = (SELECT TNo FROM DACompany.dbo.PinMast WHERE PinMastId = '" + id + "')");
+            while (vpn.getDataPForHOandUpdate())
+            {
+            }
+            Assert.Equal(1, Execute("DACompany_P", "SELECT IsSync FROM DataPForHO WHERE FactTableId = '" + backLogId + "'"));
+            Assert.Equal(1, Execute("DAHeadOffice_P", "SELECT COUNT(*) FROM BackLog WHERE BackLogId = '" + backLogId + "'"));
+        }
+
         /// <summary>Job 82: DataAccess methods run on the head office.</summary>
         [Fact]
         public void HeadOfficeRunsRemoteCalls()
