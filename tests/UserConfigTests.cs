@@ -61,7 +61,7 @@ namespace DataAccess.Tests
         {
             UserDS ds = new UserDS();
             Add(ds, "AppUser", "AppUserID", id, "AppUserName", name, "fullname", "Full " + name, "PassWord", password, "HomeLocId", "#LOC1",
-                "HOmeSecId", "#SEC1", "IsInActive", 0, "IsOnlyView", 0, "PrintOrder", 1, "TNo", TranDB.getTranNo());
+                "HOmeSecId", "#SEC1", "IsAllLoc", 1, "IsAllSec", 0, "IsInActive", 0, "IsOnlyView", 0, "PrintOrder", 1, "TNo", TranDB.getTranNo());
             Log(ds, id, "AppUser");
             return ds;
         }
@@ -90,6 +90,9 @@ namespace DataAccess.Tests
             Assert.Equal("TRUE", listed["isinactiveTF"]);
             Assert.Equal("Head Office", listed["LocSecName"]);
             Assert.Contains(id, Column(userDB.getAppUsers("#LOC1"), "appuserid"));
+            Assert.Equal("#LOC1", userDB.getHomeLocIdByUserName(name));
+            Assert.Equal(1, userDB.getIsAllLoc(id));
+            Assert.Equal(0, userDB.getIsAllSec(id));
 
             userDB.updateIsInActive(id);
             Assert.Equal("FALSE", userDB.getUserList("AppUser.AppUserId = '" + id + "'").Tables[0].Rows[0]["isinactiveTF"]);
@@ -115,12 +118,13 @@ namespace DataAccess.Tests
 
             UserDS gone = new UserDS();
             userDB.fillByID(gone, id);
-            gone.Tables["AppUser"].Rows[0]["R"] = 5;
+            gone.Tables["AppUser"].Rows[0]["R"] = 2;
             userDB.post(gone, EntryEnum.Delete);
             Assert.Empty(userDB.getUserList("AppUser.AppUserId = '" + id + "'").Tables[0].Rows);
             Assert.Null(userDB.getByUserName(name));
             userDB.fillByID(gone = new UserDS(), id);
-            Assert.Equal(DBNull.Value, gone.Tables["AppUser"].Rows[0]["AppUserName"]);
+            gone.Tables["AppUser"].Rows[0]["fullname"] = "Stale";
+            Assert.Contains("deleted by other user", Assert.Throws<DALException>(() => userDB.post(gone, EntryEnum.Modify)).Message);
             PostUser(name, "pw");
         }
     
@@ -187,6 +191,7 @@ namespace DataAccess.Tests
             Assert.Equal(roleId, roleDB.getByRoleName(name));
             Assert.Contains(roleId, Column(roleDB.getRoles(), "RolemastID"));
             Assert.Single(roleDB.getRolemastListByCondi("Rolemast.RoleName = '" + name + "'", "RoleName").Tables[0].Rows);
+            Assert.Equal(new[] { "0", "1", "2" }, Column(roleDB.getYesNoDeny(), "IntCode"));
             Assert.True(roleDB.isAssignedMenu(roleId, menus[1]));
             Assert.False(roleDB.isAssignedMenu(roleId, menus[2]));
             DataSet newMenus = roleDB.getNewMenuItems(sw);
@@ -226,7 +231,7 @@ namespace DataAccess.Tests
         {
             string sw = U("SW"), account = U("AC");
             string[] menus = Menus(sw, 3);
-            string roleId = PostRole(U("role"), menus[1], 1, 0, 0), userId = PostUser(U("usr"), "pw");
+            string roleName = U("role"), roleId = PostRole(roleName, menus[1], 1, 0, 0), userId = PostUser(U("usr"), "pw");
             Assign(userId, new[] { roleId }, new object[] { menus[2], 1, 1, 0 }, menus[2], account);
 
             UserMenuItemDS ds = new UserMenuItemDS();
@@ -238,6 +243,15 @@ namespace DataAccess.Tests
             Assert.Equal(new[] { roleId }, Column(new UserDB().getUserRolemast(userId), "RolemastID"));
             Assert.Equal(menus[2], new AcPermissionDB().getAcPermissionByFactId(account).Tables[0].Rows[0]["MenuItemId"]);
             Assert.NotNull(new UserRoleDB().checkUserRoleByRoleId(roleId));
+            Assert.Equal(roleName, new AcPermissionDB().getNameByRolemastId(roleId));
+            Assert.Contains(roleId, Column(new AcPermissionDB().getRolemast(), "RolemastID"));
+            string entity = U("#EN"), master = U("AM");
+            Sql("INSERT INTO Entity (EntityId, Name, R, T) VALUES (@p0, @p1, 0, 0)", entity, "Entity " + entity);
+            Sql("INSERT INTO AllMast (AllMastId, Name, EntityId, Type, R, T) VALUES (@p0, 'Caste A', @p1, 2, 0, 0)", master, entity);
+            AllPermissionDB allPermissionDB = new AllPermissionDB();
+            Assert.Equal(new[] { entity }, Column(allPermissionDB.getAllPermissionAct("AllMast", "EntityId = '" + entity + "'", "allact"), "EntityId"));
+            Assert.Equal(new[] { master }, Column(allPermissionDB.getAllPermissionAct("AllMast", "EntityId = '" + entity + "'", "allmast"), "AllMastId"));
+            Assert.Equal("Caste A", allPermissionDB.getNameByAllMastId(master));
             DataSet admin = new UserMenuItemDB().getAdminMenuItem("M", sw);
             Assert.Equal(menus, Column(admin, "MenuItemID"));
             Assert.Equal(Column(admin, "MenuItemID"), Column(new UserRoleDB().getAdminMenuItem(sw), "MenuItemID"));
@@ -285,7 +299,7 @@ namespace DataAccess.Tests
             Add(ds, "MenuDesignerItem", "MenuDesignerItemID", group, "SoftwareId", sw, "MenuName", "Masters", "AppUserID", "#ADMIN",
                 "Type", 1, "RightsFor", "M", "PrintOrder", 1);
             Add(ds, "MenuDesignerItem", "MenuDesignerItemID", item, "SoftwareId", sw, "MenuName", "Users", "AppUserID", "#ADMIN",
-                "ParentId", group, "Type", 2, "RightsFor", "M", "FormId", "WinUI." + item, "FormType", 3, "MISelect", 1, "PrintOrder", 2);
+                "ParentId", group, "MenuHeadId", group, "Type", 2, "RightsFor", "M", "FormId", "WinUI." + item, "FormType", 3, "MISelect", 1, "PrintOrder", 2);
             Log(ds, sw, "Software");
             MenuMastDB menuMastDB = new MenuMastDB();
             menuMastDB.post(ds, EntryEnum.Create);
@@ -305,6 +319,7 @@ namespace DataAccess.Tests
             Assert.Equal("WinUI." + item, menuMastDB.getClassName(item));
             Assert.Equal("WinUI." + item, menuMastDB.getFormIDByMenuItemId(item));
             Assert.Equal("Masters", menuMastDB.getMenuParentName(item));
+            Assert.Equal(new[] { item }, Column(new UserDB().getSubPremissionByMenuHeadId(group), "MenuItemID"));
             Settings.softwareInfo.softwareId = sw;
             try
             {
@@ -341,7 +356,7 @@ namespace DataAccess.Tests
             pakageDB.post(ds, EntryEnum.Modify);
             Assert.Equal(new[] { id }, Column(pakageDB.getPakageListByCondi("PakageMast.Name LIKE '" + name + "%'", "Name"), "PakageMastId"));
 
-            ds.Tables["PakageMast"].Rows[0]["R"] = 5;
+            ds.Tables["PakageMast"].Rows[0]["R"] = 2;
             pakageDB.post(ds, EntryEnum.Delete);
             Assert.Empty(pakageDB.getPakageListByCondi("PakageMast.Name LIKE '" + name + "%'", "Name").Tables[0].Rows);
         }
