@@ -352,6 +352,22 @@ namespace DataAccess.Tests
             Assert.Equal("Ravi", bill.Rows[1]["PartyName"]);
             Assert.Equal("MEM-5", bill.Rows[1]["Pmno"]);
             Assert.Equal("Bill of " + party, bill.Rows[1]["narration"]);
+
+            // The print data: the lines on ledgers (the head, not the unlisted cash account), with the party's name in the print language.
+            InventoryTests.Exec("INSERT INTO AcMastK (AcMastKId, AcMastId, Lang, NameK, R, T) VALUES ('" + party + "K', '" + party + "', 'ML', 'Ravi ML', 0, 0)");
+            Settings.generalSetting.lang = "ML";
+            try
+            {
+                DataTable print = new VoucherDB().getVoucherTranPrintData("Billmast.BillmastId = '" + id + "'", null).Tables[0];
+                Assert.Single(print.Rows);
+                Assert.Equal("SB-7", print.Rows[0]["CtrlAccount"]);
+                Assert.Equal("Ravi ML", print.Rows[0]["NameK"]);
+                Assert.Equal(100m, print.Rows[0]["Cr"]);
+            }
+            finally
+            {
+                Settings.generalSetting.lang = string.Empty;
+            }
         }
 
         private static string NewMenu()
