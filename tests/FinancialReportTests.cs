@@ -350,6 +350,17 @@ namespace DataAccess.Tests
             Assert.Equal(1580m, (decimal)Row(finalAcDB.acBalance(OfBooks("account.acmastid"), "2026-04-30", Loc, books.Sec).Tables[0], books.Cash)["Balance"]);
             DataRow cash = Row(finalAcDB.turnOverRandD(OfBooks("AcMastId"), "2026-04-01", "2026-04-30", Loc, books.Sec, true).Tables[0], books.Cash);
             Assert.Equal(new[] { 380m, 500m, 120m }, new[] { "OpBal", "Dr", "Cr" }.Select(c => (decimal)cash[c]).ToArray());
+
+            // The closing-stock accounts, and the empty income and expense sides of the final accounts over the chart (top groups without a parent).
+            string stock = books.Account(Unique("Stock "), 2, books.Group, 1, "#STOCKINHAND");
+            DataRow clStock = Row(finalAcDB.getClStockAcList().Tables[0], stock);
+            Assert.Equal(new object[] { 2, books.Group }, new[] { clStock["Type"], clStock["AcParentId"] });
+            Assert.Empty(finalAcDB.getClStockAcList().Tables[0].Select("AcMastId = '" + books.Cash + "'"));
+            DataSet finalAc = finalAcDB.getFinalAcDS();
+            Assert.Equal(new[] { "Income", "Expense" }, finalAc.Tables.Cast<DataTable>().Select(t => t.TableName));
+            DataRow group = Row(finalAc.Tables["Expense"], books.Group);
+            Assert.Equal(new object[] { DBNull.Value, 0m, "" }, new[] { group["acparentid"], group["Amount"], group["Tag"] });
+            Assert.Equal(books.Group, Row(finalAc.Tables["Income"], stock)["acparentid"]);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Common;
 using Xunit;
 using static DataAccess.Tests.TransactionTests;
@@ -72,6 +73,9 @@ namespace DataAccess.Tests
             Assert.Equal(11m, (decimal)itStock.getCurrentItStockLocWise(itemCondi).Tables[0].Rows[0]["PhyBalQty"]);
             Assert.Equal(15m, itStock.getItAcStock(itemCondi + " AND Dt <= '2026-05-12'"));
             Assert.Equal(11m, itStock.getItPhStock(itemCondi));
+            Exec("INSERT INTO ItMastLoc (ItMastLocId, ItMastId, PgLocId, PgNo, R, T) VALUES ('" + item + "L', '" + item + "', '#LOC1', '12', 0, 0)");
+            Assert.Equal("12", itStock.getPgNoByItMastLocId(item, "#LOC1"));
+            Assert.Equal("", itStock.getPgNoByItMastLocId(item, "#LOC2"));
 
             StockDB stock = new StockDB();
             DataRow acc = stock.GetAccountedQty("ItAll." + itemCondi, "ItAll.ItName", "ItAll.ItName", "ItAll.ItName", "2026-05-31").Tables[0].Rows[0];
@@ -99,6 +103,13 @@ namespace DataAccess.Tests
             Assert.Equal(2, lots.Rows.Count);
             Assert.Equal(11m, (decimal)lots.Compute("SUM(BalQty)", null));
             Assert.Equal(52m, lots.Rows[0]["Rate"]);
+            // The same lots at the price list's rate on the day: 6 left of the first lot, 5 of the second, at 65 (70 only from June).
+            string priceList = Unique("#PL");
+            Exec("INSERT INTO PriceListDet (PriceListDetId, PriceListId, ItMastId, Dt, Rate, R, T) VALUES ('" + priceList + "1', '" + priceList + "', '" + item + "', '2026-05-01', 65, 0, 0)");
+            Exec("INSERT INTO PriceListDet (PriceListDetId, PriceListId, ItMastId, Dt, Rate, R, T) VALUES ('" + priceList + "2', '" + priceList + "', '" + item + "', '2026-06-01', 70, 0, 0)");
+            DataTable priced = stock.GetAccountedQtyLocWiseWithPriceRate("ItRefDet." + itemCondi, "ItRefDet.LocId", "", "", "2026-05-31", priceList).Tables[0];
+            Assert.Equal(new[] { 5m, 6m }, priced.Select("", "BalQty").Select(r => (decimal)r["BalQty"]));
+            Assert.Equal(new[] { 65m, 65m }, priced.Select().Select(r => (decimal)r["Rate"]));
 
             TradeRepDB trade = new TradeRepDB();
             DataSet sold = trade.getBillDetItemCountByCondi(itemCondi);
@@ -336,6 +347,8 @@ namespace DataAccess.Tests
             Assert.Equal("P", classDB.getProductByCondi("Code = '" + p + "'", "Name").Tables[0].Rows[0]["StockCount"]);
             Assert.Equal(p + "D", classDB.getSizeByCondi("Code = '" + p + "'", "Name").Tables[0].Rows[0]["dimId"]);
             Assert.Equal(p, classDB.getDimTree().Tables[0].Select("PipeDimId = '" + p + "D'")[0]["productId"]);
+            DataRow make = classDB.getMakeTree().Tables[0].Select("MakeMastId = '" + p + "M'")[0];
+            Assert.Equal(new object[] { "Tata", p, p + "S", p + "D" }, new[] { make["Name"], make["productId"], make["sizeId"], make["dimId"] });
             Assert.Equal(item, new InvDALHelperDB().getItAllListByCondi("ItMastId = '" + item + "'").Tables[0].Rows[0]["ItMastID"]);
             Assert.Equal("GI pipe", new InvDALHelperDB().getByItMastID(item).Tables[0].Rows[0]["ProductName"]);
 

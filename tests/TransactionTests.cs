@@ -222,14 +222,18 @@ namespace DataAccess.Tests
 
             VoucherDS cancel = Fill(id);
             cancel.Tables["Billmast"].Rows[0]["T"] = 1;
-            Add(cancel, "CancelRule", "FactId", id, "BillmastId", id, "Reason", "Entered twice");
+            string reason = Unique("#RS");
+            InventoryTests.Exec("INSERT INTO AllMast (AllMastId, Name, Type, R, T) VALUES ('" + reason + "', 'Duplicate entry', 2, 0, 0)");
+            Add(cancel, "CancelRule", "FactId", id, "BillmastId", id, "Reason", "Entered twice", "ReasonId", reason);
             Assert.True(new CancelRuleDB().post(cancel, "Billmast", "BillmastId", "UPDATE Voucher SET T = 1 WHERE BillmastId = '" + id + "'"));
 
             VoucherDB voucherDB = new VoucherDB();
             Assert.Equal(0, voucherDB.getNumberOfAcTransactions("BillmastId = '" + id + "'"));
             Assert.Equal(0, Convert.ToInt32(voucherDB.getTotVouchers("BillmastId = '" + id + "'").Tables[0].Rows[0]["totno"]));
             Assert.Equal(1, Scalar("SELECT COUNT(*) FROM CanceledBillMast WHERE BillmastId = '" + id + "'"));
-            Assert.Equal("Entered twice", Scalar("SELECT Reason FROM CancelRule WHERE FactId = '" + id + "' AND R = 0"));
+            DataRow why = (DataRow)Assert.Single(new CancelRuleDB().getByFactID(id).Tables[0].Rows);
+            Assert.Equal("Entered twice", why["Reason"]);
+            Assert.Equal("Duplicate entry", why["CancelRuleName"]);
             Assert.Equal(2, Scalar("SELECT COUNT(*) FROM DACompany_P.dbo.BackLog WHERE FactId = '" + id + "'"));
         }
 
@@ -243,15 +247,18 @@ namespace DataAccess.Tests
                 db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO AcMast (AcMastId, Account, Name, Type, AcParentId, R, T) VALUES ('" + head + "', 'Creditors', 'Creditors', 2, NULL, 0, 0)");
                 db.ExecuteNonQuery(cn, CommandType.Text, "INSERT INTO AcMast (AcMastId, Account, Name, Type, AcParentId, R, T) VALUES ('" + party + "', 'S-1', 'Supplier', 3, '" + head + "', 0, 0)");
             }
-            VoucherDS bill = NewBill("#4", new DateTime(2026, 6, 1), party, 500m);
+            string collector = Unique("#CO");
+            InventoryTests.Exec("INSERT INTO AcMast (AcMastId, Account, Name, Type, R, T) VALUES ('" + collector + "', 'C-1', 'Manoj', 3, 0, 0)");
+            VoucherDS bill = Typed(NewBill("#4", new DateTime(2026, 6, 1), party, 500m), InventoryTests.BillType("#4", "Purchase"));
             string billId = bill.Tables["Billmast"].Rows[0]["BillmastId"].ToString();
             string refId = Add(bill, "AcRefMast", "RefNo", "INV-9", "BillDt", new DateTime(2026, 6, 1), "BillAmt", 500m, "AcMastId", head, "AcSubId", party, "BillmastId", billId)["AcRefMastId"].ToString();
-            Add(bill, "AcRefDet", "AcRefMastId", refId, "RefType", 4, "AcMastId", head, "AcSubId", party, "BillmastId", billId, "Cr", 500m);
+            Add(bill, "AcRefDet", "AcRefMastId", refId, "RefType", 4, "AcMastId", head, "AcSubId", party, "BillmastId", billId, "Cr", 500m, "VoucherId", bill.Tables["Voucher"].Rows[1][0]);
             Post(bill, EntryEnum.New);
-            VoucherDS pay = NewBill("#2", new DateTime(2026, 6, 20), party, 250m);
+            VoucherDS pay = Typed(NewBill("#2", new DateTime(2026, 6, 20), party, 250m), InventoryTests.BillType("#2", "Payment"));
             string payId = pay.Tables["Billmast"].Rows[0]["BillmastId"].ToString();
-            Add(pay, "AcRefDet", "AcRefMastId", refId, "AcMastId", head, "AcSubId", party, "BillmastId", payId, "Dr", 200m);
-            Add(pay, "AcRefDet", "AcMastId", head, "AcSubId", party, "BillmastId", payId, "Dr", 50m);   // on account
+            pay.Tables["BillExtra"].Rows[0]["CollectorSubId"] = collector;
+            Add(pay, "AcRefDet", "AcRefMastId", refId, "AcMastId", head, "AcSubId", party, "BillmastId", payId, "Dr", 200m, "VoucherId", pay.Tables["Voucher"].Rows[1][0]);
+            Add(pay, "AcRefDet", "AcMastId", head, "AcSubId", party, "BillmastId", payId, "Dr", 50m, "VoucherId", pay.Tables["Voucher"].Rows[1][0]);   // on account
             Post(pay, EntryEnum.New);
 
             AcRefDB acRefDB = new AcRefDB();
@@ -266,6 +273,31 @@ namespace DataAccess.Tests
             Assert.Equal(300m, due["Bal"]);
             Assert.Equal(29, Convert.ToInt32(due["DiffDays"]));
             Assert.Equal(0, acRefDB.getAcRefBalancedListByParty(head, party).Tables[0].Rows.Count);
+
+            // The reference's ledger (on-account amounts have none), the outstanding by reference with each line's bill type, the pending references.
+            DataTable ledger = acRefDB.getAcRefSubLedger("AcRefDet.AcSubId = '" + party + "'", null).Tables[0];
+            Assert.Equal(new object[] { 500m, 0m, "Purchase", bill.Tables["Billmast"].Rows[0]["BillNo"] + "Bill of " + party, DBNull.Value },
+                new[] { ledger.Rows[0]["Cr"], ledger.Rows[0]["Dr"], ledger.Rows[0]["VcName"], ledger.Rows[0]["Particulars"], ledger.Rows[0]["RepresentativeName"] });
+            Assert.Equal(new object[] { 200m, "Payment", "Manoj" }, new[] { ledger.Rows[1]["Dr"], ledger.Rows[1]["VcName"], ledger.Rows[1]["RepresentativeName"] });
+            Assert.Equal(2, ledger.Rows.Count);
+            DataSet outstanding = acRefDB.getOutStandingLedgerByPartyId("AcRefDet.AcSubId = '" + party + "'");
+            DataTable byRef = outstanding.Tables["AcRefParent"];
+            Assert.Equal(new object[] { "ON A/C", 50m, "INV-9", 300m }, new[] { byRef.Rows[0]["RefNo"], byRef.Rows[0]["Bal"], byRef.Rows[1]["RefNo"], byRef.Rows[1]["Bal"] });
+            DataTable lines = outstanding.Tables["AcRefChild"];
+            Assert.Equal(3, lines.Rows.Count);
+            Assert.Equal("Purchase", lines.Select("Cr = 500")[0]["VoucherSubType"]);
+            Assert.Equal("", lines.Select("Dr = 50")[0]["RefNo"]);
+            DataRow pendingRef = (DataRow)Assert.Single(acRefDB.getPendingAcRefList("AcRefMast.AcSubId = '" + party + "'").Tables[0].Rows);
+            Assert.Equal(new object[] { "INV-9", 300m, "S-1", "Supplier" }, new[] { pendingRef["RefNo"], pendingRef["Bal"], pendingRef["Account"], pendingRef["Name"] });
+        }
+
+        /// <summary>The bill and its lines of a bill type.</summary>
+        private static VoucherDS Typed(VoucherDS ds, string type)
+        {
+            ds.Tables["Billmast"].Rows[0]["VcTypeSubId"] = type;
+            foreach (DataRow row in ds.Tables["Voucher"].Rows)
+                row["VcTypeSubId"] = type;
+            return ds;
         }
 
         [Fact]
@@ -368,6 +400,12 @@ namespace DataAccess.Tests
             {
                 Settings.generalSetting.lang = string.Empty;
             }
+
+            // The provision print of a bill: its lines on ledgers with the party's Kannada name, whatever the print language.
+            InventoryTests.Exec("INSERT INTO AcMastK (AcMastKId, AcMastId, Lang, NameK, R, T) VALUES ('" + party + "N', '" + party + "', 'KN', 'Ravi KN', 0, 0)");
+            DataRow prov = (DataRow)Assert.Single(new ProvTranDB().getProvisionPrintData(id, null).Tables[0].Rows);
+            Assert.Equal(new object[] { "SB-7", "Savings", "SB ", "Ravi KN", "Bill of " + party, 100m },
+                new[] { prov["CtrlAccount"], prov["Account"], prov["CtrlAcPfix"], prov["NameK"], prov["Narration"], prov["Cr"] });
         }
 
         private static string NewMenu()
