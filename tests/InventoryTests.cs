@@ -110,6 +110,9 @@ namespace DataAccess.Tests
             DataTable priced = stock.GetAccountedQtyLocWiseWithPriceRate("ItRefDet." + itemCondi, "ItRefDet.LocId", "", "", "2026-05-31", priceList).Tables[0];
             Assert.Equal(new[] { 5m, 6m }, priced.Select("", "BalQty").Select(r => (decimal)r["BalQty"]));
             Assert.Equal(new[] { 65m, 65m }, priced.Select().Select(r => (decimal)r["Rate"]));
+            Assert.Equal(new[] { 65m, 70m }, new[] { stock.GetPriceListRate(item, "2026-05-31", priceList), stock.GetPriceListRate(item, "2026-06-01", priceList) });
+            DataRow atLoc = stock.GetAccountedQtyLocWise("ItAll." + itemCondi, "ItAll.ItName", "2026-05-31").Tables[0].Rows[0];
+            Assert.Equal(new object[] { 11m, "#LOC1", name }, new[] { atLoc["BalQty"], atLoc["locid"], atLoc["ItName"] });
 
             TradeRepDB trade = new TradeRepDB();
             DataSet sold = trade.getBillDetItemCountByCondi(itemCondi);

@@ -289,6 +289,9 @@ namespace DataAccess.Tests
             Assert.Equal("", lines.Select("Dr = 50")[0]["RefNo"]);
             DataRow pendingRef = (DataRow)Assert.Single(acRefDB.getPendingAcRefList("AcRefMast.AcSubId = '" + party + "'").Tables[0].Rows);
             Assert.Equal(new object[] { "INV-9", 300m, "S-1", "Supplier" }, new[] { pendingRef["RefNo"], pendingRef["Bal"], pendingRef["Account"], pendingRef["Name"] });
+            DataTable sums = acRefDB.getPendingList("AcRefSum.AcSubId = '" + party + "'").Tables[0];
+            Assert.Equal(new object[] { 300m, "S-1", "Creditors" }, new[] { sums.Select("RefNo = 'INV-9'")[0]["Bal"], sums.Select("RefNo = 'INV-9'")[0]["SubAccount"], sums.Select("RefNo = 'INV-9'")[0]["Account"] });
+            Assert.Equal(-50m, sums.Select("RefNo IS NULL")[0]["Bal"]);
         }
 
         /// <summary>The bill and its lines of a bill type.</summary>
@@ -324,7 +327,8 @@ namespace DataAccess.Tests
         [Fact]
         public void CancelledDeletedAndAuthorisationListsNameTheMenuAndBillType()
         {
-            string menu = Unique("#MI"), type = Unique("#VT");
+            string menu = Unique("#MI"), type = Unique("#VT"), clerk = Unique("#AU");
+            InventoryTests.Exec("INSERT INTO AppUser (AppUserID, AppUserName, R, T) VALUES ('" + clerk + "', 'Clerk " + clerk + "', 0, 0)");
             DataBase db = new DataBase();
             using (IDbConnection cn = db.GetConnection())
             {
@@ -338,6 +342,7 @@ namespace DataAccess.Tests
                 ds.Tables["Billmast"].Rows[0]["VcTypeSubId"] = type;
                 ds.Tables["Billmast"].Rows[0]["mid"] = menu;
                 ds.Tables["LogMast"].Rows[0]["mid"] = menu;
+                ds.Tables["Billmast"].Rows[0]["uid"] = clerk;
                 Post(ds, EntryEnum.New);
             }
             string cId = cancelled.Tables["Billmast"].Rows[0]["BillmastId"].ToString(), dId = deleted.Tables["Billmast"].Rows[0]["BillmastId"].ToString();
@@ -355,6 +360,14 @@ namespace DataAccess.Tests
             Assert.Empty(cancelRuleDB.getCancelTranMastlst("CanceledBillMast.BillmastId = '" + dId + "'").Tables[0].Rows);
             Assert.Single(cancelRuleDB.getDeletedTranMastlst("DeletedBillMast.BillmastId = '" + dId + "'").Tables[0].Rows);
             Assert.Single(new AuthenticationLstDB().getAuthenMastlst("FactTableId = '" + cId + "'").Tables[0].Rows);
+
+            // The audit trail of the deleted bill, with its menu and user; the menus that have audit records.
+            BackLogDB backLogDB = new BackLogDB();
+            DataRow log = backLogDB.getBackLogLstByCondi("BackLog.FactId = '" + dId + "' AND BackLog.LogFlag = 1").Tables[0].Rows[0];
+            Assert.Equal(new object[] { "Delete", "Receipt", "Clerk " + clerk }, new[] { log["LogType"], log["MenuName"], log["AppUserName"] });
+            Assert.Equal(2, backLogDB.getBackLogLstByCondi("BackLog.FactId = '" + dId + "'").Tables[0].Rows.Count);   // the entry and the delete
+            Assert.Equal(4, backLogDB.getBackLogList().Tables[0].Select("FactId IN ('" + cId + "', '" + dId + "')").Length);
+            Assert.Single(backLogDB.getMenuItemListFromBacklog().Tables[0].Select("MenuItemID = '" + menu + "'"));
         }
 
         [Fact]

@@ -438,6 +438,7 @@ namespace SqlServerStandIn
                 case UnaryExpression u:
                     {
                         var x = Scalar(u.Expression, sc);
+                        if (u.UnaryExpressionType == UnaryExpressionType.Positive) return x;   // a no-op in SQL Server: value, type and column name stay
                         return new Expr((u.UnaryExpressionType == UnaryExpressionType.Negative ? "-" : u.UnaryExpressionType == UnaryExpressionType.BitwiseNot ? "~" : "+") + "(" + x.Sql + ")", x.Type);
                     }
                 case BinaryExpression b: return Arith(Scalar(b.FirstExpression, sc), b.BinaryExpressionType, Scalar(b.SecondExpression, sc));
