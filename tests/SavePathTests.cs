@@ -70,7 +70,24 @@ namespace DataAccess.Tests
                 string first = TranDB.getTranNo(db, t);
                 string second = TranDB.getTranNo();
                 Assert.True(string.CompareOrdinal(second, first) > 0);
-                t.Commit();
+
+                DataTable ids = new DataTable();
+                ids.Columns.Add("AcLockId");
+                ids.Rows.Add("#LK1");
+                ids.Rows.Add("#LK2");
+                ids.AcceptChanges();
+                ids.Rows[1].Delete();
+                string lockList = new TranDB().getLockIDList(ids, "AcLockId", EntryEnum.Edit);
+                Assert.Equal("'#LK1','#LK2'", lockList);
+                db.ExecuteNonQuery(t, CommandType.Text, "INSERT INTO AcLock (AcLockId) VALUES ('#LK1')");
+                TranDB.lockAcmast(db, t, lockList, "#ADMIN");
+                Assert.Equal("#ADMIN", db.ExecuteScalar(t, CommandType.Text, "SELECT AcLockUId FROM AcLock WHERE AcLockId = '#LK1'"));
+                TranDB.lockAcmast(db, t, lockList);
+                TranDB.lockItMast(db, t, lockList);
+                TranDB.lockConsItem(db, t, lockList);
+                TranDB.lockAnyMast(db, t, "PinMast", lockList);
+                TranDB.lockLocSecByPHID(db, t, "'#LOC1'");
+                t.Rollback();
             }
             ControlDB controlDB = new ControlDB();
             string id = controlDB.NewPrimaryId("TstKey");
