@@ -61,6 +61,40 @@ namespace DataAccess.Tests
         }
 
         [Fact]
+        public void AuditTrailIsBrowsedByMenuAndUserAndPurged()
+        {
+            string id = NewId(), user = "#U" + id, menu = "#M" + id, post = "Audit " + id;
+            AdminReportTests.Sql("INSERT INTO AppUser (AppUserID, AppUserName) VALUES ('" + user + "', 'Auditor " + id + "')");
+            AdminReportTests.Sql("INSERT INTO MenuItem (MenuItemID, MenuName) VALUES ('" + menu + "', 'PIN codes " + id + "')");
+            Settings.userInfo.userId = user;
+            PinMastDS ds = new PinMastDS();
+            string pinId = (string)AdminReportTests.AddRow(ds, PinMast.TABLE, PinMast.PINMASTID_FLD, TranDB.getTranNo(), "PinCode", "680001", "Post", post, "mid", menu)[PinMast.PINMASTID_FLD];
+            PinMastDB pinMastDB = new PinMastDB();
+            pinMastDB.post(ds, EntryEnum.New);
+            ds = new PinMastDS();
+            pinMastDB.fillByID(ds, pinId);
+            ds.Tables[PinMast.TABLE].Rows[0]["Post"] = post + " North";
+            pinMastDB.post(ds, EntryEnum.Modify);
+            ds = new PinMastDS();
+            pinMastDB.fillByID(ds, pinId);
+            ds.Tables[PinMast.TABLE].Rows[0]["R"] = 2;
+            pinMastDB.post(ds, EntryEnum.Delete);
+
+            BackLogDB backLogDB = new BackLogDB();
+            DataRow[] log = backLogDB.getBackLogLstByCondi("BackLog.FactId = '" + pinId + "'").Tables[0].Rows.Cast<DataRow>().ToArray();
+            Assert.Equal(new[] { "Delete", "Modification", "Modification" }, log.Select(r => (string)r["LogType"]).OrderBy(t => t));
+            Assert.All(log, r => Assert.Contains("PIN codes " + id, r.ItemArray));   // the menu's name (its column: "+MenuItem.MenuName")
+            Assert.All(log, r => Assert.Equal("Auditor " + id, r["AppUserName"]));
+            Assert.Contains(post + " North", (string)log.Single(r => 1.Equals(r["LogFlag"]))["xmlDs"]);   // the before-image of the delete
+            Assert.Equal(3, backLogDB.getBackLogList().Tables[0].Rows.Cast<DataRow>().Count(r => pinId.Equals(r["FactId"])));
+            Assert.Single(backLogDB.getMenuItemListFromBacklog().Tables[0].Rows.Cast<DataRow>(), r => menu.Equals(r["MenuItemID"]));
+            Assert.Null(backLogDB.getBackLogLstByCondi("NoSuchColumn = 1"));   // a bad condition comes back as null
+
+            new MaintenanceDB().cleanBackLog("FactId = '" + pinId + "' AND LogFlag = 1");
+            Assert.Equal(new[] { "Modification", "Modification" }, backLogDB.getBackLogLstByCondi("BackLog.FactId = '" + pinId + "'").Tables[0].Rows.Cast<DataRow>().Select(r => r["LogType"]));
+        }
+
+        [Fact]
         public void HealthAndSchedulersAreReported()
         {
             DALHelper helper = new DALHelper();
