@@ -58,6 +58,109 @@ namespace DataAccess.Tests
             maintenanceDB.rebuildAllTree();
             Assert.Equal(new[] { "1:" + id + "p", "2:" + id + "g" }, new DALHelper().excuteAnySqlCommandString("SELECT SlNo, AllParentId FROM AllList WHERE AllMastId = '" + id + "c' ORDER BY SlNo")
                 .Tables[0].Rows.Cast<DataRow>().Select(row => row[0] + ":" + row[1]));
+
+            // so is the account tree, for live accounts only, whatever AcList held before
+            foreach (string account in new[] { "g',''", "p','" + id + "g'", "c','" + id + "p'", "x','" + id + "p'" })
+                AdminReportTests.Sql("INSERT INTO AcMast (AcMastId, AcParentId, R) VALUES ('" + id + account + ", " + (account[0] == 'x' ? 5 : 0) + ")");
+            AdminReportTests.Sql("INSERT INTO AcList (AcListId, AcParentId, AcMastId, SlNo) VALUES ('" + id + "stale', '#OLD', '" + id + "c', 1)");
+            maintenanceDB.rebuildAcTree();
+            Assert.Equal(new[] { "1:" + id + "p", "2:" + id + "g" }, new DALHelper().excuteAnySqlCommandString("SELECT SlNo, AcParentId FROM AcList WHERE AcMastId = '" + id + "c' ORDER BY SlNo")
+                .Tables[0].Rows.Cast<DataRow>().Select(row => row[0] + ":" + row[1]));
+            Assert.Equal(0, Scalar("SELECT COUNT(*) FROM AcList WHERE AcMastId = '" + id + "x'"));
+        }
+
+        private static string BillId(VoucherDS ds)
+        {
+            return (string)ds.Tables["Billmast"].Rows[0]["BillmastId"];
+        }
+
+        [Fact]
+        public void RebuildsBringLinesAndStockBackInLineWithTheirBill()
+        {
+            string item = InventoryTests.NewItem(TransactionTests.Unique("Rivet"), TransactionTests.Unique("R")), stockOf = "ItMastId = '" + item + "'";
+            VoucherDS buy = TransactionTests.NewBill("#4", new DateTime(2026, 7, 1), TransactionTests.Unique("P"), 500m, item, 10, 50);
+            TransactionTests.Post(buy, EntryEnum.New);
+            VoucherDS sale = TransactionTests.NewBill("#3", new DateTime(2026, 7, 2), TransactionTests.Unique("P"), 280m, item, 4, 70);
+            TransactionTests.Post(sale, EntryEnum.New);
+
+            // the purchase gets a new date and amount on its header and accounting lines only
+            VoucherDS edit = TransactionTests.Fill(BillId(buy));
+            edit.Tables["Billmast"].Rows[0]["Dt"] = new DateTime(2026, 7, 5);
+            edit.Tables["Voucher"].Rows[0]["Dr"] = 600m;
+            edit.Tables["Voucher"].Rows[1]["Cr"] = 600m;
+            TransactionTests.Post(edit, EntryEnum.Modify);
+            // the sale is cancelled by a screen that cancels its accounting lines only
+            VoucherDS cancel = TransactionTests.Fill(BillId(sale));
+            cancel.Tables["Billmast"].Rows[0]["T"] = 1;
+            Assert.True(new CancelRuleDB().post(cancel, "Billmast", "BillmastId", "UPDATE Voucher SET T = 1 WHERE BillmastId = '" + BillId(sale) + "'"));
+
+            VoucherDB voucherDB = new VoucherDB();
+            ITStockDB itStock = new ITStockDB();
+            string totDr = "BillmastId = '" + BillId(buy) + "'", onNewDate = "SELECT COUNT(*) FROM Voucher WHERE BillmastId = '" + BillId(buy) + "' AND Dt = '2026-07-05' AND R = 0";
+            Assert.Equal(500m, voucherDB.getTotVouchers(totDr).Tables[0].Rows[0]["totdr"]);
+            Assert.Equal(6m, itStock.getCurrentItStock(stockOf));
+            Assert.Equal(0m, itStock.getItAcStock(stockOf + " AND Dt = '2026-07-05'"));
+            MaintenanceDB maintenanceDB = new MaintenanceDB();
+            maintenanceDB.rebuildVoucher();
+            Assert.Equal(600m, voucherDB.getTotVouchers(totDr).Tables[0].Rows[0]["totdr"]);
+            Assert.Equal(2, Scalar(onNewDate));
+            maintenanceDB.rebuildInventory();
+            Assert.Equal(10m, itStock.getCurrentItStock(stockOf));
+            Assert.Equal(10m, itStock.getItAcStock(stockOf + " AND Dt = '2026-07-05'"));
+
+            // a purchase deleted by its header alone leaves the books and the stock at the rebuilds
+            VoucherDS del = TransactionTests.Fill(BillId(buy));
+            del.Tables["Billmast"].Rows[0]["R"] = 5;
+            TransactionTests.Post(del, EntryEnum.Delete);
+            Assert.Equal(10m, itStock.getCurrentItStock(stockOf));
+            maintenanceDB.rebuildVoucher();
+            maintenanceDB.rebuildInventory();
+            Assert.Equal(0, voucherDB.getNumberOfAcTransactions(totDr));
+            Assert.Equal(0m, itStock.getCurrentItStock(stockOf));
+        }
+
+        [Fact]
+        public void CurrentStockFollowsTheLotsItemAndUnusedBatchesAreCleared()
+        {
+            string wrong = InventoryTests.NewItem(TransactionTests.Unique("Washer"), TransactionTests.Unique("W")), right = InventoryTests.NewItem(TransactionTests.Unique("Washer"), TransactionTests.Unique("W"));
+            VoucherDS buy = TransactionTests.NewBill("#4", new DateTime(2026, 7, 1), TransactionTests.Unique("P"), 500m, wrong, 10, 50);
+            TransactionTests.Post(buy, EntryEnum.New);
+            TransactionTests.Post(TransactionTests.NewBill("#3", new DateTime(2026, 7, 2), TransactionTests.Unique("P"), 280m, wrong, 4, 70), EntryEnum.New);
+            // the item of the purchase is corrected on the purchase; the sale made from its lot still names the old one
+            VoucherDS edit = TransactionTests.Fill(BillId(buy));
+            foreach (string table in new[] { "ItRefMast", "BillDet", "ItRefDet" })
+                edit.Tables[table].Rows[0]["ItMastId"] = right;
+            TransactionTests.Post(edit, EntryEnum.Modify);
+            ITStockDB itStock = new ITStockDB();
+            Assert.Equal(-4m, itStock.getCurrentItStock("ItMastId = '" + wrong + "'"));
+            new MaintenanceDB().resetCurItem();
+            Assert.Equal(0m, itStock.getCurrentItStock("ItMastId = '" + wrong + "'"));
+            Assert.Equal(6m, itStock.getCurrentItStock("ItMastId = '" + right + "'"));
+
+            // lots of a batch item that no movement uses are cleared; a used lot and a plain item's lot stay
+            AdminReportTests.Sql("UPDATE ItMast SET IsBatch = 1 WHERE ItMastId = '" + right + "'");
+            VoucherDS unused = TransactionTests.NewBill("#4", new DateTime(2026, 7, 3), TransactionTests.Unique("P"), 100m, right, 2, 50, wrong, 2, 50);
+            foreach (DataRow row in unused.Tables["ItRefDet"].Select())
+                row.Delete();
+            TransactionTests.Post(unused, EntryEnum.New);
+            string lots = "SELECT COUNT(*) FROM ItRefMast WHERE ItMastId IN ('" + right + "', '" + wrong + "')";
+            Assert.Equal(3, Scalar(lots));
+            new MaintenanceDB().clearUnUsedBatch();
+            Assert.Equal(2, Scalar(lots));
+            Assert.Equal(0, Scalar("SELECT COUNT(*) FROM ItRefMast WHERE ItMastId = '" + right + "' AND BillmastId = '" + BillId(unused) + "'"));
+        }
+
+        [Fact]
+        public void RepairMovesTheCountersPastTheIdsInUse()
+        {
+            PinMastDS ds = new PinMastDS();
+            DataRow row = AdminReportTests.AddRow(ds, PinMast.TABLE, PinMast.PINMASTID_FLD, TranDB.getTranNo(), "PinCode", "680002", "Post", "Repair " + NewId());
+            new PinMastDB().post(ds, EntryEnum.New);
+            // a restore brings back an older Control
+            AdminReportTests.Sql("UPDATE Control SET LastNo = 0 WHERE ControlID IN ('PinMast', 'TNO')");
+            new MaintenanceDB().repaireDB();
+            Assert.True(string.CompareOrdinal(new ControlDB().NewPrimaryId(PinMast.TABLE), (string)Scalar("SELECT MAX(PinMastId) FROM PinMast")) > 0);
+            Assert.True(string.CompareOrdinal(TranDB.getTranNo(), (string)row["TNo"]) > 0);
         }
 
         [Fact]

@@ -16,7 +16,7 @@ namespace DataAccess.Tests
         }
 
         /// <summary>A new stock item as the re-order screen posts it (InvDALHelperDB.postOrder).</summary>
-        private static string NewItem(string name, string code)
+        internal static string NewItem(string name, string code)
         {
             DataSet ds = new DataSet();
             DataTable table = DataSetSchemaFor(ds);
