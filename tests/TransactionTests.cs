@@ -199,6 +199,14 @@ namespace DataAccess.Tests
             DataRow sum = new FinalAcDB().GetProvisionEntry("2026-07-01", "2026-09-30", "#LOC1", "#ALL", 1).Tables[0].Select("BalsheetAcMastID = '#PROV'")[0];
             Assert.Equal(150m, Convert.ToDecimal(sum["Dr"]));
 
+            // A second provision given the first one's number by hand is refused.
+            ProvTrDS dup = new ProvTrDS();
+            DataRow dm = Add(dup, "ProvTrMast", "NoMastId", mast["NoMastId"], "NoEntryType", 1, "BillNo", "RC1", "Dt", new DateTime(2026, 10, 31), "VcTypeId", "#401", "SecId", "#SEC1");
+            dm["TNo"] = TranDB.getTranNo();
+            Assert.Equal("Duplicate Number", Assert.Throws<DALException>(() => provTranDB.post(dup, EntryEnum.New)).InnerException.Message);
+            dm["BillNo"] = "RC2";
+            Assert.True(provTranDB.post(dup, EntryEnum.New));
+
             // A provision of type #403 is a journal bill: BillMast is its fact table.
             ProvTrDS journal = new ProvTrDS();
             DataRow jm = Add(journal, "ProvTrMast", "VcTypeId", "#403", "Dt", new DateTime(2026, 9, 30));
@@ -235,6 +243,18 @@ namespace DataAccess.Tests
             Assert.Equal("Entered twice", why["Reason"]);
             Assert.Equal("Duplicate entry", why["CancelRuleName"]);
             Assert.Equal(2, Scalar("SELECT COUNT(*) FROM DACompany_P.dbo.BackLog WHERE FactId = '" + id + "'"));
+
+            // Cancelling the bill that closed an account (VoFormType 1) opens the account again.
+            string account = Unique("#AC");
+            VoucherDS closing = NewBill("#2", new DateTime(2026, 6, 6), account, 20m);
+            string closingId = closing.Tables["Billmast"].Rows[0]["BillmastId"].ToString();
+            closing.Tables["Billmast"].Rows[0]["VoFormType"] = 1;
+            Post(closing, EntryEnum.New);
+            InventoryTests.Exec("INSERT INTO AcMast (AcMastId, Account, Name, Type, IsClosed, BillmastId, R, T) VALUES ('" + account + "', 'SB-9', 'Closed', 3, 1, '" + closingId + "', 0, 0)");
+            VoucherDS reopen = Fill(closingId);
+            reopen.Tables["Billmast"].Rows[0]["T"] = 1;
+            Assert.True(new CancelRuleDB().post(reopen, "Billmast", "BillmastId", "UPDATE Voucher SET T = 1 WHERE BillmastId = '" + closingId + "'"));
+            Assert.Equal(0, Scalar("SELECT COUNT(*) FROM AcMast WHERE AcMastId = '" + account + "' AND (IsClosed <> 0 OR BillmastId IS NOT NULL)"));
         }
 
         [Fact]
