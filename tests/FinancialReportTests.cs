@@ -262,6 +262,16 @@ namespace DataAccess.Tests
             Assert.Equal(1020m, Sum(byBill, "CR"));
             DataTable days = accountDB.getDayWiseTranbalList("2026-04-01", "2026-04-30", Loc, books.Sec, "AcMastId = '" + books.Cash + "'").Tables[0];
             Assert.Equal(new[] { 500m, -120m }, days.Rows.Cast<DataRow>().Select(r => (decimal)r["AMOUNT"]).ToArray());
+
+            // Goods notes, listed as bills are: a bill condition and order are turned to the goods note's.
+            string goods = Unique("#GM"), goodsNo = Unique("G");
+            Run("INSERT INTO GoodsMast (GoodsMastId, BillNo, NoMastId, Dt, VcTypeSubId, AcMastId, AcSubId, Remark, TotAmt, SecId, LocId, R, T) VALUES ('" + goods + "', '"
+                + goodsNo + "', '" + books.Series + "', '2026-04-15', '" + books.BillType + "', '" + books.Debtors + "', '" + books.Sub + "', 'Goods in', 250, '" + books.Sec + "', '" + Loc + "', 0, 0)");
+            Run("INSERT INTO GoodsAdd (GoodsAddId, GoodsMastId, Name, R, T) VALUES ('" + goods + "A', '" + goods + "', 'Ravi', 0, 0)");
+            DataRow note = new InvDALHelperDB().getVchWiseDailyTransaction("2026-04-01", "2026-04-30", Loc, books.Sec, "Billmast.BillNo = '" + goodsNo + "'", "Billmast.Dt").Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { 250m, "Goods in", "De-Ravi", "BK", "Books section" },
+                new[] { note["CR"], note["Narration"], note["PARTICULARS"], note["Abrv"], note["SecName"] });
+            Assert.Empty(new InvDALHelperDB().getVchWiseDailyTransaction("2026-04-16", "2026-04-30", Loc, books.Sec, "Billmast.BillNo = '" + goodsNo + "'", "Billmast.Dt").Tables[0].Rows);
         }
 
         [Fact]
