@@ -334,7 +334,7 @@ namespace SqlServerStandIn
                 case double d: s = Math.Abs(d) >= 1e15 || (d != 0 && Math.Abs(d) < 1e-4) ? d.ToString("0.#####e+0", Inv) : ((decimal)d).ToString(Inv); break;
                 case float f: s = ((decimal)f).ToString(Inv); break;
                 case decimal m: s = m.ToString(Inv); break;
-                case DateTime dt: s = dt.ToString("MMM dd yyyy  h:mmtt", Inv).Replace(" 0", "  "); break;
+                case DateTime dt: s = dt.ToString("MMM dd yyyy hh:mmtt", Inv).Replace(" 0", "  "); break;
                 case bool b: s = b ? "1" : "0"; break;
                 case byte[] bytes: s = "0x" + BitConverter.ToString(bytes).Replace("-", ""); break;
                 case Guid g: s = g.ToString().ToUpperInvariant(); break;
@@ -394,7 +394,7 @@ namespace SqlServerStandIn
                 case 21: case 121: case 25: return d.ToString("yyyy-MM-dd HH:mm:ss.fff", Inv);
                 case 23: return d.ToString("yyyy-MM-dd", Inv);
                 case 126: case 127: return d.ToString(d.Millisecond == 0 ? "yyyy-MM-ddTHH:mm:ss" : "yyyy-MM-ddTHH:mm:ss.fff", Inv);
-                case 9: case 109: return d.ToString("MMM dd yyyy  h:mm:ss:ffftt", Inv).Replace(" 0", "  ");
+                case 9: case 109: return d.ToString("MMM dd yyyy hh:mm:ss:ffftt", Inv).Replace(" 0", "  ");
                 case 13: case 113: return d.ToString("dd MMM yyyy HH:mm:ss:fff", Inv);
                 case 14: case 114: return d.ToString("HH:mm:ss:fff", Inv);
                 default: return ToText(d);
