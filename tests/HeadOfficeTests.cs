@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Common;
 using Xunit;
 
@@ -122,10 +123,9 @@ namespace DataAccess.Tests
         {
             string id = PostInBranch();
             string backLogId = (string)Execute("DACompany_P", "SELECT FactTableId FROM DataPForHO WHERE IsSync = 0 AND TNo = (SELECT TNo FROM DACompany.dbo.PinMast WHERE PinMastId = '" + id + "')");
-            while (vpn.getDataPForHOandUpdate())
-            {
-            }
+            new DataBase().sendDataPForHO(); // every queued row, one after another
             Assert.Equal(1, Execute("DACompany_P", "SELECT IsSync FROM DataPForHO WHERE FactTableId = '" + backLogId + "'"));
+            Assert.Equal(0, Execute("DACompany_P", "SELECT COUNT(*) FROM DataPForHO WHERE IsSync = 0"));
             Assert.Equal(1, Execute("DAHeadOffice_P", "SELECT COUNT(*) FROM BackLog WHERE BackLogId = '" + backLogId + "'"));
         }
 
@@ -140,6 +140,14 @@ namespace DataAccess.Tests
             Assert.Equal("Head Office", vpn.getServerDataSet("DataAccess.LocDB", "getLocSecListByCondi", ref condition).Tables[0].Rows[0]["Name"]);
             Assert.Equal(DateTime.Now.Date, DateTime.Parse(vpn.getHOServerDt()).Date);
             Assert.Equal(string.Empty, vpn.checkBranch(DateTime.Now));
+
+            // a master posted on the head office and read back from it
+            string id = "PRC" + DateTime.Now.Ticks;
+            Assert.Equal("True", vpn.saveToBusiness("DataAccess.PinMastDB", "post", new object[] { NewPin(id), EntryEnum.New }));
+            object[] fill = { new PinMastDS(), id };
+            vpn.fillServerData("DataAccess.PinMastDB", "fillByID", ref fill);
+            Assert.Equal("Post " + id, ((DataSet)fill[0]).Tables[PinMast.TABLE].Rows[0][PinMast.POST_FLD]);
+            Assert.Null(Execute("DACompany", "SELECT Post FROM PinMast WHERE PinMastId = '" + id + "'"));
         }
 
         /// <summary>Job 83: data that the head office holds for a branch reaches it and is marked as sent.</summary>
@@ -156,10 +164,38 @@ namespace DataAccess.Tests
             data.ReadXml(new MemoryStream((byte[])queued.Rows[0]["ByteData"]), XmlReadMode.ReadSchema);
             Assert.True(vpn.MergeDistData(data));
             Assert.Equal("Post " + id, Execute("DACompany", "SELECT Post FROM PinMast WHERE PinMastId = '" + id + "'"));
+            DataSet again = new DataSet(); // the same row received again, changed
+            again.ReadXml(new MemoryStream((byte[])queued.Rows[0]["ByteData"]), XmlReadMode.ReadSchema);
+            again.Tables[PinMast.TABLE].Rows[0][PinMast.POST_FLD] = "Moved " + id;
+            Assert.True(new DataBase().MergeMasterData(again));
+            Assert.Equal("Moved " + id, Execute("DACompany", "SELECT Post FROM PinMast WHERE PinMastId = '" + id + "'"));
             object[] sent = { queued.Rows[0]["DataForBRDetID"] };
             Assert.True(vpn.fillServerDataWithStatus("DataAccess.VPN_HelperDB", "setSyncStatusById", ref sent));
             query = new object[] { notify, "#LOC1" };
             Assert.Equal(0, vpn.getServerDataSet("DataAccess.VPN_HelperDB", "getDistDataForBR", ref query).Tables[0].Rows.Count);
+            Assert.Contains("[Updatefailure]", Assert.Throws<DALException>(() => vpn.updateDataForBR(new DataForBrDS())).Message); // not prepared
+        }
+
+        /// <summary>Job 83: a distribution that the branch queued for the head office goes on by its id and is marked as sent (2).</summary>
+        [Fact]
+        public void QueuedDistributionIsSentOnByItsId()
+        {
+            string id = "PBQ" + DateTime.Now.Ticks, notify = "N" + id;
+            Settings.companyInfo.IsVPNUpdate = true;
+            DataSet dist = vpn.prepareDsForDataForBR(NewPin(id), PinMast.TABLE, PinMast.PINMASTID_FLD, notify);
+            string distId = dist.Tables["DataForBR"].Rows[0]["DataForBrId"].ToString();
+            DataBase db = new DataBase();
+            using (IDbConnection cn = db.GetConnection())
+            {
+                IDbTransaction tran = cn.BeginTransaction();
+                db.UpdateDataForHO(dist, EntryEnum.Create, tran, "DataForBR", "DataForBrId");
+                tran.Commit();
+            }
+            Assert.True(vpn.getDistDSByFactIdAndSendForBr("DataForBR", distId));
+            Assert.Equal(2, Execute("DACompany", "SELECT IsSync FROM DataForHO WHERE FactTableId = '" + distId + "'"));
+            object[] query = { notify, "#LOC1" };
+            Assert.Equal(1, vpn.getServerDataSet("DataAccess.VPN_HelperDB", "getDistDataForBR", ref query).Tables[0].Rows.Count);
+            Assert.False(vpn.getDistDSByFactIdAndSendForBr("DataForBR", distId));
         }
 
         /// <summary>Job 84: the branch's queue lists what is pending and what was sent.</summary>
@@ -172,6 +208,46 @@ namespace DataAccess.Tests
             SendAll();
             Assert.Equal(0, vpn.getDataForHo("IsSync = 0 AND FactTableId = '" + id + "'").Tables[0].Rows.Count);
             Assert.Equal(1, vpn.getDataForHo("IsSync = 1 AND FactTableId = '" + id + "'").Tables[0].Rows.Count);
+            // the last push is this branch's sync date
+            Assert.Equal(Execute("DACompany", "SELECT EDT FROM DataForHO WHERE FactTableId = '" + id + "'"), DateTime.Parse(new DALHelper().getLastSyncDate("SyncMastId = '#FORBRANCH'")));
+
+            // rows sent more than 15 days ago are cleared; newer ones, and those sent to branches (2), stay
+            foreach (string row in new[] { "'O1" + id + "', 1, -20", "'O2" + id + "', 1, -3", "'O3" + id + "', 2, -20" })
+                Execute("DACompany", "INSERT INTO DataForHO (DataForHoId, IsSync, CDT, R, T) SELECT " + row.Substring(0, row.LastIndexOf(',')) + ", DATEADD(day, " + row.Substring(row.LastIndexOf(',') + 1) + ", GETDATE()), 0, 0");
+            new DataForHoDB().deleteSyncDataForHO();
+            Assert.Equal(2, Execute("DACompany", "SELECT COUNT(*) FROM DataForHO WHERE DataForHoId IN ('O1" + id + "', 'O2" + id + "', 'O3" + id + "')"));
+            Assert.Null(Execute("DACompany", "SELECT IsSync FROM DataForHO WHERE DataForHoId = 'O1" + id + "'"));
+        }
+
+        /// <summary>Job 84: the status of each location's synchronisation, of the head-office link and of the data received.</summary>
+        [Fact]
+        public void SyncStatusLookUps()
+        {
+            string id = "S" + DateTime.Now.Ticks;
+            foreach (string db in new[] { "DACompany", "DACompany_P" })
+            {
+                string table = db == "DACompany" ? "SyncMast" : "PhSyncMast";
+                Execute(db, "INSERT INTO " + table + " (" + table + "Id, LocId, fDt, TDt, IsViaVPN, R, T) VALUES ('A" + id + "', '#LOC1', '2026-04-01', '2026-04-30 09:05', 0, 0, 0), "
+                    + "('B" + id + "', '#LOC1', '2026-05-01', '2026-05-31 18:30', 1, 0, 0)");
+            }
+            // the latest period of each location
+            DataTable main = new IntegStatusDB().getIntegrationStatusByCondi("SyncMast.SyncMastId LIKE '%" + id + "'").Tables[0];
+            Assert.Equal(new object[] { "#LOC1", "Head Office", "May 31 2026  6:30PM", 1 }, new[] { "LocId", "Name", "ToDate", "ViaVPN" }.Select(c => main.Rows.Cast<DataRow>().Single()[c]).ToArray());
+            DataTable p = new IntegStatusDB().getIntegrationStatus_P_ByCondi("PhSyncMast.PhSyncMastId LIKE '%" + id + "'").Tables[0];
+            Assert.Equal(new object[] { "Head Office", "May 31 2026  6:30PM" }, new[] { "Name", "ToDate" }.Select(c => p.Rows.Cast<DataRow>().Single()[c]).ToArray());
+
+            string loc = "L" + id;
+            Execute("DACompany", "INSERT INTO VpnSync (VpnSyncId, PhId, BranchPhID, LastBrCDt, IsDataP, R, T) VALUES ('V" + id + "', '" + loc + "', '02', '2026-05-31', 0, 0, 0)");
+            Assert.Equal("Photo DB", new IntegStatusDB().getVpnSyncStatusByLocId(loc).Tables[0].Rows[0]["DatabaseType"]);
+
+            Execute("DACompany", "INSERT INTO DataFromHO (DataFromHoId, DataSetType, R, T) VALUES ('F" + id + "', 'Rates', 0, 0)");
+            vpn.updateLastDateById("F" + id, "2026-06-01 10:00");
+            Assert.Equal(new DateTime(2026, 6, 1, 10, 0, 0), DateTime.Parse(vpn.getLastDateById("F" + id)));
+            Assert.Equal("Rates", vpn.getDataFromHo("DataFromHoId = 'F" + id + "'").Tables[0].Rows[0]["Particulars"]);
+
+            Execute("DACompany", "IF NOT EXISTS (SELECT * FROM ConfigMast WHERE ConfigMastId = '#CM763') INSERT INTO ConfigMast (ConfigMastID, ConfigName, ValueType, R, T) VALUES ('#CM763', 'Data send path', 'C', 0, 0)");
+            Assert.True(DALHelper.updateDataSendFilePath("/data/send/" + id + "'s"));
+            Assert.Equal("/data/send/" + id + "'s", DALHelper.getDataSendFilePath());
         }
 
         [Fact]

@@ -281,6 +281,8 @@ CREATE TABLE SyncMast (
     LocId varchar(50) NULL,
     fDt datetime NULL,
     TDt datetime NULL,
+    LastBackupDt datetime NULL,
+    IsViaVPN int NULL DEFAULT 0,
     R int NOT NULL DEFAULT 0,
     T int NOT NULL DEFAULT 0,
     EDT datetime NULL
