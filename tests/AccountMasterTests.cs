@@ -99,6 +99,7 @@ namespace DataAccess.Tests
             Assert.Single(accountDB.getByParetId(grp).Tables[0].Rows);
 
             Assert.Contains(accountDB.getAcTopTree().Tables[0].Rows.Cast<DataRow>(), r => r["AcMastId"].ToString() == grp && r["acparentid"] == DBNull.Value);
+            Assert.Equal("#ROOT", accountDB.getAcTree().Tables[0].Select("AcMastId = '" + grp + "'")[0]["AcParentId"]);
             Assert.Single(accountDB.populateSerial().Tables[0].Select("AcMastId = '" + id + "' AND AccountPfix = 'CA'"));
 
 
@@ -218,6 +219,7 @@ namespace DataAccess.Tests
             Assert.Equal(0, Count("SELECT COUNT(*) FROM AcList WHERE AcMastId = '" + ledger + "' AND AcParentId = '" + top + "'"));
             Assert.Equal(new[] { ledger }, ToIds(groupDB.getChildGroupTreeList(mid, new DataBase(), null, "1=1")));
             Assert.Single(groupDB.getGroupListByCondi("AccountGrp.AcMastId = '" + mid + "'").Tables[0].Rows);
+            Assert.Equal(new[] { mid }, groupDB.getGroupList().Tables[0].Select("acmastid IN ('" + mid + "', '" + ledger + "')").Select(r => r[0]));
             Assert.Contains(groupDB.getAcSuperList().Tables[0].Rows.Cast<DataRow>(), r => r["AcSuperID"].ToString() == top);
         }
 
@@ -239,6 +241,8 @@ namespace DataAccess.Tests
             AddLog(mask, maskId, "NoMask");
             Assert.True(noMaskDB.post(mask, EntryEnum.New));
             Assert.Equal(5, nomastDB.getNoWidthByNoMaskID(maskId));
+            Assert.Equal(5, nomastDB.getNoMaskList().Tables[0].Select("NoMaskId = '" + maskId + "'")[0]["NoWidth"]);
+            Assert.Single(noMaskDB.getNoMaskList().Tables[0].Select("NoMaskId = '" + maskId + "'"));
 
             string series = NewSeries("LS", "FD");
             NomastDS ds = new NomastDS();
@@ -266,6 +270,18 @@ namespace DataAccess.Tests
             SubAccountDS sub = SubAccount(head, series, Uniq("Asha"));
             Assert.True(new SubAccountDB().post(sub, EntryEnum.New));
             Assert.Equal("FD00001", sub.Tables["AcMast"].Rows[0]["Account"]);
+        }
+
+        /// <summary>A document or master row with the columns that the numbering methods read and write.</summary>
+        private static DataRow Doc(string series, int entryType, object vcno, string pfix = "", string sfix = "")
+        {
+            DataTable t = new DataTable("Doc");
+            foreach (string c in "LocId SecId NoMastId Pfix Sfix Pzero No".Split(' '))
+                t.Columns.Add(c);
+            t.Columns.Add("NoEntryType", typeof(int));
+            t.Columns.Add("Vcno", typeof(int));
+            t.Columns.Add("Dt", typeof(DateTime));
+            return t.Rows.Add("#LOC1", "#SEC1", series, pfix, sfix, null, null, entryType, vcno, new DateTime(2026, 5, 1));
         }
 
         [Fact]
@@ -313,8 +329,41 @@ namespace DataAccess.Tests
                 Assert.False(nomastDB.validateDuplicateTransactionManualNumber(again, again.Table, "Account", "AcOpenDt", tran, db));
                 again["Account"] = "C6";
                 Assert.True(nomastDB.validateDuplicateTransactionManualNumber(again, again.Table, "Account", "AcOpenDt", tran, db));
+                // an account keeps its own number when edited; another account under the head may not take it
+                DataRow m77 = manual.Tables["AcMast"].Rows[0], copy = SubAccount(head, bySec, Uniq("Copy"), vcno: 77, entryType: 1, pfix: "M").Tables["AcMast"].Rows[0];
+                copy["Account"] = "M77";
+                Assert.True(nomastDB.validateDuplicateAccountNumber(m77, EntryEnum.Modify, tran, db));
+                Assert.False(nomastDB.validateDuplicateAccountNumber(copy, EntryEnum.Modify, tran, db));
                 tran.Rollback();
             }
+
+            // documents: the series' next number, the number as entered, and the next number whatever the entry type;
+            // other masters: the next number, or as entered (1 when none is given)
+            string bills = NewSeries("LS", "INV"), orgs = NewSeries("LS", "OR");
+            DataRow auto = Doc(bills, 0, 0), typed = Doc(bills, 1, 9, "M", "/A"), forced = Doc(bills, 1, 9, "M"), org = Doc(orgs, 0, 0), orgTyped = Doc(orgs, 1, null, "X");
+            // party numbers: a district-and-taluk series counts each taluk on its own
+            string parties = NewSeries("DT", ""), members = NewSeries("LS", "PA");
+            Number[] partyNos = new Number[4];
+            using (IDbConnection cn = db.GetConnection())
+            {
+                IDbTransaction tran = cn.BeginTransaction();
+                nomastDB.createNewTransactionNumber(auto, "No", "Dt", tran, db);
+                nomastDB.createNewTransactionNumber(typed, "No", "Dt", tran, db);
+                nomastDB.createNewTransactionAutoNumberOnly(forced, bills, "No", "Dt", tran, db);
+                nomastDB.createNewCommonAccountNumber(org, tran, db, "No", null);
+                nomastDB.createNewCommonAccountNumber(orgTyped, tran, db, "No", null);
+                partyNos[0] = nomastDB.newPartyNo(parties, "#LOC1", "#SEC1", "D1", "T1", "HO", "HO", "TVM", "NDD", tran, db);
+                partyNos[1] = nomastDB.newPartyNo(parties, "#LOC1", "#SEC1", "D1", "T1", "HO", "HO", "TVM", "NDD", tran, db);
+                partyNos[2] = nomastDB.newPartyNo(parties, "#LOC1", "#SEC1", "D1", "T2", "HO", "HO", "TVM", "KTM", tran, db);
+                partyNos[3] = nomastDB.newPartyNo(members, "#LOC1", "#SEC1", null, null, "HO", "HO", "", "", tran, db);
+                tran.Commit();
+            }
+            Assert.Equal(new object[] { "INV1", "M9/A", "INV2", "OR1", "X1" }, new[] { auto, typed, forced, org, orgTyped }.Select(r => r["No"]).ToArray());
+            Assert.Equal(2, forced["Vcno"]);
+            Assert.Equal(new[] { "TVMNDD1", "TVMNDD2", "TVMKTM1", "PA1" }, partyNos.Select(n => n.no).ToArray());
+            // an id from the series: the customer, the series' abbreviation and the prefixed number
+            string ids = NewSeries("LS", "ID");
+            Assert.Equal("_" + nomastDB.getNoPfixByID(ids) + "^HOHOID1", nomastDB.newId(ids, "#LOC1", "#SEC1", "HO", "HO"));
 
             // an unknown series, and a series without a configuration
             DALException invalid = Assert.Throws<DALException>(() => nomastDB.getNoConfig("#NOSUCH", new DateTime(2026, 5, 1), "#LOC1", "#SEC1"));

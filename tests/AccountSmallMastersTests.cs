@@ -133,6 +133,9 @@ namespace DataAccess.Tests
             DataSet bySuper = new DataSet();
             new ElementAcDB().fillByAcSuperIDList(bySuper, "'" + grp + "'");
             Assert.Single(bySuper.Tables["ElementAc"].Rows);
+            // the elements by their order, highest first, and the element accounts with the element's name
+            Assert.Equal(new object[] { discount, freight }, elementDB.getElementList("ElementId IN ('" + freight + "', '" + discount + "')").Tables[0].Rows.Cast<DataRow>().Select(r => r["ElementID"]));
+            Assert.Equal("Freight", new ElementAcDB().getElementList().Tables[0].Select("VoAcMAstID = '" + freightAc + "'")[0]["ELEMENTNAME"]);
         }
 
         [Fact]

@@ -77,6 +77,11 @@ namespace DataAccess.Tests
             ds.Tables["ConfigMast"].Rows[0]["R"] = 2;
             configMastDB.post(ds, EntryEnum.Delete);
             Assert.Empty(configMastDB.getConfigMastListByCondi(condi, "ConfigName").Tables[0].Rows);
+
+            // the yes/no pick-list of the editor, by its code
+            Sql("IF NOT EXISTS (SELECT * FROM PLCodeMast WHERE PLEntityId = '#YESNO') INSERT INTO PLCodeMast (PLCodeMastId, PLCodeName, PLEntityId, IntCode, Type, R, T) "
+                + "VALUES ('#YESNO1', 'YES', '#YESNO', 1, 2, 0, 0), ('#YESNO0', 'NO', '#YESNO', 0, 2, 0, 0)");
+            Assert.Equal(new[] { "NO", "YES" }, Column(configMastDB.getYesNo(), "PLCodeName"));
         }
 
         [Fact]

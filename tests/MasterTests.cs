@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Common;
 using Xunit;
 
@@ -101,6 +102,8 @@ namespace DataAccess.Tests
             Assert.Equal(1, new AllmastDB().getAllListByParentID(group).Tables[0].Rows.Count);
             Assert.Equal(id, new AllmastDB().getListByCondi("Allmast.EntityId = '" + entity + "'").Tables[0].Rows[0]["AllMastId"]);
             Assert.Equal(1, new AllmastGroupDB().getByParentID(group).Tables[0].Rows.Count);
+            Assert.Equal(1, Count(new AllmastGroupDB().getAllGroupList(0), "AllMastId", sub));
+            Assert.Equal(0, Count(new AllmastGroupDB().getAllGroupList(0), "AllMastId", id));
 
             ds.Tables["Allmast"].Rows[0]["Name"] = name + "X";
             new AllmastDB().post(ds, EntryEnum.Modify);
@@ -221,6 +224,13 @@ namespace DataAccess.Tests
             Assert.Equal(name, new PLCodeMastDB().getPlCodeNameByID(id));
             Assert.Single(new PLCodeMastDB().getSaluteByPLGrpCode("PLCodeMast.PLCodeName = '" + name + "' ").Tables[0].Rows);
             Assert.Single(new PLCodeMastDB().getPLCodeList("PLCodeName = '" + name + "'", "StrCode").Tables[0].Rows);
+            // a pick-list itself (type 1) is listed apart from its codes
+            string entity = Unique("#PL");
+            PlCodeMastDS list = NewPlCode(Unique("Titles"), entity, "T");
+            list.Tables["Plcodemast"].Rows[0]["Type"] = 1;
+            new PLCodeMastDB().post(list, EntryEnum.Insert);
+            new PLCodeMastDB().post(NewPlCode(Unique("Dr"), entity, "D"), EntryEnum.Insert);
+            Assert.Equal(list.Tables["Plcodemast"].Rows[0]["PlcodemastId"], new PLCodeMastDB().getPLEntityList("PLEntityId = '" + entity + "'").Tables[0].Rows.Cast<DataRow>().Single()["PLCodeMastId"]);
 
             Assert.Contains("DUPLICATE NAME", Assert.ThrowsAny<Exception>(() => new PLCodeMastDB().post(NewPlCode(name, "#SALUTE", "X"), EntryEnum.Insert)).Message);
             Assert.Contains("DUPLICATE NAME", Assert.ThrowsAny<Exception>(() => new PLCodeMastDB().post(NewPlCode(name, "#SALUTE", "X"), EntryEnum.New)).Message);

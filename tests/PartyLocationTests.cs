@@ -129,6 +129,11 @@ namespace DataAccess.Tests
             Assert.Equal("000000000000", new CompanyDB().getSendTno());
             Assert.Equal("000000000000", new CompanyDB().getLastSendTNo(string.Empty));
             Assert.Single(new CompanyDB().getCompanyListByCondi("CompanyId = '#COMPANY'").Tables[0].Rows);
+            new CompanyDB().updateSoftwareID("DA'1");
+            string app, customer;
+            new CompanyDB().setAppCustID(out app, out customer);
+            Run("UPDATE Company SET SoftwareId = NULL");
+            Assert.Equal("DA'1", app);
 
             Assert.True(new CompanyDB().post());
             Assert.True(new CompanyDB().post());
