@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Linq;
 using Common;
 using Common.Model;
@@ -92,6 +93,7 @@ namespace DataAccess.Tests
             Assert.Equal(id, accountDB.getByAccount(name));
             Assert.True(accountDB.isHasSubAc(id));
             Assert.False(accountDB.isLinkSub(id));
+            Assert.False(accountDB.isBillToBill(id));
             Assert.Equal(1, accountDB.balSheet(id));
             // the ancestry: the group, then #ROOT above it
             Assert.Equal(1, Count("SELECT COUNT(*) FROM AcList WHERE AcMastId = '" + id + "' AND AcParentId = '" + grp + "' AND SlNo = 1"));
@@ -210,7 +212,13 @@ namespace DataAccess.Tests
             DataRow row = ds.Tables["AcMast"].Rows[0];
             row["BalSheet"] = 2;
             row["AcParentId"] = other;
+            Settings.companyInfo.IsVPNUpdate = true; // a branch: what the edit changes below the group goes to the head office too
             Assert.True(groupDB.post(ds, EntryEnum.Modified));
+            Settings.companyInfo.IsVPNUpdate = false;
+            DataSet queued = new DataSet();
+            using (IDbConnection cn = db.GetConnection())
+                queued.ReadXml(new MemoryStream((byte[])db.ExecuteScalar(cn, CommandType.Text, "SELECT TOP 1 ByteData FROM DataForHO WHERE FactTable = 'AcMast' ORDER BY SeqNo DESC")), XmlReadMode.ReadSchema);
+            Assert.Equal(2, Convert.ToInt32(queued.Tables["AcMast"].Select("AcMastId = '" + ledger + "'")[0]["BalSheet"]));
 
             Assert.Equal(2, new AccountDB().balSheet(ledger));
             Assert.Equal(other, groupDB.getParentById(mid));
@@ -341,26 +349,30 @@ namespace DataAccess.Tests
             // other masters: the next number, or as entered (1 when none is given)
             string bills = NewSeries("LS", "INV"), orgs = NewSeries("LS", "OR");
             DataRow auto = Doc(bills, 0, 0), typed = Doc(bills, 1, 9, "M", "/A"), forced = Doc(bills, 1, 9, "M"), org = Doc(orgs, 0, 0), orgTyped = Doc(orgs, 1, null, "X");
-            // party numbers: a district-and-taluk series counts each taluk on its own
-            string parties = NewSeries("DT", ""), members = NewSeries("LS", "PA");
-            Number[] partyNos = new Number[4];
+            // party numbers: a district-and-taluk series counts each taluk on its own;
+            // reference numbers of a series with branch prefixes start with the location's and section's
+            string parties = NewSeries("DT", ""), members = NewSeries("LS", "PA"), refs = NewSeries("LS", "RF"), payOrgs = NewSeries("LS", "PO");
+            Number[] nos = new Number[6];
             using (IDbConnection cn = db.GetConnection())
             {
+                db.ExecuteNonQuery(cn, CommandType.Text, "UPDATE NoMast SET BrPrefixType = 1 WHERE NoMastId = '" + refs + "'");
                 IDbTransaction tran = cn.BeginTransaction();
                 nomastDB.createNewTransactionNumber(auto, "No", "Dt", tran, db);
                 nomastDB.createNewTransactionNumber(typed, "No", "Dt", tran, db);
                 nomastDB.createNewTransactionAutoNumberOnly(forced, bills, "No", "Dt", tran, db);
                 nomastDB.createNewCommonAccountNumber(org, tran, db, "No", null);
                 nomastDB.createNewCommonAccountNumber(orgTyped, tran, db, "No", null);
-                partyNos[0] = nomastDB.newPartyNo(parties, "#LOC1", "#SEC1", "D1", "T1", "HO", "HO", "TVM", "NDD", tran, db);
-                partyNos[1] = nomastDB.newPartyNo(parties, "#LOC1", "#SEC1", "D1", "T1", "HO", "HO", "TVM", "NDD", tran, db);
-                partyNos[2] = nomastDB.newPartyNo(parties, "#LOC1", "#SEC1", "D1", "T2", "HO", "HO", "TVM", "KTM", tran, db);
-                partyNos[3] = nomastDB.newPartyNo(members, "#LOC1", "#SEC1", null, null, "HO", "HO", "", "", tran, db);
+                nos[0] = nomastDB.newPartyNo(parties, "#LOC1", "#SEC1", "D1", "T1", "HO", "HO", "TVM", "NDD", tran, db);
+                nos[1] = nomastDB.newPartyNo(parties, "#LOC1", "#SEC1", "D1", "T1", "HO", "HO", "TVM", "NDD", tran, db);
+                nos[2] = nomastDB.newPartyNo(parties, "#LOC1", "#SEC1", "D1", "T2", "HO", "HO", "TVM", "KTM", tran, db);
+                nos[3] = nomastDB.newPartyNo(members, "#LOC1", "#SEC1", null, null, "HO", "HO", "", "", tran, db);
+                nos[4] = nomastDB.newRefNo(refs, "#LOC1", "#SEC1", "HO", "HO", new DateTime(2026, 5, 1), tran, db);
+                nos[5] = nomastDB.newPayOrgNo(payOrgs, "#LOC1", "#SEC1", "HO", "HO", tran, db);
                 tran.Commit();
             }
             Assert.Equal(new object[] { "INV1", "M9/A", "INV2", "OR1", "X1" }, new[] { auto, typed, forced, org, orgTyped }.Select(r => r["No"]).ToArray());
             Assert.Equal(2, forced["Vcno"]);
-            Assert.Equal(new[] { "TVMNDD1", "TVMNDD2", "TVMKTM1", "PA1" }, partyNos.Select(n => n.no).ToArray());
+            Assert.Equal(new[] { "TVMNDD1", "TVMNDD2", "TVMKTM1", "PA1", "HOHORF1", "PO1" }, nos.Select(n => n.no).ToArray());
             // an id from the series: the customer, the series' abbreviation and the prefixed number
             string ids = NewSeries("LS", "ID");
             Assert.Equal("_" + nomastDB.getNoPfixByID(ids) + "^HOHOID1", nomastDB.newId(ids, "#LOC1", "#SEC1", "HO", "HO"));

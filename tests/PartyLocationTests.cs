@@ -154,6 +154,7 @@ namespace DataAccess.Tests
             row["IsExtention"] = 0;
             row["YearStartDt"] = new DateTime(2031, 4, 1);
             row["YearEndDt"] = new DateTime(2032, 3, 31);
+            row["BookBeginDT"] = new DateTime(2031, 4, 1);
             row["EDT"] = DateTime.Now;
             new LocDB().post(ds, EntryEnum.New);
             return id;
@@ -173,6 +174,7 @@ namespace DataAccess.Tests
             Assert.Equal("#LOC1", new LocDB().getHoLocID());
             Assert.Equal(pfix + "-Branch " + pfix, new LocDB().getLocations("LocSecId = '" + id + "'").Tables[0].Rows[0]["Name"]);
             Assert.Equal(new DateTime(2032, 3, 31), DateTime.Parse(new LocDB().getYearEndDate(id)));
+            Assert.Equal(new DateTime(2031, 4, 1), DateTime.Parse(new LocDB().getBookBeginingDateByLocID(id)));
 
             LocDS ds = new LocDS();
             new LocDB().fillByID(ds, id);
