@@ -219,6 +219,32 @@ namespace DataAccess.Tests
             Assert.Null(Execute("DACompany", "SELECT IsSync FROM DataForHO WHERE DataForHoId = 'O1" + id + "'"));
         }
 
+        /// <summary>Jobs 83-84, the head office's side: what it holds for branches is listed per location and cleared a week after all have it.</summary>
+        [Fact]
+        public void DataForBranchesIsListedPerLocationAndClearedOnceSent()
+        {
+            string id = "PBL" + DateTime.Now.Ticks, notify = "N" + id;
+            DataSet dist = vpn.prepareDsForDataForBR(NewPin(id), PinMast.TABLE, PinMast.PINMASTID_FLD, notify);
+            Assert.True(vpn.updateDataForBR(dist)); // kept as the head office keeps it
+            string brId = dist.Tables["DataForBR"].Rows[0]["DataForBrId"].ToString();
+            Assert.True(vpn.isDataSyncToHo(notify, id));
+            Assert.Single(vpn.getDistDataForBRByCondi("DataForBR.NotifyId = '" + notify + "'", "#LOC1").Tables[0].Rows);
+            DataTable list = vpn.getDataForBRList(notify, id).Tables[0];
+            Assert.Equal("No", list.Select("DistLocId = '#LOC1'")[0]["IsSync"]);
+            foreach (DataRow row in list.Rows)
+                vpn.setSyncStatusById(row["DataForBRDetID"].ToString());
+            Assert.Equal("Yes", vpn.getDataForBRList(notify, id).Tables[0].Select("DistLocId = '#LOC1'")[0]["IsSync"]);
+            Assert.Empty(vpn.getDistDataForBRByCondi("DataForBR.NotifyId = '" + notify + "'", "#LOC1").Tables[0].Rows);
+
+            new DataForHoDB().deleteSyncDataForBR();
+            Assert.True(vpn.isDataSyncToHo(notify, id)); // not yet a week old
+            Execute("DACompany", "UPDATE DataForBRDet SET EDt = DATEADD(day, -8, GETDATE()) WHERE DataForBrId = '" + brId + "'; "
+                + "UPDATE DataForBR SET CDT = DATEADD(day, -8, GETDATE()) WHERE DataForBrId = '" + brId + "'");
+            new DataForHoDB().deleteSyncDataForBR();
+            Assert.False(vpn.isDataSyncToHo(notify, id));
+            Assert.Equal(0, Execute("DACompany", "SELECT COUNT(*) FROM DataForBRDet WHERE DataForBrId = '" + brId + "'"));
+        }
+
         /// <summary>Job 84: the status of each location's synchronisation, of the head-office link and of the data received.</summary>
         [Fact]
         public void SyncStatusLookUps()
