@@ -18,7 +18,7 @@ namespace DataAccess.Tests
             {
                 db.ExecuteNonQuery(cn, CommandType.Text,
                     "IF OBJECT_ID('TstItem') IS NULL CREATE TABLE TstItem (TstItemId varchar(50) NOT NULL PRIMARY KEY, Name nvarchar(100) NULL, " +
-                    "Qty int NULL, Amt decimal(18, 2) NULL, Dt datetime NULL, PhId varchar(20) NULL, EDT datetime NULL, TNo varchar(30) NULL, R int NOT NULL DEFAULT 0)");
+                    "Qty int NULL, Amt decimal(18, 2) NULL, Dt datetime NULL, PhId varchar(20) NULL, EDT datetime NULL, TNo varchar(30) NULL, R int NOT NULL DEFAULT 0, BID varchar(50) NULL)");
             }
         }
 
@@ -74,7 +74,7 @@ namespace DataAccess.Tests
         {
             DataSet ds = new DataSet();
             using (IDbConnection cn = db.GetConnection())
-                db.FillDataset(cn, CommandType.Text, "SELECT TstItemId, Name, Qty, PhId, EDT, TNo, R FROM TstItem WHERE TstItemId = '" + id + "'", ds, new[] { "TstItem" });
+                db.FillDataset(cn, CommandType.Text, "SELECT TstItemId, Name, Qty, PhId, EDT, TNo, R, BID FROM TstItem WHERE TstItemId = '" + id + "'", ds, new[] { "TstItem" });
             ds.Tables[0].PrimaryKey = new[] { ds.Tables[0].Columns[0] };
             return ds;
         }
@@ -98,7 +98,7 @@ namespace DataAccess.Tests
         {
             string id = NewId();
             DataSet ds = Load(id);
-            ds.Tables[0].Rows.Add(id, "Nut", 3, null, null, "000000000001", 0);
+            ds.Tables[0].Rows.Add(id, "Nut", 3, null, null, "000000000001", 0, null);
             Post(ds, EntryEnum.Create);
 
             ds = Load(id);
@@ -119,7 +119,7 @@ namespace DataAccess.Tests
         {
             string id = NewId();
             DataSet ds = Load(id);
-            ds.Tables[0].Rows.Add(id, "Washer", 1, null, null, "000000000001", 0);
+            ds.Tables[0].Rows.Add(id, "Washer", 1, null, null, "000000000001", 0, null);
             Post(ds, EntryEnum.Create);
 
             DataSet mine = Load(id), theirs = Load(id);
@@ -129,6 +129,28 @@ namespace DataAccess.Tests
             DALException error = Assert.Throws<DALException>(() => Post(mine, EntryEnum.Modify));
             Assert.IsType<DBConcurrencyException>(error.InnerException);
             Assert.Equal(2, Load(id).Tables[0].Rows[0]["Qty"]);
+        }
+
+        [Fact]
+        public void ProposedChangeIsWrittenAsACopyAwaitingApproval()
+        {
+            string id = NewId();
+            DataSet ds = Load(id);
+            ds.Tables[0].Rows.Add(id, "Rivet", 1, null, null, "000000000001", 0, null);
+            Post(ds, EntryEnum.Create);
+
+            ds = Load(id);
+            ds.Tables[0].Rows[0]["Qty"] = 9;
+            db.prepareDsForUpdation(ds, "TstItem", EntryEnum.Modify);
+            db.postanyway(ds, EntryEnum.Modify);
+            DataSet copy = new DataSet();
+            using (IDbConnection cn = db.GetConnection())
+                db.FillDataset(cn, CommandType.Text, "SELECT TstItemId, Qty, R FROM TstItem WHERE BID = '" + id + "'", copy, new[] { "TstItem" });
+            DataRow proposal = copy.Tables[0].Rows[0];
+            Assert.NotEqual(id, proposal["TstItemId"]);
+            Assert.Equal(9, proposal["Qty"]);
+            Assert.Equal(11, proposal["R"]);
+            Assert.Equal(1, Load(id).Tables[0].Rows[0]["Qty"]);
         }
     }
 }

@@ -90,6 +90,9 @@ namespace DataAccess.Tests
                 t.Rollback();
             }
             ControlDB controlDB = new ControlDB();
+            controlDB.recreateControl();
+            Assert.Equal(1, Scalar("SELECT COUNT(*) FROM Control WHERE ControlID = 'LogMast'"));
+            Assert.Equal("", controlDB.getTblPrefix("TNO"));
             string id = controlDB.NewPrimaryId("TstKey");
             Assert.StartsWith("TSTK", id);
             Assert.NotEqual(id, controlDB.NewPrimaryId("TstKey"));
