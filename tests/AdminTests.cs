@@ -6,6 +6,7 @@ using System.Linq;
 using Common;
 using DataAccess.RDBMS;
 using Xunit;
+using static DataAccess.Tests.StandIn;
 
 namespace DataAccess.Tests
 {
@@ -16,11 +17,6 @@ namespace DataAccess.Tests
         public AdminTests(StandIn standIn)
         {
             StandIn.LogIn();
-        }
-
-        private static object Scalar(string sql)
-        {
-            return new DALHelper().excuteAnySqlCommandString(sql).Tables[0].Rows[0][0];
         }
 
         private static string NewId()

@@ -93,7 +93,7 @@ namespace DataAccess.Tests
                 foreach (DataTable table in ds.Tables)
                     foreach (DataRow row in table.Select())
                         if (row.RowState == DataRowState.Added) table.Rows.Remove(row); else row["R"] = 5;
-                Post(ds, EntryEnum.Delete);
+                TransactionTests.Post(ds, EntryEnum.Delete);
                 DataSet ywise = new FinalAcDB().getYwiseEmptyDS();
                 Add(ywise, "ywise", "ywiseId", Id("Ywise"), "AcMastId", PL, "Dt", new DateTime(2026, 3, 31), "Dr", 0m, "Cr", 200m, "SecId", Sec);
                 Assert.True(new FinalAcDB().post(ywise, EntryEnum.New));
@@ -155,20 +155,8 @@ namespace DataAccess.Tests
                 Add(ds, "Narration", "NarrationId", Id("Narration"), "BillmastId", id, "Narration", "Books");
                 Add(ds, "BillExtra", "BillExtraId", Id("BillExtra"), "BillmastId", id, "DayBeginDt", dt);
                 Add(ds, LogMast.TABLE, "LogMastId", Id("LogMast"), "FactTableId", id, "FactTblName", "Billmast");
-                Post(ds, EntryEnum.New);
+                TransactionTests.Post(ds, EntryEnum.New);
                 return id;
-            }
-
-            private static void Post(VoucherDS ds, EntryEnum entry)
-            {
-                DataBase db = new DataBase();
-                db.prepareDsForUpdation(ds, "Billmast", entry);
-                using (IDbConnection cn = db.GetConnection())
-                {
-                    IDbTransaction tran = cn.BeginTransaction(IsolationLevel.ReadCommitted);
-                    new VoucherDB().post(ds, entry, tran, db);
-                    tran.Commit();
-                }
             }
         }
 

@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using Common;
 using Xunit;
+using static DataAccess.Tests.StandIn;
 
 namespace DataAccess.Tests
 {
@@ -44,13 +45,6 @@ namespace DataAccess.Tests
                 ds.Tables[LogMast.TABLE].Rows.Add(log);
             }
             return row;
-        }
-
-        internal static object Scalar(string sql)
-        {
-            DataBase db = new DataBase();
-            using (IDbConnection cn = db.GetConnection())
-                return db.ExecuteScalar(cn, CommandType.Text, sql);
         }
 
         internal static void Run(string sql)

@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using Common;
 using Xunit;
+using static DataAccess.Tests.StandIn;
 using static DataAccess.Tests.MasterTests;
 
 namespace DataAccess.Tests

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using Common;
 using Xunit;
+using static DataAccess.Tests.StandIn;
 
 namespace DataAccess.Tests
 {
@@ -37,13 +38,6 @@ namespace DataAccess.Tests
             PinMastDS ds = new PinMastDS();
             pinMastDB.fillByID(ds, id);
             return ds;
-        }
-
-        private static object Scalar(string sql)
-        {
-            DataBase db = new DataBase();
-            using (IDbConnection cn = db.GetConnection())
-                return db.ExecuteScalar(cn, CommandType.Text, sql);
         }
 
         [Fact]

@@ -71,6 +71,14 @@ namespace DataAccess.Tests
             Common.Settings.userInfo.userId = "#ADMIN";
         }
 
+        /// <summary>The first value of a query's first row.</summary>
+        public static object Scalar(string sql)
+        {
+            DataAccess.DataBase db = new DataAccess.DataBase();
+            using (System.Data.IDbConnection cn = db.GetConnection())
+                return db.ExecuteScalar(cn, System.Data.CommandType.Text, sql);
+        }
+
         public void Dispose()
         {
             try

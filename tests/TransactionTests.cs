@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using Common;
 using Xunit;
+using static DataAccess.Tests.StandIn;
 
 namespace DataAccess.Tests
 {
@@ -96,13 +97,6 @@ namespace DataAccess.Tests
                     if (table.Rows[i].RowState == DataRowState.Added)
                         table.Rows.RemoveAt(i);   // the blank row that fillByID adds to an empty table
             return ds;
-        }
-
-        internal static object Scalar(string sql)
-        {
-            DataBase db = new DataBase();
-            using (IDbConnection cn = db.GetConnection())
-                return db.ExecuteScalar(cn, CommandType.Text, sql);
         }
 
         [Fact]
