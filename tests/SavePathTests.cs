@@ -112,6 +112,16 @@ namespace DataAccess.Tests
             DataSet ds = helper.excuteAnySqlCommandString("SELECT SupportTeamId FROM Company WHERE CompanyId = '#COMPANY'");
             Assert.Equal("TEAM7", ds.Tables[0].Rows[0][0]);
             Assert.Equal("#COMPANY", DALHelper.getNextDisplayId("SELECT TOP 1 CompanyId FROM Company ORDER BY CompanyId"));
+
+            SubOrgNoHelperDB orgNo = new SubOrgNoHelperDB();
+            ds = orgNo.getIdAndNameByNoOrName("Company", "SELECT CompanyId, CompanyName FROM Company", "CompanyId", "CompanyName", null);
+            Assert.Equal("#COMPANY", ds.Tables[0].Rows[0]["CompanyId"]);
+            string noOrName;
+            orgNo.getListByOrgNoOrName("Comp", "SELECT CompanyId FROM Company WHERE R = 0", "CompanyId", "CompanyName", out noOrName);
+            Assert.Equal("CompanyName", noOrName);
+            Assert.Equal("TEAM7", new TableReportDB().getRecordByTableName("Company", "CompanyId = '#COMPANY'", "CompanyId", "SupportTeamId").Tables[0].Rows[0][0]);
+            Assert.Equal(1, new UserDB().getFingerMastListBySqlCommand("SELECT COUNT(*) FROM BackLog", true).Tables[0].Rows.Count);
+            Assert.False(new UserDB().updateHomeLocSecID("UPDATE NoSuchTable SET X = 1"));
         }
 
         [Fact]
