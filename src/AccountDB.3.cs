@@ -44,9 +44,8 @@ namespace DataAccess
             int dayBookConfig = (int)configMastDB.getConfigNByID("#CM547", strUserID);
 
             LocDB locDB = new LocDB();
-            // isCore is looked up with locId even when it is "#ALL". Only a result of 1 selects
-            // DayBookViewCore; any other value reads DayBookView.
-            int isCore = locDB.getIsCore(locId);
+            // Only a result of 1 selects DayBookViewCore; any other value, and "#ALL", reads DayBookView.
+            int isCore = locId == "#ALL" ? 0 : locDB.getIsCore(locId);
 
             // Every CASE in this select either blanks a detail column or keeps it, so that
             // collapsed rows share the same values and GROUP BY merges them into one summary line.

@@ -212,9 +212,9 @@ namespace DataAccess.Tests
             DataRow row = ds.Tables["AcMast"].Rows[0];
             row["BalSheet"] = 2;
             row["AcParentId"] = other;
-            Settings.companyInfo.IsVPNUpdate = true; // a branch: what the edit changes below the group goes to the head office too
+            HeadOfficeTests.LogInAsBranch(); // what the edit changes below the group goes to the head office too
             Assert.True(groupDB.post(ds, EntryEnum.Modified));
-            Settings.companyInfo.IsVPNUpdate = false;
+            StandIn.LogIn();
             DataSet queued = new DataSet();
             using (IDbConnection cn = db.GetConnection())
                 queued.ReadXml(new MemoryStream((byte[])db.ExecuteScalar(cn, CommandType.Text, "SELECT TOP 1 ByteData FROM DataForHO WHERE FactTable = 'AcMast' ORDER BY SeqNo DESC")), XmlReadMode.ReadSchema);

@@ -79,8 +79,6 @@ namespace DataAccess.Tests
             Assert.Empty(configMastDB.getConfigMastListByCondi(condi, "ConfigName").Tables[0].Rows);
 
             // the yes/no pick-list of the editor, by its code
-            Sql("IF NOT EXISTS (SELECT * FROM PLCodeMast WHERE PLEntityId = '#YESNO') INSERT INTO PLCodeMast (PLCodeMastId, PLCodeName, PLEntityId, IntCode, Type, R, T) "
-                + "VALUES ('#YESNO1', 'YES', '#YESNO', 1, 2, 0, 0), ('#YESNO0', 'NO', '#YESNO', 0, 2, 0, 0)");
             Assert.Equal(new[] { "NO", "YES" }, Column(configMastDB.getYesNo(), "PLCodeName"));
         }
 
@@ -144,11 +142,11 @@ namespace DataAccess.Tests
             Assert.Equal(new[] { setting }, Column(ds, "ConfigMastID"));
             userConfigDB.fillUserConfigByID(ds, setting);
             Add(ds, "UserConfig", "UserConfigId", U("UC"), "ConfigMastID", setting, "AppUserID", userId, "ValueType", "N", "NumValue", 2m);
-            userConfigDB.post(ds, EntryEnum.Create, "#LOC1", "01", "#ADMIN");
+            userConfigDB.post(ds, EntryEnum.Create, "#LOC1", "#LOC1", "#ADMIN");
             Assert.Equal(2m, userConfigDB.getUserConfigByConfigMastID(setting).Tables[0].Rows[0]["NumValue"]);
 
             ds.Tables["UserConfig"].Rows[0]["NumValue"] = 3m;
-            userConfigDB.post(ds, EntryEnum.Modify, "#LOC1", "01", "#ADMIN");
+            userConfigDB.post(ds, EntryEnum.Modify, "#LOC1", "#LOC1", "#ADMIN");
             Assert.Equal(3, new ConfigMastDB().getConfigNByID(setting, userId));
             DataSet filled = new DataSet();
             userConfigDB.fillConfigMastALL(filled, "ConfigMast.ParentId = '" + parent + "'");
@@ -242,6 +240,13 @@ namespace DataAccess.Tests
             Assert.Equal(5, configMastDB.getConfigNByParameter(setting, null, null, null, null, "#LOC2", null, null));
             Sql("INSERT INTO ConfigMastForBranch (ConfigMastForBranchId, ConfigMastID, NumValue, LocId, R, T) VALUES (@p0, @p1, 13, '#LOC2', 0, 0)", U("CB"), setting);
             Assert.Equal(13, configMastDB.getConfigNByParameter(setting, null, null, null, null, "#LOC2", null, null));
+            // the user's own value before the value of the user's rule set
+            string member = U("US"), rules = U("RS");
+            Sql("INSERT INTO AppUser (AppUserID, AppUserName, RuleSetID, R, T) VALUES (@p0, @p0, @p1, 0, 0)", member, rules);
+            Value(setting, 2, "RuleSetID", rules);
+            Value(setting, 4, "AppUserID", member);
+            Assert.Equal(4, configMastDB.getConfigNByID(setting, member));
+            Assert.Equal(4, configMastDB.getConfigNByParameter(setting, member, null, null, null, "#LOC2", null, null));
         }
     }
 }

@@ -103,7 +103,7 @@ namespace DataAccess.Tests
 
             ds = Load(id);
             Assert.Equal("Nut", ds.Tables[0].Rows[0]["Name"]);
-            Assert.Equal("01", ds.Tables[0].Rows[0]["PhId"]);
+            Assert.Equal("#LOC1", ds.Tables[0].Rows[0]["PhId"]);
             ds.Tables[0].Rows[0]["Qty"] = 4;
             Post(ds, EntryEnum.Modify);
             Assert.Equal(4, Load(id).Tables[0].Rows[0]["Qty"]);

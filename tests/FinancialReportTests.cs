@@ -67,6 +67,7 @@ namespace DataAccess.Tests
                 LocDS sec = new LocDS();
                 Add(sec, "locSec", "LocSecId", Sec, "Name", "Books section", "BrPfix", "BK", "AcActId", "#HOAC", "IsLoc", 0, "IsSec", 1, "IsCore", 1,
                     "YearStartDt", new DateTime(2026, 4, 1), "YearEndDt", new DateTime(2027, 3, 31), "EDT", DateTime.Now, "TNo", TranDB.getTranNo());
+                Add(sec, "LocSecK", "LocSecKId", Sec + "K", "LocSecId", Sec, "Lang", string.Empty, "NameK", "Books K");
                 Add(sec, "LogMast", "LogMastId", Id("LogMast"), "FactTableId", Sec, "FactTblName", "LocSec");
                 new LocDB().post(sec, EntryEnum.New);
                 Group = Account(Unique("Books "), 1, "#ROOT", 1, null);
@@ -218,6 +219,8 @@ namespace DataAccess.Tests
             Assert.Equal(400m, Sum(book, "AJDR"));
             Assert.Equal(400m, Sum(book, "AJCR"));
             Assert.Equal(0, book.Tables[0].Select("ACMASTID = '" + books.Cash + "'").Length);
+            // all locations: DayBookView
+            Assert.Equal(500m, Sum(accountDB.getDayBook("2026-04-01", "2026-04-30", "#ALL", books.Sec, null, Settings.userInfo.userId), "CR"));
             DataSet multi = accountDB.getMultiColumnDayBook("2026-04-01", "2026-04-30", Loc, books.Sec, null, null);
             Assert.Equal(new[] { 500m, 120m, 100m, 0m, 420m, 900m },
                 new[] { "CDR", "CCR", "BDR", "BCR", "ODR", "OCR" }.Select(c => Sum(multi, c)).ToArray());
@@ -378,6 +381,7 @@ namespace DataAccess.Tests
             Assert.Equal(200m, (decimal)carried.Rows.Cast<DataRow>().Single()["Cr"]);
             Assert.Equal(carried.Rows[0]["ywiseId"], finalAcDB.getProfitNextYearByDtLoc("2026-03-31", Loc));
             Assert.Equal(200m, finalAcDB.opNetProfitAtYearStart(YearStart, "#ALL", books.Sec, YearStart));
+            Assert.Equal(0m, finalAcDB.opNetProfitAtYearStart(YearStart, Loc, books.Sec, YearStart)); // the books of #LOC1 begin this year
             Assert.Equal(new DateTime(2026, 4, 1), DateTime.Parse(finalAcDB.getYearstartDt("2026-06-01")));
             Assert.True(int.Parse(finalAcDB.getTopFinYr()) >= 2027);
             Assert.Contains(Loc, new CompanyDB().getPLTransfer().Tables[0].Rows.Cast<DataRow>().Select(r => r["LocSecId"].ToString()));
@@ -489,11 +493,9 @@ namespace DataAccess.Tests
         [Fact]
         public void LocationAndSectionWiseBalancesListTheLocationsWithASecondLanguageName()
         {
-            Run("INSERT INTO LocSecK (LocSecKId, LocSecId, Lang, NameK, R, T) VALUES ('" + Unique("LK") + "', '" + Loc + "', 'KN', 'HO K', 0, 0)");
-            Run("INSERT INTO LocSecK (LocSecKId, LocSecId, Lang, NameK, R, T) VALUES ('" + Unique("LK") + "', '" + books.Sec + "', 'KN', 'Books K', 0, 0)");
             AccountDB accountDB = new AccountDB();
             DataRow loc = Row(accountDB.getLocWiseBalance(books.Cash, "2026-04-30", books.Sec).Tables[0], Loc, "LocSecId");
-            Assert.Equal(new object[] { 1580m, "HO K" }, new[] { "CLBAL", "LocNameK" }.Select(c => loc[c]).ToArray());
+            Assert.Equal(new object[] { 1580m, "Head Office" }, new[] { "CLBAL", "LocNameK" }.Select(c => loc[c]).ToArray());
             DataTable bySec = accountDB.getSecWiseBalance(books.Cash, YearStart, "2026-04-30", Loc, null).Tables[0];
             Assert.Equal(1580m, (decimal)Row(bySec, books.Sec, "LocSecId")["clBAL"]);
             Assert.Equal(0m, (decimal)Row(bySec, Loc, "LocSecId")["clBAL"]);

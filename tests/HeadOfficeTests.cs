@@ -45,6 +45,16 @@ namespace DataAccess.Tests
     {
         private readonly VPN_HelperDB vpn = new VPN_HelperDB();
 
+        /// <summary>A branch of the company, posted once: the active head of the branch's own database.</summary>
+        private static readonly Lazy<string> branch = new Lazy<string>(() => PartyLocationTests.PostLocation("BRHO", "#BRDIV"));
+
+        /// <summary>What the front end sets in a branch: its location as ActivePHID, and its data sent to the head office.</summary>
+        internal static void LogInAsBranch()
+        {
+            Settings.companyInfo.ActivePHID = branch.Value;
+            Settings.companyInfo.IsVPNUpdate = true;
+        }
+
         public HeadOfficeTests(StandIn standIn, HeadOfficeHost host)
         {
             StandIn.LogIn();
@@ -87,7 +97,7 @@ namespace DataAccess.Tests
         private static string PostInBranch()
         {
             string id = "PHO" + DateTime.Now.Ticks;
-            Settings.companyInfo.IsVPNUpdate = true;
+            LogInAsBranch();
             new PinMastDB().post(NewPin(id), EntryEnum.New);
             return id;
         }
@@ -154,10 +164,10 @@ namespace DataAccess.Tests
         [Fact]
         public void HeadOfficeServesDataForBranches()
         {
-            string id = "PBR" + DateTime.Now.Ticks, notify = "N" + id;
+            string id = "PBR" + DateTime.Now.Ticks, notify = "N" + id, to = branch.Value;
             DataSet dist = vpn.prepareDsForDataForBR(NewPin(id), PinMast.TABLE, PinMast.PINMASTID_FLD, notify);
             Assert.True(vpn.sendDataForBR(dist));
-            object[] query = { notify, "#LOC1" };
+            object[] query = { notify, to };
             DataTable queued = vpn.getServerDataSet("DataAccess.VPN_HelperDB", "getDistDataForBR", ref query).Tables[0];
             Assert.Equal(1, queued.Rows.Count);
             DataSet data = new DataSet();
@@ -171,7 +181,7 @@ namespace DataAccess.Tests
             Assert.Equal("Moved " + id, Execute("DACompany", "SELECT Post FROM PinMast WHERE PinMastId = '" + id + "'"));
             object[] sent = { queued.Rows[0]["DataForBRDetID"] };
             Assert.True(vpn.fillServerDataWithStatus("DataAccess.VPN_HelperDB", "setSyncStatusById", ref sent));
-            query = new object[] { notify, "#LOC1" };
+            query = new object[] { notify, to };
             Assert.Equal(0, vpn.getServerDataSet("DataAccess.VPN_HelperDB", "getDistDataForBR", ref query).Tables[0].Rows.Count);
             Assert.Contains("[Updatefailure]", Assert.Throws<DALException>(() => vpn.updateDataForBR(new DataForBrDS())).Message); // not prepared
         }
@@ -181,7 +191,7 @@ namespace DataAccess.Tests
         public void QueuedDistributionIsSentOnByItsId()
         {
             string id = "PBQ" + DateTime.Now.Ticks, notify = "N" + id;
-            Settings.companyInfo.IsVPNUpdate = true;
+            LogInAsBranch();
             DataSet dist = vpn.prepareDsForDataForBR(NewPin(id), PinMast.TABLE, PinMast.PINMASTID_FLD, notify);
             string distId = dist.Tables["DataForBR"].Rows[0]["DataForBrId"].ToString();
             DataBase db = new DataBase();
@@ -223,18 +233,18 @@ namespace DataAccess.Tests
         [Fact]
         public void DataForBranchesIsListedPerLocationAndClearedOnceSent()
         {
-            string id = "PBL" + DateTime.Now.Ticks, notify = "N" + id;
+            string id = "PBL" + DateTime.Now.Ticks, notify = "N" + id, to = branch.Value;
             DataSet dist = vpn.prepareDsForDataForBR(NewPin(id), PinMast.TABLE, PinMast.PINMASTID_FLD, notify);
             Assert.True(vpn.updateDataForBR(dist)); // kept as the head office keeps it
             string brId = dist.Tables["DataForBR"].Rows[0]["DataForBrId"].ToString();
             Assert.True(vpn.isDataSyncToHo(notify, id));
-            Assert.Single(vpn.getDistDataForBRByCondi("DataForBR.NotifyId = '" + notify + "'", "#LOC1").Tables[0].Rows);
+            Assert.Single(vpn.getDistDataForBRByCondi("DataForBR.NotifyId = '" + notify + "'", to).Tables[0].Rows);
             DataTable list = vpn.getDataForBRList(notify, id).Tables[0];
-            Assert.Equal("No", list.Select("DistLocId = '#LOC1'")[0]["IsSync"]);
+            Assert.Equal("No", list.Select("DistLocId = '" + to + "'")[0]["IsSync"]);
             foreach (DataRow row in list.Rows)
                 vpn.setSyncStatusById(row["DataForBRDetID"].ToString());
-            Assert.Equal("Yes", vpn.getDataForBRList(notify, id).Tables[0].Select("DistLocId = '#LOC1'")[0]["IsSync"]);
-            Assert.Empty(vpn.getDistDataForBRByCondi("DataForBR.NotifyId = '" + notify + "'", "#LOC1").Tables[0].Rows);
+            Assert.Equal("Yes", vpn.getDataForBRList(notify, id).Tables[0].Select("DistLocId = '" + to + "'")[0]["IsSync"]);
+            Assert.Empty(vpn.getDistDataForBRByCondi("DataForBR.NotifyId = '" + notify + "'", to).Tables[0].Rows);
 
             new DataForHoDB().deleteSyncDataForBR();
             Assert.True(vpn.isDataSyncToHo(notify, id)); // not yet a week old
@@ -271,7 +281,6 @@ namespace DataAccess.Tests
             Assert.Equal(new DateTime(2026, 6, 1, 10, 0, 0), DateTime.Parse(vpn.getLastDateById("F" + id)));
             Assert.Equal("Rates", vpn.getDataFromHo("DataFromHoId = 'F" + id + "'").Tables[0].Rows[0]["Particulars"]);
 
-            Execute("DACompany", "IF NOT EXISTS (SELECT * FROM ConfigMast WHERE ConfigMastId = '#CM763') INSERT INTO ConfigMast (ConfigMastID, ConfigName, ValueType, R, T) VALUES ('#CM763', 'Data send path', 'C', 0, 0)");
             Assert.True(DALHelper.updateDataSendFilePath("/data/send/" + id + "'s"));
             Assert.Equal("/data/send/" + id + "'s", DALHelper.getDataSendFilePath());
         }

@@ -123,10 +123,10 @@ namespace DataAccess.Tests
             new CompanyDB().fillByID(ds, "#COMPANY");
             string name = Unique("Co-op Bank ");
             ds.Tables["Company"].Rows[0]["CompanyName"] = name;
-            ds.Tables["Company"].Rows[0]["EDT"] = DateTime.Now;
             new CompanyDB().post(ds, EntryEnum.Modify);
             Assert.Equal(name, new CompanyDB().getCompanyInfo().Tables[0].Rows[0]["CompanyName"]);
-            Assert.Equal("01", new CompanyDB().getActivePhID());
+            Assert.Equal("#LOC1", new CompanyDB().getActivePhID());
+            Assert.Equal(new[] { "1.0", "1" }, new[] { new CompanyDB().getMajorVer("1=1"), new CompanyDB().getScriptVer("1=1") });
             Assert.Equal("000000000000", new CompanyDB().getSendTno());
             Assert.Equal("000000000000", new CompanyDB().getLastSendTNo(string.Empty));
             Assert.Single(new CompanyDB().getCompanyListByCondi("CompanyId = '#COMPANY'").Tables[0].Rows);
@@ -142,7 +142,7 @@ namespace DataAccess.Tests
             Assert.Equal(new DateTime(2026, 4, 1), DateTime.Parse(new LocDB().getYearStartDate("#SEC1")));
         }
 
-        private static string PostLocation(string brPfix, string acActId)
+        internal static string PostLocation(string brPfix, string acActId)
         {
             LocDS ds = new LocDS();
             string id = Unique("#L");
@@ -157,6 +157,9 @@ namespace DataAccess.Tests
             row["YearEndDt"] = new DateTime(2032, 3, 31);
             row["BookBeginDT"] = new DateTime(2031, 4, 1);
             row["EDT"] = DateTime.Now;
+            DataRow nameK = ds.Tables["LocSecK"].Rows.Add(id + "K", id, string.Empty, "Branch K " + brPfix);
+            nameK["R"] = 0;
+            nameK["T"] = 0;
             new LocDB().post(ds, EntryEnum.New);
             return id;
         }
@@ -172,6 +175,7 @@ namespace DataAccess.Tests
             Assert.Equal(pfix, new LocDB().getBrPfix(id));
             Assert.False(new LocDB().isHeadOffice(id));
             Assert.True(new LocDB().isHeadOffice("#LOC1"));
+            Assert.Equal(new[] { "Head Office", "Branch K " + pfix }, new[] { "#LOC1", id }.Select(l => new LocDB().getLocationsList().Tables[0].Select("LocSecId = '" + l + "'")[0]["NameK"]));
             Assert.Equal("#LOC1", new LocDB().getHoLocID());
             Assert.Equal(pfix + "-Branch " + pfix, new LocDB().getLocations("LocSecId = '" + id + "'").Tables[0].Rows[0]["Name"]);
             Assert.Equal(new DateTime(2032, 3, 31), DateTime.Parse(new LocDB().getYearEndDate(id)));
@@ -197,6 +201,7 @@ namespace DataAccess.Tests
             row["Name"] = name;
             row["Type"] = 2;
             new LocKindDB().post(ds, EntryEnum.New);
+            Assert.NotEqual(string.Empty, new CompanyDB().getLastEntryDt()); // the active head's (#LOC1) last entry
 
             KindDS back = new KindDS();
             new LocKindDB().fillByID(back, id);

@@ -95,8 +95,9 @@ namespace DataAccess.Tests
             {
                 Settings.locationInfo.isCore = 0;
                 Settings.locationInfo.locAcActID = "#BRAC";
-                Assert.EndsWith("_1", controlDB.NewPrimaryId("TstKey"));
-                Assert.StartsWith("1_TSTK", controlDB.newPrimaryIDSmall("TstKey"));
+                Settings.companyInfo.ActivePHID = "02";
+                Assert.EndsWith("_2", controlDB.NewPrimaryId("TstKey"));
+                Assert.StartsWith("2_TSTK", controlDB.newPrimaryIDSmall("TstKey"));
             }
             finally
             {
@@ -132,7 +133,7 @@ namespace DataAccess.Tests
             Assert.True(pinMastDB.post(ds, EntryEnum.New));
             DataRow back = Fill(id).Tables[PinMast.TABLE].Rows[0];
             Assert.Equal("Kodungallur", back[PinMast.POST_FLD]);
-            Assert.Equal("01", back["PhId"]);
+            Assert.Equal("#LOC1", back["PhId"]);
             Assert.NotEqual(DBNull.Value, back["EDT"]);
             Assert.Contains(id, Scalar("SELECT PinMastID FROM PinMastView WHERE Post = 'kodungallur'").ToString());
         }

@@ -59,7 +59,7 @@ namespace DataAccess.Tests
         /// <summary>What the front end sets after log-in.</summary>
         public static void LogIn()
         {
-            Common.Settings.companyInfo.ActivePHID = "01";
+            Common.Settings.companyInfo.ActivePHID = "#LOC1";
             Common.Settings.companyInfo.IsVPNUpdate = false;
             Common.Settings.locationInfo.locationID = "#LOC1";
             Common.Settings.locationInfo.SecID = "#SEC1";

@@ -108,6 +108,8 @@ namespace Common
             DataSetSchema.AddTable(this, "locSec", "LocSecId Name MailName ShortName BrPfix AcActId locKindId villageId IsLoc:int IsSec:int IsHO:int IsCore:int " +
                 "isCorpOff:int IsExtention:int IsOnline:int YearStartDt:date YearEndDt:date BookBeginDT:date DoorNo Add1 Add2 Add3 Post Pincode PhoneCode PhoneNo " +
                 "MobileNo Email" + DataSetSchema.Posted);
+            DataSetSchema.AddTable(this, "LocSecK", "LocSecKId LocSecId Lang NameK MailNameK Add1K Add2K Add3K PostK RptFoot1K RptFoot2K RptFoot3K " +
+                "RptFoot4K RptFoot5K RptFoot6K RptFinFoot1K RptFinFoot2K RptFinFoot3K RptFinFoot4K RptFinFoot5K" + DataSetSchema.Posted);
             MasterTables.AddLogMast(this);
         }
     }

@@ -448,3 +448,14 @@ GO
 INSERT INTO PLCodeMast (PLCodeMastId, PLCodeName, PLParentId, PLEntityId, PLCode, IntCode, Type, R, T)
 VALUES ('#YESNODENY2', 'DENY', '#YESNODENY', '#YESNODENY', 'D', 2, 2, 0, 0)
 GO
+
+-- The YES / NO pick-list of settings and menu rules (ConfigMastDB.getYesNo and its kin).
+INSERT INTO PLCodeMast (PLCodeMastId, PLCodeName, PLEntityId, PLCode, IntCode, Type, R, T)
+VALUES ('#YESNO', 'YES / NO', '#YESNO', NULL, 0, 1, 0, 0)
+GO
+INSERT INTO PLCodeMast (PLCodeMastId, PLCodeName, PLParentId, PLEntityId, PLCode, IntCode, Type, R, T)
+VALUES ('#YESNO0', 'NO', '#YESNO', '#YESNO', 'N', 0, 2, 0, 0)
+GO
+INSERT INTO PLCodeMast (PLCodeMastId, PLCodeName, PLParentId, PLEntityId, PLCode, IntCode, Type, R, T)
+VALUES ('#YESNO1', 'YES', '#YESNO', '#YESNO', 'Y', 1, 2, 0, 0)
+GO

@@ -150,8 +150,8 @@ END
 GO
 
 -- The value of a setting that fits best: of the live UserConfig rows whose named columns all match (the user's
--- rule set standing for RuleSetID), the one that names the most, the latest ConfigDt up to @dt first; else the
--- branch's default; else the setting's default.
+-- rule set standing for RuleSetID), the one that names the most, the user's own before the rule set's, the latest
+-- ConfigDt up to @dt first; else the branch's default; else the setting's default.
 CREATE PROCEDURE GetConfigValue @ConfigMastid varchar(50), @LocId varchar(50) = NULL, @AcMastId varchar(50) = NULL,
     @AppUserID varchar(50) = NULL, @AcActId varchar(50) = NULL, @AcSuperID varchar(50) = NULL, @SecID varchar(50) = NULL,
     @rolemastid varchar(50) = NULL, @dt datetime = NULL
@@ -165,6 +165,7 @@ BEGIN
     SELECT TOP 1 ValueType, NumValue, DtValue, CharValue, CharSubValue, AnyValue
     FROM (
         SELECT ValueType, NumValue, DtValue, CharValue, CharSubValue, AnyValue, ConfigDt,
+            CASE WHEN AppUserID IS NULL THEN 0 ELSE 1 END AS Own,
             CASE WHEN AppUserID IS NULL THEN 0 ELSE 1 END + CASE WHEN RuleSetID IS NULL THEN 0 ELSE 1 END
             + CASE WHEN RolemastID IS NULL THEN 0 ELSE 1 END + CASE WHEN AcMastId IS NULL THEN 0 ELSE 1 END
             + CASE WHEN AcActId IS NULL THEN 0 ELSE 1 END + CASE WHEN AcSuperId IS NULL THEN 0 ELSE 1 END
@@ -181,14 +182,14 @@ BEGIN
             AND (ConfigSecId IS NULL OR ConfigSecId = @SecID)
             AND (ConfigDt IS NULL OR ConfigDt <= @dt)
         UNION ALL
-        SELECT ValueType, NumValue, DtValue, CharValue, CharSubValue, AnyValue, NULL, -1
+        SELECT ValueType, NumValue, DtValue, CharValue, CharSubValue, AnyValue, NULL, 0, -1
         FROM ConfigMastForBranch
         WHERE ConfigMastID = @ConfigMastid AND LocId = @LocId AND R = 0 AND T = 0
         UNION ALL
-        SELECT ValueType, NumValue, DtValue, CharValue, CharSubValue, AnyValue, NULL, -2
+        SELECT ValueType, NumValue, DtValue, CharValue, CharSubValue, AnyValue, NULL, 0, -2
         FROM ConfigMast
         WHERE ConfigMastID = @ConfigMastid
     ) AS Fits
-    ORDER BY Fit DESC, ConfigDt DESC
+    ORDER BY Fit DESC, Own DESC, ConfigDt DESC
 END
 GO

@@ -59,12 +59,7 @@ namespace HeadOfficeStandIn
         /// <summary>What the front end sets after log-in, for the head office's own location.</summary>
         private static void LogIn()
         {
-            DataBase db = new DataBase();
-            using (IDbConnection conn = db.GetConnection())
-            {
-                Settings.companyInfo.ActivePHID = Convert.ToString(db.ExecuteScalar(conn, CommandType.Text,
-                    "SELECT LocSecId FROM LocSec WHERE AcActId = '#HOAC' AND IsLoc = 1 AND R = 0 AND T = 0"));
-            }
+            Settings.companyInfo.ActivePHID = new CompanyDB().getActivePhID();
             Settings.companyInfo.IsVPNUpdate = false;
             Settings.locationInfo.locationID = Settings.companyInfo.ActivePHID;
             Settings.locationInfo.SecID = Settings.companyInfo.ActivePHID;
