@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace DataAccess.Tests
@@ -22,16 +23,21 @@ namespace DataAccess.Tests
             StandIn.LogIn();
         }
 
-        /// <summary>Starts a stand-in and waits until it says it is listening.</summary>
+        /// <summary>
+        /// Starts a stand-in and waits until it says it is listening. Its output and errors are read to their end, so that it
+        /// never waits on a full pipe nor writes into the test host's own error output; one that does not start says why.
+        /// </summary>
         internal static Process Start(string fileName, string arguments)
         {
-            Process process = Process.Start(new ProcessStartInfo(fileName, arguments) { UseShellExecute = false, RedirectStandardOutput = true });
+            Process process = Process.Start(new ProcessStartInfo(fileName, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            Task<string> errors = process.StandardError.ReadToEndAsync();
             string line;
             while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("listening"))
             {
             }
             if (line == null)
-                throw new InvalidOperationException(fileName + " " + arguments + " did not start.");
+                throw new InvalidOperationException(fileName + " " + arguments + " did not start: " + errors.Result);
+            process.StandardOutput.ReadToEndAsync();
             return process;
         }
 
@@ -47,10 +53,10 @@ namespace DataAccess.Tests
         }
 
         /// <summary>The cloud connection service's stand-in for software DA and the customer, giving the _P database.</summary>
-        private static Process StartConnAuth(string customer)
+        private static Process StartConnAuth(string customer, int port = ConnAuthPort)
         {
             string conn = "Data Source=127.0.0.1," + StandIn.Port + ";Initial Catalog=DACompany_P;User ID=sa;Password=sa;Pooling=false";
-            return Start("dotnet", "\"" + StubPath("ConnAuth", "net10.0", "ConnAuth.dll") + "\" " + ConnAuthPort +
+            return Start("dotnet", "\"" + StubPath("ConnAuth", "net10.0", "ConnAuth.dll") + "\" " + port +
                 " DA " + customer + " \"" + conn + "\" #CLOUDLOC SHARED_SECRET_PLACEHOLDER SALT_PLACEHOLDER");
         }
 
@@ -102,6 +108,53 @@ namespace DataAccess.Tests
         {
             ForgetCloudConnection();
             Assert.Throws<WebException>(() => new DataBase("CloudDB"));
+        }
+
+        private static long TnoCounter(string database)
+        {
+            return Convert.ToInt64(HeadOfficeTests.Execute(database, "SELECT LastNo FROM Control WHERE ControlID = 'TNO'"));
+        }
+
+        /// <summary>Issue 16: from an exe, DataBase(provider, connectionString) saves the connection string in the exe's .config and uses it.</summary>
+        [Fact]
+        public void TranNoFromAnExeThroughItsSavedConnection()
+        {
+            for (int run = 0; run < 2; run++) // the second run finds the key already in the .config
+            {
+                Process program = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(StandIn.Root, "tests", "ConnectionKey", "bin", "Debug", "net48", "ConnectionKey.exe") +
+                    "\" System.Data.SqlClient \"" + HeadOfficeTests.Connection("DACompany") + "\" \"" + HeadOfficeTests.Connection("DAHeadOffice") + "\"")
+                    { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+                Task<string> error = program.StandardError.ReadToEndAsync();
+                string[] tno = program.StandardOutput.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                program.WaitForExit();
+                Assert.True(program.ExitCode == 0, error.Result);
+                Assert.Equal(TnoCounter("DACompany"), long.Parse(tno[0]));
+                Assert.Equal(TnoCounter("DAHeadOffice"), long.Parse(tno[1]));
+            }
+        }
+
+        /// <summary>Issue 16: TestDB asks the connection service on localhost:57669 for customer 1's connection string.</summary>
+        [Fact]
+        public void TestDbGetsCustomer1sConnectionFromTheService()
+        {
+            Process connAuth = StartConnAuth("1", 57669);
+            try
+            {
+                new TestDB().getDBFromWcf();
+            }
+            finally
+            {
+                Stop(connAuth);
+            }
+            connAuth = StartConnAuth("C002", 57669);
+            try
+            {
+                Assert.Throws<WebException>(() => new TestDB().getDBFromWcf());
+            }
+            finally
+            {
+                Stop(connAuth);
+            }
         }
 
         /// <summary>Job 85: SMO lists the databases that the server holds.</summary>

@@ -40,19 +40,8 @@ namespace DataAccess.Tests
             string scripts = string.Join(" ", new[] { "DACompany", "DAHeadOffice" }.SelectMany(db =>
                 Directory.GetFiles(Path.Combine(root, "db", "main"), "*.sql").OrderBy(f => f).Select(f => db + "=\"" + f + "\"")
                 .Concat(Directory.GetFiles(Path.Combine(root, "db", "p"), "*.sql").OrderBy(f => f).Select(f => db + "_P=\"" + f + "\""))));
-            var start = new ProcessStartInfo("dotnet",
-                "\"" + Path.Combine(root, "stubs", "SqlServer", "bin", "Debug", "net10.0", "SqlServer.dll") + "\" " + Port + " \"" + dataDir + "\" " + scripts)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            };
-            server = Process.Start(start);
-            string line;
-            while ((line = server.StandardOutput.ReadLine()) != null && !line.StartsWith("listening"))
-            {
-            }
-            if (line == null)
-                throw new InvalidOperationException("The SQL Server stand-in did not start.");
+            server = HostsTests.Start("dotnet",
+                "\"" + HostsTests.StubPath("SqlServer", "net10.0", "SqlServer.dll") + "\" " + Port + " \"" + dataDir + "\" " + scripts);
             LogIn();
         }
 

@@ -2,7 +2,9 @@
 // on 127.0.0.1 that answers GetConStringByCondi for the one customer it is configured with, with the
 // connection string (and the cloud location after "{split}") encrypted as DataBase.Decrypt expects,
 // and "ERR..." otherwise. Clients reach it through a proxy setting (the URL in their code stays), so it
-// takes requests in either form, "GET /Auth/..." or "GET http://host/Auth/...".
+// takes requests in either form, "GET /Auth/..." or "GET http://host/Auth/...". It also answers the
+// connection service that TestDB.getDBFromWcf asks, GET /api/Values/GetDBConnectionByCustId/<customerId>,
+// with the configured customer's connection string as it is (404 "ERR: unknown customer" for another).
 //
 //   dotnet ConnAuth.dll <port> <softwareId> <customerId> <connectionString> <cloudLocId> <sharedSecret> <salt>
 using System;
@@ -18,6 +20,7 @@ namespace ConnAuthStandIn
 {
     public static class Program
     {
+        private const string ByCustId = "/api/Values/GetDBConnectionByCustId/";
         private static string[] config;
 
         public static int Main(string[] args)
@@ -71,7 +74,13 @@ namespace ConnAuthStandIn
                     target = target.Substring(target.IndexOf('/', 7) < 0 ? target.Length : target.IndexOf('/', 7));
                 int q = target.IndexOf('?');
                 string path = q < 0 ? target : target.Substring(0, q);
-                if (!path.TrimEnd('/').Equals("/Auth/GetConStringByCondi", StringComparison.OrdinalIgnoreCase))
+                if (path.StartsWith(ByCustId, StringComparison.OrdinalIgnoreCase))
+                {
+                    bool known = string.Equals(path.Substring(ByCustId.Length).TrimEnd('/'), config[2], StringComparison.OrdinalIgnoreCase);
+                    status = known ? 200 : 404;
+                    body = known ? config[3] : "ERR: unknown customer";
+                }
+                else if (!path.TrimEnd('/').Equals("/Auth/GetConStringByCondi", StringComparison.OrdinalIgnoreCase))
                 {
                     status = 404;
                     body = "ERR: no such service " + path;

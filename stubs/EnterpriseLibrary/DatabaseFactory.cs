@@ -20,7 +20,11 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
         /// <summary>The database of the named connection string: SqlClient gives a SqlDatabase, another provider a GenericDatabase.</summary>
         public static Database CreateDatabase(string name)
         {
-            ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings[name];
+            // The configuration file as it is now: the application saves connection strings while it runs
+            // (DataBase.AddConnectionKey), and Mono's ConfigurationManager keeps what it read first, even after
+            // RefreshSection. A file gone since (stubs/HeadOffice deletes its domain's once read) leaves what was read.
+            ConnectionStringSettings settings = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).ConnectionStrings.ConnectionStrings[name]
+                ?? ConfigurationManager.ConnectionStrings[name];
             if (settings == null)
                 throw new ConfigurationErrorsException("The connection string '" + name + "' is not in the configuration.");
             string provider = string.IsNullOrEmpty(settings.ProviderName) ? "System.Data.SqlClient" : settings.ProviderName;
