@@ -115,7 +115,7 @@ namespace DataAccess.Tests
             return Convert.ToInt64(HeadOfficeTests.Execute(database, "SELECT LastNo FROM Control WHERE ControlID = 'TNO'"));
         }
 
-        /// <summary>Issue 16: from an exe, DataBase(provider, connectionString) saves the connection string in the exe's .config and uses it.</summary>
+        /// <summary>Job 1 from an exe: DataBase(provider, connectionString) saves the connection string in the exe's .config and uses it.</summary>
         [Fact]
         public void TranNoFromAnExeThroughItsSavedConnection()
         {
@@ -133,7 +133,7 @@ namespace DataAccess.Tests
             }
         }
 
-        /// <summary>Issue 16: TestDB asks the connection service on localhost:57669 for customer 1's connection string.</summary>
+        /// <summary>Job 91: TestDB asks the connection service on localhost:57669 for customer 1's connection string.</summary>
         [Fact]
         public void TestDbGetsCustomer1sConnectionFromTheService()
         {
