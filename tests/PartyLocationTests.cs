@@ -175,7 +175,8 @@ namespace DataAccess.Tests
             Assert.Equal(pfix, new LocDB().getBrPfix(id));
             Assert.False(new LocDB().isHeadOffice(id));
             Assert.True(new LocDB().isHeadOffice("#LOC1"));
-            Assert.Equal(new[] { "Head Office", "Branch K " + pfix }, new[] { "#LOC1", id }.Select(l => new LocDB().getLocationsList().Tables[0].Select("LocSecId = '" + l + "'")[0]["NameK"]));
+            DataTable locations = new LocDB().getLocationsList().Tables[0];
+            Assert.Equal(new[] { "Head Office", "Branch K " + pfix }, new[] { "#LOC1", id }.Select(l => locations.Select("LocSecId = '" + l + "'")[0]["NameK"]));
             Assert.Equal("#LOC1", new LocDB().getHoLocID());
             Assert.Equal(pfix + "-Branch " + pfix, new LocDB().getLocations("LocSecId = '" + id + "'").Tables[0].Rows[0]["Name"]);
             Assert.Equal(new DateTime(2032, 3, 31), DateTime.Parse(new LocDB().getYearEndDate(id)));
