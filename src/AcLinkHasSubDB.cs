@@ -11,7 +11,7 @@ namespace DataAccess
 
         public int getAllowClosedAc(string acmastId, string acHeadId)
         {
-            string strQuery = "SELECT AllowClosedAc FROM AcLinkHasSub  " + Common.Settings.dbNoLockString + "  WHERE R = 0 AND T = 0  AND AcmastId ='" + acmastId + "' AND AcHeadId ='" + acHeadId + "'";
+            string strQuery = "SELECT AllowClosedAc FROM AcLinkHasSub  " + Common.Settings.dbNoLockString + "  WHERE R = 0 AND T = 0  AND AcmastId ='" + (acmastId ?? string.Empty).Replace("'", "''") + "' AND AcHeadId ='" + (acHeadId ?? string.Empty).Replace("'", "''") + "'";
             DataBase db = new DataBase();
 
             object obj;
