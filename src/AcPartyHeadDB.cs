@@ -49,7 +49,7 @@ namespace DataAccess
 
             foreach (DataRow dataRow in ds.Tables[0].Rows)
             {
-                if (dataRow["AcPartyHdPfix"].ToString() != string.Empty)
+                if (dataRow.RowState != DataRowState.Deleted && dataRow["AcPartyHdPfix"].ToString() != string.Empty)
                 {
                     acPartyHeadId = getAcPartyHeadIdByAcPartyHdPfix(dataRow["AcPartyHdPfix"].ToString(), tran, dataBase);
 
