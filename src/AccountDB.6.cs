@@ -15,10 +15,12 @@ namespace DataAccess
            string strConditions = "1=1";
            if (locID != null && locID != "#ALL")
            {
+               locID = escapeSql(locID);
                strConditions += " AND voucher.LocId = '" + locID + "'";
            }
            if (secID != null && secID != "#ALL")
            {
+               secID = escapeSql(secID);
                strConditions += " AND voucher.SecId = '" + secID + "'";
            }
            condiString = condiString.ToLower();
