@@ -251,6 +251,7 @@ namespace DataAccess.Tests
             DataSet byBill = accountDB.getVchWiseDailyTransaction("2026-04-01", "2026-04-30", Loc, books.Sec, "1=1", null);
             Assert.Equal(4, byBill.Tables[0].Rows.Count);
             Assert.Equal(1020m, Sum(byBill, "CR"));
+            Assert.DoesNotContain(byBill.Tables[0].Rows.Cast<DataRow>(), r => r["PARTICULARS"] == DBNull.Value);   // bills without a bill address
             DataTable days = accountDB.getDayWiseTranbalList("2026-04-01", "2026-04-30", Loc, books.Sec, "AcMastId = '" + books.Cash + "'").Tables[0];
             Assert.Equal(new[] { 500m, -120m }, days.Rows.Cast<DataRow>().Select(r => (decimal)r["AMOUNT"]).ToArray());
 
