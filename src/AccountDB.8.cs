@@ -112,23 +112,23 @@ namespace DataAccess
             DataBase db = new DataBase();
             int balSheet = getBalSheetByAcmastID(acmastID);
             string cmdString = string.Empty;
-            string conditString = "AcmastId ='" + acmastID + "'";
+            string conditString = "AcmastId ='" + escapeSql(acmastID) + "'";
             bool isHasAcsub = false;
 
             if (acHeadID != null && acHeadID.ToString() != string.Empty && acHeadID.ToString() != "")
-                conditString = conditString + " AND AcHeadId ='" + acHeadID + "'";
+                conditString = conditString + " AND AcHeadId ='" + escapeSql(acHeadID.ToString()) + "'";
 
             if (acSubID != null && acSubID.ToString() != string.Empty && acSubID.ToString() != "")
             {
                 isHasAcsub = true;
-                conditString = conditString + " AND AcSubID ='" + acSubID + "'";
+                conditString = conditString + " AND AcSubID ='" + escapeSql(acSubID.ToString()) + "'";
             }
             if ((!isHasAcsub) && (locID != null && locID != string.Empty && locID != "") && (locID != "#ALL"))
-                conditString = conditString + " AND LocID = '" + locID + "'";
+                conditString = conditString + " AND LocID = '" + escapeSql(locID) + "'";
 
             if ((!isHasAcsub) && (secID != null && secID != string.Empty && secID != "") && (secID != "#ALL"))
             {
-                conditString = conditString + " AND SecId ='" + secID + "'";
+                conditString = conditString + " AND SecId ='" + escapeSql(secID) + "'";
             }
 
 
@@ -350,9 +350,9 @@ namespace DataAccess
 
         public void updateNpaLnCode(string acParentId, string npaLnCode)
         {
-            string cmdString = "UPDATE Loan SET NpaLnCode ='" + npaLnCode + "'";
+            string cmdString = "UPDATE Loan SET NpaLnCode ='" + escapeSql(npaLnCode) + "'";
             cmdString += " FROM Acmast INNER JOIN Loan ON ACMAST.ACMASTID = LOAN.ACMASTID ";
-            cmdString += " WHERE ACMAST.ACPARENTID = '" + acParentId + "'";
+            cmdString += " WHERE ACMAST.ACPARENTID = '" + escapeSql(acParentId) + "'";
 
             DataBase db = new DataBase();
             using (IDbConnection connection = db.GetConnection())
