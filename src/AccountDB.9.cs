@@ -11,6 +11,7 @@ namespace DataAccess
 
         public DataSet getLocWiseRandDWithOp(string acmastID, string fdate, string tDate, string secID, string strYrStartDt)
         {
+            acmastID = escapeSql(acmastID); fdate = escapeSql(fdate); tDate = escapeSql(tDate); secID = escapeSql(secID); strYrStartDt = escapeSql(strYrStartDt);
             string strQuery = "SELECT LocSec.LocSecId, LocSec.name AS LocName, LocSec.BrPfix, LocSecK.Namek AS LocNameK, ISNULL(" + Settings.dbFuncPfix + "AcOpBal('" + acmastID + "','" + fdate + "','" + strYrStartDt + "',LocSec.LocSecId ,'" + secID + "'),0) AS OPBAL,  ISNULL(TOTCRDR.CR,0) AS CR,ISNULL(TOTCRDR.DR,0) AS DR FROM LocSec " + Settings.dbNoLockString + " INNER JOIN LocSecK " + Settings.dbNoLockString + " ON LocSec.LocSecId = LocSecK.LocSecID " + " LEFT OUTER JOIN  (SELECT AcSum.LocId,SUM(AcSum.CR) AS CR,SUM(AcSum.DR) AS DR  FROM AcSum " + Settings.dbNoLockString + " WHERE AcSum.AcmastId ='" + acmastID + "' AND AcSum.DT >='" + fdate + "' AND AcSum.DT <='" + tDate + "'";
 
             if (secID != "#ALL")
@@ -34,6 +35,7 @@ namespace DataAccess
 
         public DataSet getSecWiseRandDWithOp(string acmastID, string yearstartdt, string fdate, string tDate, string locid, string secID)
         {
+            acmastID = escapeSql(acmastID); yearstartdt = escapeSql(yearstartdt); fdate = escapeSql(fdate); tDate = escapeSql(tDate); locid = escapeSql(locid); secID = escapeSql(secID);
             string strQuery = "SELECT LocSec.LocSecId, LocSec.name AS LocName, LocSec.BrPfix, LocSecK.Namek AS LocNameK, ISNULL(" + Settings.dbFuncPfix + "AcOpBal('" + acmastID + "','" + fdate + "','" + yearstartdt + "','" + locid + "', LocSec.LocSecId  ),0) AS OPBAL,  ISNULL(TOTCRDR.CR,0) AS CR,ISNULL(TOTCRDR.DR,0) AS DR FROM LocSec " + Settings.dbNoLockString + " INNER JOIN LocSecK " + Settings.dbNoLockString + " ON LocSec.LocSecId = LocSecK.LocSecID " + " LEFT OUTER JOIN  (SELECT AcSum.secid,SUM(AcSum.CR) AS CR,SUM(AcSum.DR) AS DR  FROM AcSum " + Settings.dbNoLockString + " WHERE AcSum.AcmastId ='" + acmastID + "' AND AcSum.DT >='" + fdate + "' AND AcSum.DT <='" + tDate + "'";
 
             if (secID != "#ALL")
