@@ -358,7 +358,7 @@ namespace DataAccess
         }
         public string getByAccountGrp(string accountGrp)
         {
-            DataBase db = new DataBase(); string strQuery = "SELECT AccountGrp.AcMastId FROM AccountGrp  " + Settings.dbNoLockString + " WHERE AccountGrp.R=0 AND AccountGrp.T=0 AND AccountGrp.account = '" + accountGrp + "'";
+            DataBase db = new DataBase(); string strQuery = "SELECT AccountGrp.AcMastId FROM AccountGrp  " + Settings.dbNoLockString + " WHERE AccountGrp.R=0 AND AccountGrp.T=0 AND AccountGrp.account = '" + (accountGrp ?? string.Empty).Replace("'", "''") + "'";
             using (IDbConnection cn = db.GetConnection())
             {
                 return (string)db.ExecuteScalar(cn, CommandType.Text, strQuery);
