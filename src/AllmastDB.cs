@@ -31,6 +31,10 @@ namespace DataAccess
 		{
 			DataBase dataBase = new DataBase();			
 		    IDbTransaction tran   = null;
+			if (strConn != null && strConn != string.Empty)
+			{
+				dataBase = new DataBase(DataBase.getDefaultProviderName(),  strConn );
+			}
 			IDbConnection conn = dataBase.GetConnection();
 			try
 			{
@@ -58,11 +62,11 @@ namespace DataAccess
 							prepareAllList(ds.Tables["Allmast"],allListDS);
 							break;
 						case EntryEnum.Modify :
-							deleteAllList(ds.Tables["Allmast"].Rows[0]["AllmastId"].ToString(),allListDS);  
+							deleteAllList(ds.Tables["Allmast"].Rows[0]["AllmastId"].ToString(),allListDS, strConn);  
 							prepareAllList(ds.Tables["Allmast"],allListDS);
 							break;
 						case EntryEnum.Delete :
-							deleteAllList(ds.Tables["Allmast"].Rows[0]["AllmastId"].ToString(),allListDS); 
+							deleteAllList(ds.Tables["Allmast"].Rows[0]["AllmastId"].ToString(),allListDS, strConn); 
 							break;
 					}			
 					ds.Tables["LogMast"].Rows[0]["LogDesc"] = ds.Tables["Allmast"].Rows[0]["Name"];
