@@ -84,7 +84,7 @@ namespace DataAccess {
                 }
                 catch (Exception)
                 {
-                    return null;
+                    throw;
                 }
 			}
 		}

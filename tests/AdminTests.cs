@@ -187,7 +187,7 @@ namespace DataAccess.Tests
             Assert.Contains(post + " North", (string)log.Single(r => 1.Equals(r["LogFlag"]))["xmlDs"]);   // the before-image of the delete
             Assert.Equal(3, backLogDB.getBackLogList().Tables[0].Rows.Cast<DataRow>().Count(r => pinId.Equals(r["FactId"])));
             Assert.Single(backLogDB.getMenuItemListFromBacklog().Tables[0].Rows.Cast<DataRow>(), r => menu.Equals(r["MenuItemID"]));
-            Assert.Null(backLogDB.getBackLogLstByCondi("NoSuchColumn = 1"));   // a bad condition comes back as null
+            Assert.ThrowsAny<Exception>(() => backLogDB.getBackLogLstByCondi("NoSuchColumn = 1"));   // a bad condition is reported
 
             new MaintenanceDB().cleanBackLog("FactId = '" + pinId + "' AND LogFlag = 1");
             Assert.Equal(new[] { "Modification", "Modification" }, backLogDB.getBackLogLstByCondi("BackLog.FactId = '" + pinId + "'").Tables[0].Rows.Cast<DataRow>().Select(r => r["LogType"]));
