@@ -253,7 +253,7 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// The tax rate is appended with the current culture's number format. The cast fails if the
+        /// The tax rate is appended with the invariant number format. The cast fails if the
         /// column is not a string, and null is returned when there is no match.
         /// </summary>
         public string getVatHeadId(double taxRate, string billType)
@@ -268,7 +268,7 @@ namespace DataAccess
                  + " FROM Tradeconfig " + Settings.dbNoLockString + " "
 
                  + " WHERE Tradeconfig.R = 0 AND Tradeconfig.T = 0 "
-                 + " AND Tradeconfig.AllMastId = '" + SqlQuote(billType) + "' AND Tradeconfig.TaxRate = " + taxRate;
+                 + " AND Tradeconfig.AllMastId = '" + SqlQuote(billType) + "' AND Tradeconfig.TaxRate = " + taxRate.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             using (IDbConnection Cnn = db.GetConnection())
             {
@@ -372,7 +372,7 @@ namespace DataAccess
                  + " FROM Tradeconfig " + Settings.dbNoLockString + " "
 
                  + " WHERE Tradeconfig.R = 0 AND Tradeconfig.T = 0 "
-                 + " AND Tradeconfig.AllMastId = '" + SqlQuote(billType) + "' AND Tradeconfig.TaxRate = " + taxRate;
+                 + " AND Tradeconfig.AllMastId = '" + SqlQuote(billType) + "' AND Tradeconfig.TaxRate = " + taxRate.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             using (IDbConnection Cnn = db.GetConnection())
             {
@@ -770,16 +770,20 @@ namespace DataAccess
 
             string sql;
             int val;
+            object obj;
 
             // This query has no R or T filter, so deleted rows can match. A missing row or a
-            // DBNull value makes the (int) cast throw, and the cast also throws unless the column
+            // DBNull value means not locked, and the (int) cast throws unless the column
             // is typed int.
             sql = "SELECT LockAfterPrint FROM BillTypeSet " + Settings.dbNoLockString + " "
                 + " WHERE AllmastID = '" + SqlQuote(allmastID) + "'";
             using (IDbConnection Cnn = db.GetConnection())
             {
-                val = (int)db.ExecuteScalar(Cnn, CommandType.Text, sql);
+                obj = db.ExecuteScalar(Cnn, CommandType.Text, sql);
             }
+            if (obj == null || obj == DBNull.Value)
+                return false;
+            val = (int)obj;
             // Only the value 1 means locked. Any other number means not locked.
             if (val == 1)
                 return true;
