@@ -328,7 +328,7 @@ namespace DataAccess
             {
                 obj = dbCls.ExecuteScalar(dbConnection, CommandType.Text, sqlstr);
             }
-            return obj == null ? 0 : double.Parse(obj.ToString());
+            return obj == null || obj == DBNull.Value ? 0 : double.Parse(obj.ToString());
         }
         #endregion
 
@@ -903,7 +903,7 @@ namespace DataAccess
                                 {
                                     sqlstr = "SELECT ValueType,NumValue,DtValue,CharValue"
                                             + " FROM UserConfigForBranch WHERE ConfigMastID='" + escapeSql(configMastID) + "' "
-                                            + "AND AcSuperID='" + dsTemp.Tables[0].Rows[0]["AcSuperID"] + "' AND AppUserID='" + escapeSql(userID) + "' AND R=0 AND T=0 and LocID ='" + escapeSql(strLocId) + "'";
+                                            + "AND AcSuperID='" + dsTemp.Tables[0].Rows[0]["AcSuperID"] + "' AND AppUserID IS NULL AND R=0 AND T=0 and LocID ='" + escapeSql(strLocId) + "'";
 
                                     ds = dbCls.ExecuteDataset(dbConnection, CommandType.Text, sqlstr);
                                 }

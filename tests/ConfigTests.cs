@@ -222,6 +222,9 @@ namespace DataAccess.Tests
             Sql("INSERT INTO UserConfigForBranch (UserConfigForBranchId, ConfigMastID, AcMastId, AppUserID, DtValue, LocId, R, T) " +
                 "VALUES (@p0, @p1, @p2, @p3, '2026-06-01', '#LOC1', 0, 0)", U("UB"), setting, account, userId);
             Assert.Equal(new DateTime(2026, 6, 1), configMastDB.getAcConfigDByAcMastIDForBranch(setting, account, userId, "#LOC1"));
+            Sql("INSERT INTO UserConfigForBranch (UserConfigForBranchId, ConfigMastID, AcSuperId, DtValue, LocId, R, T) " +
+                "VALUES (@p0, @p1, @p2, '2026-07-01', '#LOC1', 0, 0)", U("UB"), setting, act);   // the primary group's, for all users
+            Assert.Equal(new DateTime(2026, 7, 1), configMastDB.getAcConfigDByAcMastIDForBranch(setting, grouped, userId, "#LOC1"));
         }
 
         [Fact]
