@@ -113,7 +113,7 @@ namespace DataAccess
             string softwareCondi = string.Empty;
             if (softwareId != null && softwareId != string.Empty)
             {
-                softwareCondi = " AND (SoftwareIdList LIKE '%" + escapeSql(softwareId) + ",%' OR SoftwareIdList IS NULL)";
+                softwareCondi = " AND (SoftwareIdList LIKE '" + escapeSql(softwareId) + ",%' OR SoftwareIdList LIKE '%," + escapeSql(softwareId) + ",%' OR SoftwareIdList IS NULL)";
             }
             using (IDbConnection connection = _db.GetConnection()) {
                 _db.FillDataset(connection, CommandType.Text, "Select * from RuleSet where R=0 and T=0 and RuleSetId='" + escapeSql(ruleSetId) + "'", ds, new string[] { "RuleSet" });
@@ -230,7 +230,7 @@ namespace DataAccess
             string softwareCondi = string.Empty;
             if (softwareId != null && softwareId != string.Empty)
             {
-                softwareCondi = " AND (SoftwareIdList LIKE '%" + escapeSql(softwareId) + ",%' OR SoftwareIdList IS NULL)";
+                softwareCondi = " AND (SoftwareIdList LIKE '" + escapeSql(softwareId) + ",%' OR SoftwareIdList LIKE '%," + escapeSql(softwareId) + ",%' OR SoftwareIdList IS NULL)";
             }
 
             string sqlString = "SELECT ConfigMastID,ConfigName FROM ConfigMast " + Settings.dbNoLockString + 
@@ -318,7 +318,7 @@ namespace DataAccess
             string softwareCondi = string.Empty;
             if (softwareId != null && softwareId != string.Empty)
             {
-                softwareCondi = " AND (SoftwareIdList LIKE '%" + escapeSql(softwareId) + ",%' OR SoftwareIdList IS NULL)";
+                softwareCondi = " AND (SoftwareIdList LIKE '" + escapeSql(softwareId) + ",%' OR SoftwareIdList LIKE '%," + escapeSql(softwareId) + ",%' OR SoftwareIdList IS NULL)";
             }
             using (IDbConnection connection = _db.GetConnection())
             {
