@@ -59,8 +59,10 @@ namespace DataAccess
         public string getLastBackUpDate()
         {
             DataBase db = new DataBase();
-            IDbConnection conn = db.GetConnection();
-            return getLastBackUpDate(conn.Database);
+            using (IDbConnection conn = db.GetConnection())
+            {
+                return getLastBackUpDate(conn.Database);
+            }
         }
      
         /// <summary>
@@ -93,8 +95,10 @@ namespace DataAccess
         public string getLastBackUpLogDate()
         {
             DataBase db = new DataBase();
-            IDbConnection conn = db.GetConnection();
-            return getLastBackUpLogDate(conn.Database);
+            using (IDbConnection conn = db.GetConnection())
+            {
+                return getLastBackUpLogDate(conn.Database);
+            }
         }
 
         /// <summary>
@@ -217,7 +221,7 @@ namespace DataAccess
             {
                 throw ex;
             }
-            return Double.Parse(scalar.ToString());
+            return (scalar == null || scalar == DBNull.Value) ? 0 : Double.Parse(scalar.ToString());
         }
 
         //--------------Get SQL Server Version string ---------------
@@ -344,7 +348,7 @@ namespace DataAccess
             {
                 throw ex;
             }
-            return scalar.ToString();
+            return (scalar != null && scalar != DBNull.Value) ? scalar.ToString() : string.Empty;
         }
 
 
@@ -371,7 +375,7 @@ namespace DataAccess
             {
                 throw ex;
             }
-            return scalar.ToString();
+            return (scalar != null && scalar != DBNull.Value) ? scalar.ToString() : string.Empty;
         }
 
         //Function to get the table checksum

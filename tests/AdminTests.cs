@@ -219,7 +219,7 @@ namespace DataAccess.Tests
             AdminReportTests.Sql("INSERT INTO SMSMast (SMSMastId, Name, LastExDt) VALUES ('" + id + "', 'Reminders', '2026-05-02 10:30')");
             Assert.Equal("Running", helper.getScheduleStatus(id));
             Assert.Equal(new DateTime(2026, 5, 2, 10, 30, 0), DateTime.Parse(helper.getLastScheduleRunDt(id)));
-            Assert.Throws<NullReferenceException>(() => helper.getScheduleStatus("no such schedule"));
+            Assert.Equal(string.Empty, helper.getScheduleStatus("no such schedule"));
         }
 
         [Fact]
