@@ -29,6 +29,7 @@ namespace DataAccess
 
         #region variabes
         private static string cloudConKey;
+        private bool usesGivenConString;
 
         #endregion
 
@@ -2092,7 +2093,8 @@ namespace DataAccess
 
 
 
-            string xmlDsValue = System.IO.File.OpenText(tempXmlFileName).ReadToEnd();
+            string xmlDsValue = System.IO.File.ReadAllText(tempXmlFileName);
+            System.IO.File.Delete(tempXmlFileName);
 
             string backlogCommandText = "Insert into BackLog (BackLogId,FactId,EDT,mid,uid,xmlDs,LocId,PhId,FactTblName,TNo,logdesc,LogFlag,BID) values ("
               + "@BackLogId,@FactId,@EDT,@mid,@uid,@xmlDs"
@@ -2186,7 +2188,8 @@ namespace DataAccess
 
             ds1.WriteXml(tempXmlFileName, XmlWriteMode.WriteSchema);
 
-            string xmlContent = System.IO.File.OpenText(tempXmlFileName).ReadToEnd();
+            string xmlContent = System.IO.File.ReadAllText(tempXmlFileName);
+            System.IO.File.Delete(tempXmlFileName);
 
             string backlogCommandText = "Insert into BackLog "
                  + "(BackLogId,FactId,EDT,mid,uid,xmlDs,LocId,PhId,FactTblName,logdesc) values "
@@ -2337,7 +2340,7 @@ namespace DataAccess
 
                     MemoryStream memOut = new MemoryStream();
                     dataForHoDS.WriteXml(memOut, XmlWriteMode.WriteSchema);
-                    byte[] bytes = memOut.GetBuffer();
+                    byte[] bytes = memOut.ToArray();
 
                     //Quary
                     string commandText = "Insert into DataForHO (DataForHoId,FactTableId,EDT,LocId,PhId,FactTable,FactCode,IsNewData,TNo,FactEdt,ByteData,SeqNo) " +
@@ -2405,7 +2408,8 @@ namespace DataAccess
                 string tempXmlFileName = Path.GetTempFileName();
                 oldDS.WriteXml(tempXmlFileName, XmlWriteMode.WriteSchema);
 
-                string tempXmlString = Common.Utility.CleanString(System.IO.File.OpenText(tempXmlFileName).ReadToEnd());
+                string tempXmlString = Common.Utility.CleanString(System.IO.File.ReadAllText(tempXmlFileName));
+                System.IO.File.Delete(tempXmlFileName);
 
                 //Add the Data in the Table to be posted to HO
                 BackLogDS.Tables[0].Rows.Add(logTblId, strFactTableIdVal, strEdt, strMid, tempXmlString, strLocId, strPhId, factTableName, strTno, strUserID, logDesc);
@@ -2454,7 +2458,8 @@ namespace DataAccess
                 string tempXmlFileName = Path.GetTempFileName();
                 oldDS.WriteXml(tempXmlFileName, XmlWriteMode.WriteSchema);
 
-                string tempXmlString = Common.Utility.CleanString(System.IO.File.OpenText(tempXmlFileName).ReadToEnd());
+                string tempXmlString = Common.Utility.CleanString(System.IO.File.ReadAllText(tempXmlFileName));
+                System.IO.File.Delete(tempXmlFileName);
 
                 //Add the Data in the Table to be posted to HO
 
@@ -2505,7 +2510,7 @@ namespace DataAccess
 
                     MemoryStream memOut = new MemoryStream();
                     dataPForHoDS.WriteXml(memOut, XmlWriteMode.WriteSchema);
-                    byte[] bytes = memOut.GetBuffer();
+                    byte[] bytes = memOut.ToArray();
 
                     //Quary
                     string commandText = "Insert into DataPForHO (DataPForHoId,FactTableId,EDT,LocId,PhId,FactTable,FactCode,IsNewData,TNo,FactEdt,ByteData,SeqNo) " +
@@ -2586,20 +2591,27 @@ namespace DataAccess
                 }
 
                 insertConnection = GetConnection();
-                if (entry == EntryEnum.Create)
+                using (insertConnection)
                 {
-                    fillSendApproveFlag(ds, entry);
-                    IDbTransaction insertTransaction = insertConnection.BeginTransaction(IsolationLevel.Serializable);
+                    if (entry == EntryEnum.Create)
+                    {
+                        fillSendApproveFlag(ds, entry);
+                        using (IDbTransaction insertTransaction = insertConnection.BeginTransaction(IsolationLevel.Serializable))
+                        {
 
-                    UpdateDataset(ds, entry, insertTransaction);
+                            UpdateDataset(ds, entry, insertTransaction);
 
-                    insertTransaction.Commit();
-                }
-                else                 //post proposed
-                {
-                    IDbTransaction insertTransaction = insertConnection.BeginTransaction(IsolationLevel.Serializable);
-                    ProposedUpdate(ds, entry, insertTransaction);
-                    insertTransaction.Commit();
+                            insertTransaction.Commit();
+                        }
+                    }
+                    else                 //post proposed
+                    {
+                        using (IDbTransaction insertTransaction = insertConnection.BeginTransaction(IsolationLevel.Serializable))
+                        {
+                            ProposedUpdate(ds, entry, insertTransaction);
+                            insertTransaction.Commit();
+                        }
+                    }
                 }
             }
 
@@ -2865,6 +2877,7 @@ namespace DataAccess
             //if return null have a look at you're default database existence in the configuration file
             try
             {
+                usesGivenConString = false;
                 return DatabaseFactory.CreateDatabase();
             }
             catch (Exception ex)
@@ -2902,6 +2915,7 @@ namespace DataAccess
             try
             {
                 string keyName = AddConnectionKey(connectionString, provider);
+                usesGivenConString = true;
 
                 return DatabaseFactory.CreateDatabase(keyName);
             }
@@ -2921,7 +2935,7 @@ namespace DataAccess
             {
                 IDbConnection conn = db.CreateConnection();
 
-                if (cloudConKey != null)
+                if (cloudConKey != null && !usesGivenConString)
                 {
                     if (!string.IsNullOrEmpty(cloudConKey))
                         conn.ConnectionString = cloudConKey;
