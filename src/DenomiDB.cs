@@ -52,7 +52,7 @@ namespace DataAccess
 					("Updataion failure", ex, denomiDS);
 			}
 			finally
-			{	tran.Dispose();}
+			{	if (tran != null) tran.Dispose();}
 		}
 
 		#endregion
