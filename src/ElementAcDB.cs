@@ -41,7 +41,7 @@ namespace DataAccess
 					(ex.Message + " [Updatefailure]", ex, ds);
 			}
 			finally
-			{	tran.Dispose();	}
+			{	if (tran != null) tran.Dispose();	}
 		}
 		#endregion
 
