@@ -150,7 +150,7 @@ namespace DataAccess
 			{
 				objElementType = dataBase.ExecuteScalar(conn, CommandType.Text, strSql);
 			}
-			return objElementType.ToString();
+			return (objElementType == null) ? string.Empty : objElementType.ToString();
 		}
 		#endregion
 
