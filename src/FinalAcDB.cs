@@ -26,14 +26,14 @@ namespace DataAccess
                 //A query transaction is started and continues until commit or rollback
 
                 dbHelp.prepareDsForUpdation(ds, entry, dbHelp.GetEntrydt(), string.Empty);
-                mainconnection = dbHelp.GetConnection();
+                using (mainconnection = dbHelp.GetConnection())
+                using (IDbTransaction transaction = mainconnection.BeginTransaction(IsolationLevel.ReadCommitted))
+                {
+                    dbHelp.UpdateDataset(ds, entry, transaction);
+                    dbHelp.UpdateDataForHO(ds, entry, transaction, "ywise", "ywiseId");
 
-                IDbTransaction transaction = mainconnection.BeginTransaction(IsolationLevel.ReadCommitted);
-
-                dbHelp.UpdateDataset(ds, entry, transaction);
-                dbHelp.UpdateDataForHO(ds, entry, transaction, "ywise", "ywiseId");
-
-                transaction.Commit();
+                    transaction.Commit();
+                }
 
                 return true;
             }
