@@ -60,13 +60,13 @@ namespace DataAccess
             return dsSIH;
         }
         /// <summary>		
-        /// This method is used to get an export detail by its id
+        /// This method is used to get an export master by its id
         /// </summary>
         public DataSet getExportMasterListByID(string exportMastID)
         {
             string strSql;
             DataSet dsSIH;
-            strSql = "SELECT * FROM IntExportDet WHERE R=0 AND T=0 AND IntExportDetID ='"
+            strSql = "SELECT * FROM IntExportMast WHERE R=0 AND T=0 AND IntExportMastID ='"
                 + EscapeSql(exportMastID) + "'";
             DataBase db = new DataBase();
             using (IDbConnection cnn = db.GetConnection())

@@ -239,7 +239,7 @@ namespace DataAccess.Tests
             DataRow mast = AddRow(ds, "IntExportMast", "IntExportMastId", null, "Name", name, "ExportFile", "pins.csv");
             string id = (string)mast["IntExportMastId"];
             AddRow(ds, "IntExportDet", "IntExportDetId", null, "IntExportMastId", id, "FieldName", "Post", "ColName", "POST", "ColOrder", 2);
-            string detId = (string)AddRow(ds, "IntExportDet", "IntExportDetId", null, "IntExportMastId", id, "FieldName", "PinCode", "ColName", "PIN", "ColOrder", 1)["IntExportDetId"];
+            AddRow(ds, "IntExportDet", "IntExportDetId", null, "IntExportMastId", id, "FieldName", "PinCode", "ColName", "PIN", "ColOrder", 1);
             AddRow(ds, "LogMast", "LogMastId", null, "FactTableId", id, "FactTblName", "IntExportMast");
 
             Exception missing = Assert.Throws<Exception>(() => exportDB.post(ds, EntryEnum.New));
@@ -249,7 +249,7 @@ namespace DataAccess.Tests
             exportDB.post(ds, EntryEnum.New);
             Assert.True(Listed(exportDB.getExportMasterList(), "Name", name));
             Assert.Equal(new[] { "PIN", "POST" }, exportDB.getExportMapDetList(id).Tables[0].Rows.Cast<DataRow>().Select(r => (string)r["ColName"]));
-            Assert.Equal("PinCode", exportDB.getExportMasterListByID(detId).Tables[0].Rows[0]["FieldName"]);
+            Assert.Equal(name, exportDB.getExportMasterListByID(id).Tables[0].Rows[0]["Name"]);
 
             InteropDataExportDS back = new InteropDataExportDS();
             exportDB.fillByID(back, id);
