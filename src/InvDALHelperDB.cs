@@ -244,7 +244,7 @@ namespace DataAccess
             DataBase db = new DataBase();
             using (IDbConnection cnn = db.GetConnection())
             {
-                HasMultiUnit = (int)db.ExecuteScalar(cnn, CommandType.Text, strSql);
+                HasMultiUnit = Convert.ToInt32(db.ExecuteScalar(cnn, CommandType.Text, strSql));
             }
             return HasMultiUnit;
         }
