@@ -134,8 +134,8 @@ namespace DataAccess
         {
             DataBase db = new DataBase();
             string strSql = "SELECT locId,itmastid,minqty,minrateper FROM itemleveldet where R=0 and t=0  and locid IN(" + locIdList + ") AND dt<='" + SqlText(dt) + "' " +
-                            "AND itmastid + CONVERT(CHAR(20),itemleveldet.dt,120) + CONVERT(CHAR(20),itemleveldet.edt,120) IN (SELECT " + 
-                            " ilMaxedt.itmastid + MAX(CONVERT(CHAR(20),ilMaxedt.dt,120) + CONVERT(CHAR(20),ilMaxedt.edt,120)) FROM itemleveldet ilMaxedt " + 
+                            "AND itemleveldet.locid + itmastid + CONVERT(CHAR(20),itemleveldet.dt,120) + CONVERT(CHAR(20),itemleveldet.edt,120) IN (SELECT " + 
+                            " ilMaxedt.locid + ilMaxedt.itmastid + MAX(CONVERT(CHAR(20),ilMaxedt.dt,120) + CONVERT(CHAR(20),ilMaxedt.edt,120)) FROM itemleveldet ilMaxedt " + 
                             "WHERE ilMaxedt.r = 0 AND ilMaxedt.t = 0  AND ilMaxedt.locid IN (" + locIdList + ") AND ilMaxedt.dt <='" + SqlText(dt) + "' " +
                             "GROUP BY ilMaxedt.locId,ilMaxedt.itmastid )";
             using (IDbConnection conn = db.GetConnection())
@@ -148,8 +148,8 @@ namespace DataAccess
         {
             DataBase db = new DataBase();
             string strSql = "SELECT locId,itmastid,MaxQty,MaxRatePer FROM itemleveldet where R=0 and t=0  and locid IN (" + locIdList + ") AND dt<='" + SqlText(dt) + "' " +
-                            "AND itmastid + CONVERT(CHAR(20),itemleveldet.dt,120) + CONVERT(CHAR(20),itemleveldet.edt,120) IN (SELECT " + 
-                            "ilMaxedt.itmastid + MAX(CONVERT(CHAR(20),ilMaxedt.dt,120) + CONVERT(CHAR(20),ilMaxedt.edt,120)) FROM itemleveldet ilMaxedt " + 
+                            "AND itemleveldet.locid + itmastid + CONVERT(CHAR(20),itemleveldet.dt,120) + CONVERT(CHAR(20),itemleveldet.edt,120) IN (SELECT " + 
+                            "ilMaxedt.locid + ilMaxedt.itmastid + MAX(CONVERT(CHAR(20),ilMaxedt.dt,120) + CONVERT(CHAR(20),ilMaxedt.edt,120)) FROM itemleveldet ilMaxedt " + 
                             "WHERE ilMaxedt.r = 0 AND ilMaxedt.t = 0  AND ilMaxedt.locid IN (" + locIdList + ") AND ilMaxedt.dt <='" + SqlText(dt) + "' " +
                             "GROUP BY ilMaxedt.locId,ilMaxedt.itmastid )";
             using (IDbConnection conn = db.GetConnection())
