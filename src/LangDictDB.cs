@@ -79,7 +79,7 @@ namespace DataAccess
             bool isValid = true;
             if (myLangDictRow["EngWord"].ToString() != string.Empty)
             {
-                string langDictId = getLangDictIdByEngWord(Utility.CleanString(myLangDictRow["EngWord"].ToString()), tran, dataBase);
+                string langDictId = getLangDictIdByEngWord(Utility.CleanString(myLangDictRow["EngWord"].ToString()), myLangDictRow["Lang"].ToString(), tran, dataBase);
                 if (langDictId!=null && langDictId != "")
                 {
                     if (entry==EntryEnum.INSERT)
@@ -94,9 +94,10 @@ namespace DataAccess
             }
             return isValid;
         }
-        private string getLangDictIdByEngWord(string engWord, IDbTransaction tran, DataBase dataBase)
+        private string getLangDictIdByEngWord(string engWord, string lang, IDbTransaction tran, DataBase dataBase)
         {
-            string strSQL = "SELECT LangDictId FROM LangDict " + Settings.dbNoLockString + " WHERE  EngWord ='" + escapeSql(engWord) + "'";
+            string strSQL = "SELECT LangDictId FROM LangDict " + Settings.dbNoLockString + " WHERE R = 0 AND EngWord ='" + escapeSql(engWord) + "' " +
+                            "AND Lang ='" + escapeSql(lang) + "'";
             return (string)dataBase.ExecuteScalar(tran, CommandType.Text, strSQL);
         }
 

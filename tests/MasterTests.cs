@@ -368,9 +368,10 @@ namespace DataAccess.Tests
             Assert.Equal(1, Count(new LangDictDB().getLangDictList(), "EngWord", english));
             Settings.generalSetting.lang = string.Empty;
 
-            Exception dup = Assert.ThrowsAny<Exception>(() => new LangDictDB().post(NewWord(english, "Raseed", "TA"), EntryEnum.INSERT));
+            Exception dup = Assert.ThrowsAny<Exception>(() => new LangDictDB().post(NewWord(english, "Raseed", "ML"), EntryEnum.INSERT));
             Assert.Contains("DUPLICATE : THIS ENGLISH WORD ALREADY FOUND", dup.Message);
-            Assert.Equal(string.Empty, new LangDictDB().getByWord(english, "TA"));
+            new LangDictDB().post(NewWord(english, "Raseed", "TA"), EntryEnum.INSERT);   // the same word in another language
+            Assert.Equal("Raseed", new LangDictDB().getByWord(english, "TA"));
         }
 
         [Fact]
