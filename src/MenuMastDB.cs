@@ -136,7 +136,7 @@ namespace DataAccess
             DataBase dbase = new DataBase();
             DataSet ProductDS;
             string sql = string.Empty;
-            if (appuserid == "#ADMIN")
+            if (appuserid != null)
             {
                 sql = "SELECT MenuDesignerItemID AS MenuItemID,MenuName,AppUserID, ParentID,Type,FormType,MISelect,MIDelete,MIInsert,MIModify,MIPrint,MIViewAdv,FormId, MethodName,Parameter,MenuDesc,GQRptMastID,CrystalFileName,SoftwareId,PrintOrder,t  FROM MenuDesignerItem  WHERE AppUserID='" + escapeSql(appuserid) + "' and  RightsFor='" + escapeSql(rightsFor) + "' and SoftwareId='" + escapeSql(softwareId) + "' and R=0  order by PrintOrder";
             }
@@ -157,7 +157,7 @@ namespace DataAccess
             DataBase dbase = new DataBase();
             DataSet ProductDS;
             string sql = string.Empty;
-            if (appuserid == "#ADMIN")
+            if (appuserid != null)
             {
                 sql = "SELECT SoftwareID, MenuDesignerItemID AS MenuItemID, MenuName,AppUserID,ParentID,Type,FormType,MISelect,MIDelete,MIInsert,MIModify,MIPrint,MIViewAdv,FormId,MethodName,Parameter,Parameter1,Parameter2,MenuDesc,GQRptMastID,CrystalFileName,PrintOrder,t,CDT,ParamCount,HasMdiParent FROM MenuDesignerItem WHERE AppUserID='" + escapeSql(appuserid) + "' and  R=0 and ParentId is null  order by CDT desc";
             }

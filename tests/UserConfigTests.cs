@@ -312,6 +312,7 @@ namespace DataAccess.Tests
             Assert.Equal(new[] { group, item }, Column(menuMastDB.getDesignerMenuItemByAppUserID("#ADMIN", "M", sw), "MenuItemID"));
             Assert.Equal(new[] { group, item }, Column(new MenuPakageDB().getDesignerMenuItemByAppUserID("#ADMIN", sw), "MenuItemID"));
             Assert.Contains(group, Column(menuMastDB.getDesignerMenuItemByAppUserID("#ADMIN"), "MenuItemID"));
+            Assert.Empty(menuMastDB.getDesignerMenuItemByAppUserID(U("US"), "M", sw).Tables[0].Rows);   // another user has none designed
             Assert.Equal("WinUI." + item, menuMastDB.getMenuDesignerByMenuItemId(item).Tables[0].Rows[0]["FormId"]);
             Assert.True(menuMastDB.getTotMenus() >= 2);
 
