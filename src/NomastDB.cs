@@ -229,7 +229,7 @@ namespace DataAccess
         public DataSet getLastNo(string noMastId, string table, string condi)
         {
             DataBase db = new DataBase();
-            string strCondi = " nomastid = " + noMastId + " and r=0  and t = 0 ";
+            string strCondi = " nomastid = '" + sqlLiteral(noMastId) + "' and r=0  and t = 0 ";
             if (condi != string.Empty)
             {
                 strCondi = strCondi + " and  " + condi;
