@@ -86,7 +86,7 @@ namespace DataAccess
                     NomastDB nomastDB = new NomastDB();
                     nomastDB.createNewTransactionNumber(provTrDS.Tables[tableName].Rows[0], "BillNO", "dt", transaction, dataBase);
                     dataBase.UpdateDataset(provTrDS, entry, transaction);
-                    dataBase.UpdateDataForHO(provTrDS, entry, transaction, "ProvTrMast", "ProvTrMastId");
+                    dataBase.UpdateDataForHO(provTrDS, entry, transaction, tableName, tableName == "BillMast" ? "BillMastId" : "ProvTrMastId");
                     transaction.Commit();
                     return true;
                 }
