@@ -415,7 +415,7 @@ namespace DataAccess
             DataBase da = new DataBase();
             using (System.Data.IDbConnection connection = da.GetConnection())
             {
-                parentID = (string)da.ExecuteScalar(connection, CommandType.Text, strSql);
+                parentID = da.ExecuteScalar(connection, CommandType.Text, strSql) as string;
             }
             return parentID;
         }
