@@ -16,7 +16,7 @@ namespace DataAccess
         public DataSet GetAccountedQty(string strCondi, string strFieldlist, string strGroupBy, string strOrderBy, string dtAsOn)
         {
             DataBase dbBase = new DataBase();
-            string strSql = "SELECT ItAll.ITMASTID,itAll.ItparentID,itAll.ItGrpName,itAll.stockCount,itall.PipeMtr," + strFieldlist + " , sum( PurchQty- SalesQty) as BalQty , sum(MPurchQty-MSalesQty) as BalMQty , sum(TPurchQty-TSalesQty)* 0.001 as BalTQty  from ItAll  " + Common.Settings.dbNoLockString + "  LEFT JOIN BILLSUM  " + Common.Settings.dbNoLockString + "  ON ITALL.ITMASTID = BILLSUM.ITMASTID  where " + strCondi + " AND ItAll.R=0 and ItAll.T=0 and ItAll.type=2  GROUP BY ItAll.ITMASTID,itAll.ItparentID,itAll.ItGrpName,itAll.stockCount,itall.PipeMtr," + strGroupBy + " ORDER BY " + strOrderBy + "";
+            string strSql = "SELECT ItAll.ITMASTID,itAll.ItparentID,itAll.ItGrpName,itAll.stockCount,itall.PipeMtr," + strFieldlist + " , sum( PurchQty- SalesQty) as BalQty , sum(MPurchQty-MSalesQty) as BalMQty , sum(TPurchQty-TSalesQty)* 0.001 as BalTQty  from ItAll  " + Common.Settings.dbNoLockString + "  LEFT JOIN BILLSUM  " + Common.Settings.dbNoLockString + "  ON ITALL.ITMASTID = BILLSUM.ITMASTID  where " + strCondi + " AND ItAll.R=0 and ItAll.T=0 and ItAll.type=2 AND BillSum.t=0 and billsum.dt<= '" + dtAsOn + "'  GROUP BY ItAll.ITMASTID,itAll.ItparentID,itAll.ItGrpName,itAll.stockCount,itall.PipeMtr," + strGroupBy + " ORDER BY " + strOrderBy + "";
             DataSet dsItem;
             using (IDbConnection cn = dbBase.GetConnection())
             {
@@ -102,7 +102,7 @@ namespace DataAccess
         public DataSet GetAccountedQtyLocWise(string strCondi, string strOrderBy, string dtAsOn)
         {
             DataBase dbBase = new DataBase();
-            string strSql = @" SELECT ItAll.*,billsum.locid,billsum.BalQty,billsum.BalMQty,billsum.BalTQty from itall  " + Common.Settings.dbNoLockString + @" inner join (SELECT ItAll.ITMASTID ,billsum.locid, sum( PurchQty- SalesQty) as BalQty  ,sum(MPurchQty-MSalesQty) as BalMQty , sum(TPurchQty-TSalesQty)*0.001 as BalTQty  from ItAll " + Common.Settings.dbNoLockString + @"  LEFT JOIN BILLSUM  " + Common.Settings.dbNoLockString + @" ON ITALL.ITMASTID = BILLSUM.ITMASTID  where " + strCondi + @" AND ItAll.R=0 and ItAll.T=0 and ItAll.type=2 AND BillSum.t=0 and billsum.dt<= '" + dtAsOn + @"' GROUP BY billsum.locid ,ItAll.ITMASTID  HAVING (ItAll.StockCount <> 'T' AND sum( PurchQty- SalesQty) <> 0) OR (ItAll.StockCount = 'T' AND  sum(TPurchQty-TSalesQty)* 0.001 <> 0)) AS Billsum  on itall.itmastid = billsum.itmastid ORDER BY " + strOrderBy + "";
+            string strSql = @" SELECT ItAll.*,billsum.locid,billsum.BalQty,billsum.BalMQty,billsum.BalTQty from itall  " + Common.Settings.dbNoLockString + @" inner join (SELECT ItAll.ITMASTID ,billsum.locid, sum( PurchQty- SalesQty) as BalQty  ,sum(MPurchQty-MSalesQty) as BalMQty , sum(TPurchQty-TSalesQty)*0.001 as BalTQty  from ItAll " + Common.Settings.dbNoLockString + @"  LEFT JOIN BILLSUM  " + Common.Settings.dbNoLockString + @" ON ITALL.ITMASTID = BILLSUM.ITMASTID  where " + strCondi + @" AND ItAll.R=0 and ItAll.T=0 and ItAll.type=2 AND BillSum.t=0 and billsum.dt<= '" + dtAsOn + @"' GROUP BY billsum.locid ,ItAll.ITMASTID ,ItAll.StockCount  HAVING (ItAll.StockCount <> 'T' AND sum( PurchQty- SalesQty) <> 0) OR (ItAll.StockCount = 'T' AND  sum(TPurchQty-TSalesQty)* 0.001 <> 0)) AS Billsum  on itall.itmastid = billsum.itmastid ORDER BY " + strOrderBy + "";
 
             DataSet dsItem;
             using (IDbConnection cn = dbBase.GetConnection())
@@ -202,12 +202,12 @@ namespace DataAccess
         public DataSet getRefQtyByItmastID(string itmastID, string asondate, string locID)
         {
             DataBase dbBase = new DataBase();
-            string strCondistring = "ItRefSum.ItmastId ='" + itmastID + "'";
+            string strCondistring = "ItRefSum.ItmastId ='" + (itmastID ?? string.Empty).Replace("'", "''") + "'";
 
             if ((locID != null) && (locID != "#ALL"))
-                strCondistring += " AND ItRefSum.LocId ='" + locID + "'";
+                strCondistring += " AND ItRefSum.LocId ='" + locID.Replace("'", "''") + "'";
             if ((asondate != null) && (asondate != string.Empty))
-                strCondistring += " AND ItRefSum.DT <='" + asondate + "'";
+                strCondistring += " AND ItRefSum.DT <='" + asondate.Replace("'", "''") + "'";
 
             string strAsonSql = "(SELECT ItRefBaseId,SUM(Balqty) AS Balqty, SUM(BalMqty) AS BalMqty, SUM(BalTqty) AS BalTqty,RackId,RackName FROM ItRefSum  " + Common.Settings.dbNoLockString + "WHERE " + strCondistring + "GROUP BY ItRefBaseId,RackId,RackName HAVING ( SUM(Balqty) <> 0 OR  SUM(BalMqty)<> 0 OR SUM(BalTqty) <> 0 )) AS BaseWiseSum ";
 
@@ -418,7 +418,7 @@ namespace DataAccess
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     strCondi = "LocId = '" + dr["locid"].ToString() + "' And Itmastid = '" + dr["itmastId"].ToString() + "'";
-                    strSQL = "SELECT sum(stockqty) from goodstracksum  " + Common.Settings.dbNoLockString + " where " + strCondi + "group by locid,secid, ITMASTID ";
+                    strSQL = "SELECT sum(stockqty) from goodstracksum  " + Common.Settings.dbNoLockString + " where " + strCondi + "group by locid, ITMASTID ";
 
                     obj = dbBase.ExecuteScalar(cn, CommandType.Text, strSQL);
                     dr[strFieldName]= obj == null ? 0.00 : obj;
@@ -625,7 +625,7 @@ namespace DataAccess
         public DataSet GetPhisicalStockLocWise(string strCondi, string strFieldlist, string strGroupBy, string strOrderBy, string dtAsOn)
         {
             DataBase dbBase = new DataBase();
-            string strSql = @"SELECT itall.* ," + strFieldlist + @" ,tranloc.tranlocname as Location ,SUMQTY.*  FROM (SELECT ItRefSum.LOCID,  ItRefSum.ITMASTID, SUM(BalQty) as BalQty , SUM(BalMqty)  as BalMQty , SUM(BalTqty)*0.001 as BalTQty  FROM ITALL  " + Common.Settings.dbNoLockString + " LEFT JOIN ItRefSum " + Common.Settings.dbNoLockString + "   ON ITALL.ITMASTID = ItRefSum.ITMASTID   where " + strCondi + " AND ItAll.R=0 and ItAll.T=0 and ItAll.type=2 AND ItRefSum.t=0 and  ItRefSum.dt<= '" + dtAsOn + "' GROUP BY   ItRefSum.itmastid,ItRefSum.LOCID  HAVING sum( balqty) <> 0 OR (ItAll.StockCount = 'T' AND  sum(baltqty)*0.001 <> 0)) AS SUMQTY  LEFT JOIN ITALL  " + Common.Settings.dbNoLockString + " ON ITALL.ITMASTID = SUMQTY.ITMASTID left join  Tranloc  " + Common.Settings.dbNoLockString + " on SUMQTY.locid = tranLoc.tranlocid ORDER BY " + strOrderBy + "";
+            string strSql = @"SELECT itall.* ," + strFieldlist + @" ,tranloc.tranlocname as Location ,SUMQTY.*  FROM (SELECT ItRefSum.LOCID,  ItRefSum.ITMASTID, SUM(BalQty) as BalQty , SUM(BalMqty)  as BalMQty , SUM(BalTqty)*0.001 as BalTQty  FROM ITALL  " + Common.Settings.dbNoLockString + " LEFT JOIN ItRefSum " + Common.Settings.dbNoLockString + "   ON ITALL.ITMASTID = ItRefSum.ITMASTID   where " + strCondi + " AND ItAll.R=0 and ItAll.T=0 and ItAll.type=2 AND ItRefSum.t=0 and  ItRefSum.dt<= '" + dtAsOn + "' GROUP BY   ItRefSum.itmastid,ItRefSum.LOCID,ItAll.StockCount  HAVING sum( balqty) <> 0 OR (ItAll.StockCount = 'T' AND  sum(baltqty)*0.001 <> 0)) AS SUMQTY  LEFT JOIN ITALL  " + Common.Settings.dbNoLockString + " ON ITALL.ITMASTID = SUMQTY.ITMASTID left join  Tranloc  " + Common.Settings.dbNoLockString + " on SUMQTY.locid = tranLoc.tranlocid ORDER BY " + strOrderBy + "";
 
             DataSet dsItem;
             using (IDbConnection cn = dbBase.GetConnection())

@@ -80,6 +80,7 @@ namespace DataAccess.Tests
             StockDB stock = new StockDB();
             DataRow acc = stock.GetAccountedQty("ItAll." + itemCondi, "ItAll.ItName", "ItAll.ItName", "ItAll.ItName", "2026-05-31").Tables[0].Rows[0];
             Assert.Equal(11m, acc["BalQty"]);
+            Assert.Equal(15m, stock.GetAccountedQty("ItAll." + itemCondi, "ItAll.ItName", "ItAll.ItName", "ItAll.ItName", "2026-05-12").Tables[0].Rows[0]["BalQty"]);
             Assert.Equal(15m, stock.getAccountingStock(item, "#LOC1", "2026-05-12").Tables[0].Rows[0]["BalQty"]);
             DataRow locWise = stock.GetAccountedQtyLocWise("ItAll." + itemCondi, "ItAll.ItName", "ItAll.ItName", "ItAll.ItName", "2026-05-31").Tables[0].Rows[0];
             Assert.Equal(11m, locWise["BalQty"]);
