@@ -46,7 +46,8 @@ namespace DataAccess
                                 else
                                 {
                                     currentRow["OpCr"] = 0;
-                                    currentRow["OpDr"] = currentRow["OpAmt"];
+                                    currentRow["OpDr"] = Math.Abs(diffAmt);
+                                    currentRow["OpAmt"] = Math.Abs(diffAmt);
                                 }
                                 break;
                             case "#ACMASINVINSHARES":
@@ -60,7 +61,8 @@ namespace DataAccess
                                 else
                                 {
                                     currentRow["OpDr"] = 0;
-                                    currentRow["OpCr"] = currentRow["OpAmt"];
+                                    currentRow["OpCr"] = Math.Abs(diffAmt);
+                                    currentRow["OpAmt"] = Math.Abs(diffAmt);
                                 }
                                 break;
                             default:

@@ -103,6 +103,10 @@ namespace DataAccess.Tests
             Assert.Equal(new[] { 500m, 500m, 0m }, new[] { shareRow["OpAmt"], shareRow["OpCr"], shareRow["OpDr"] }.Select(Convert.ToDecimal));
             Assert.Equal("B-7", shareRow["BmrNo"]);
             Assert.Equal(new[] { 200m, 100m, 300m }, new[] { loanRow["OpAmt"], loanRow["OpCr"], loanRow["OpDr"] }.Select(Convert.ToDecimal));
+            list.Tables[0].Select("AcMastId = '" + ids[0] + "'")[0]["OpAmt"] = -200m;   // share capital in debit
+            Assert.True(opBalDB.updateOpBal(list));
+            shareRow = opBalDB.getAcSubOpBalList(condi, "AcSub.AcMastId").Tables[0].Select("AcMastId = '" + ids[0] + "'")[0];
+            Assert.Equal(new[] { 200m, 0m, 200m }, new[] { shareRow["OpAmt"], shareRow["OpCr"], shareRow["OpDr"] }.Select(Convert.ToDecimal));
         }
 
         [Fact]
