@@ -48,7 +48,7 @@ namespace DataAccess
         public System.Data.DataSet partyListByCondi(string condi)
         {
             DataBase db = new DataBase();
-            string cmdTxt = @"SELECT PartyMastTempleId,PartyNo,Name FROM dbo.PartyMastTemple WHERE R = 0";
+            string cmdTxt = @"SELECT PartyMastTempleId,PartyNo,Name FROM dbo.PartyMastTemple WHERE R = 0 AND " + condi;
             using (IDbConnection cn = db.GetConnection())
             {
                 return db.ExecuteDataset(cn, CommandType.Text, cmdTxt);

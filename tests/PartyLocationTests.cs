@@ -103,6 +103,7 @@ namespace DataAccess.Tests
 
             Assert.Equal(id, new TemplePartyMastDB().getByPartyNo(no));
             Assert.Equal(1, Count(new TemplePartyMastDB().partyListByCondi("1 = 1"), "PartyMastTempleId", id));
+            Assert.Equal(0, Count(new TemplePartyMastDB().partyListByCondi("1 = 0"), "PartyMastTempleId", id));
             TemplePartyMastDS back = new TemplePartyMastDS();
             new TemplePartyMastDB().fillByID(back, id);
             back.Tables[0].Rows[0]["Name"] = "Devotee Two";
