@@ -172,6 +172,7 @@ namespace DataAccess
                     tran.Dispose();
                     
                 }
+                throw;
             }
             return retDs;
 
