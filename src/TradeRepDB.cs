@@ -66,7 +66,7 @@ namespace DataAccess
             }
             else
             {
-                ds.Tables[0].Columns.Add(columnName, typeof(int));
+                ds.Tables[0].Columns.Add(columnName, typeof(double));
             }
             
             using (IDbConnection cn = db.GetConnection())
@@ -124,7 +124,7 @@ namespace DataAccess
                     query = "SELECT  billmast.acsubid,sum(cr-dr)*-1 as crdr,sum(tqty) as tqty " +
                         " from billmast  " + Settings.dbNoLockString + " inner join billdet  " + Settings.dbNoLockString +
                         "  on billmast.bilLmastid = billdet.billmastid " +
-                        " where billmast.dt='" + escapeLiteral(strToDate) + "' and billmast.acsubid = '" + escapeLiteral(acsubid) + "'" +
+                        " where billmast.dt<='" + escapeLiteral(strToDate) + "' and billmast.acsubid = '" + escapeLiteral(acsubid) + "'" +
                         " and (billmast.vctypeid = '#4' or billmast.vctypeid = '#20' or billmast.vctypeid = '#124' ) "+
                         " and (billmast.R = 0) AND (billmast.T = 0) and (billdet.R= 0) and (billDet.T = 0) " +
                         " GROUP BY billmast.acsubid ";

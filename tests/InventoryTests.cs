@@ -122,7 +122,7 @@ namespace DataAccess.Tests
             cost.Tables[0].Columns.Add("BillMastId");
             cost.Tables[0].Rows[0]["BillMastId"] = BillId(sale);
             trade.fillCostValue(cost, "Cost");
-            Assert.Equal(208, cost.Tables[0].Rows[0]["Cost"]);   // 4 sold at a cost of 52
+            Assert.Equal(208.0, cost.Tables[0].Rows[0]["Cost"]);   // 4 sold at a cost of 52
 
             // Deleting the sale (the bill marked deleted, its lines removed) gives the 4 back.
             VoucherDS del = Fill(BillId(sale));
@@ -207,12 +207,13 @@ namespace DataAccess.Tests
         }
 
         [Fact]
-        public void PurchasesOfEachPartyOnTheDayAreSummed()
+        public void PurchasesOfEachPartyUpToTheDayAreSummed()
         {
             string item = NewItem(Unique("Hose"), Unique("H")), party = Unique("P"), other = Unique("P");
             Post(NewBill("#4", new DateTime(2026, 5, 20), party, 70m, item, 3, 10, item, 2, 20), EntryEnum.New);
             Post(NewBill("#4", new DateTime(2026, 5, 20), party, 20m, item, 4, 5), EntryEnum.New);
             Post(NewBill("#4", new DateTime(2026, 5, 21), party, 99m, item, 9, 11), EntryEnum.New);
+            Post(NewBill("#4", new DateTime(2026, 5, 19), party, 15m, item, 1, 15), EntryEnum.New);
             Post(NewBill("#3", new DateTime(2026, 5, 20), other, 50m, item, 1, 50), EntryEnum.New);
 
             DataSet parties = new DataSet();
@@ -220,8 +221,8 @@ namespace DataAccess.Tests
             parties.Tables[0].Rows.Add(party);
             parties.Tables[0].Rows.Add(other);
             new TradeRepDB().fillDSAsonDtPartyWisePurchase(parties, "2026-05-20", "Qty", "Amt");
-            // By hand: 30 + 40 + 20 bought from the party on 20 May; the other party only bought from us.
-            Assert.Equal(90.0, parties.Tables[0].Rows[0]["Amt"]);
+            // By hand: 15 on 19 May and 30 + 40 + 20 on 20 May bought from the party; the other party only bought from us.
+            Assert.Equal(105.0, parties.Tables[0].Rows[0]["Amt"]);
             Assert.Equal(0.0, parties.Tables[0].Rows[0]["Qty"]);
             Assert.Equal(DBNull.Value, parties.Tables[0].Rows[1]["Amt"]);
         }
