@@ -136,7 +136,10 @@ namespace DataAccess
             }
             finally
             {
-                transaction.Dispose();
+                if (transaction != null)
+                {
+                    transaction.Dispose();
+                }
             }
         }
         public void setSMSMailLastEdtTNo(string strNewTNo, string strCondi)
