@@ -618,7 +618,7 @@ namespace DataAccess
 
                     MemoryStream xmlDestStream = new MemoryStream();
                     _branchDS.WriteXml(xmlDestStream, XmlWriteMode.WriteSchema);
-                    byte[] byteData = xmlDestStream.GetBuffer();
+                    byte[] byteData = xmlDestStream.ToArray();
 
                     DataRow drParent = ds.Tables["DataForBR"].NewRow();
                     drParent["DataForBrId"] = strPriId;
