@@ -208,7 +208,7 @@ namespace DataAccess
             {
                 objResult = database.ExecuteScalar(conn, CommandType.Text, sqlCmd);
             }
-            return objResult.ToString();
+            return (objResult == null || objResult == DBNull.Value) ? string.Empty : objResult.ToString();
         }
 
         public System.Data.DataSet getFactTableID(string billmastID)
@@ -302,7 +302,9 @@ namespace DataAccess
             int count = 0;
             using (System.Data.IDbConnection conn = database.GetConnection())
             {
-               count = (int)database.ExecuteScalar(conn, CommandType.Text, sqlCmd);
+               object objCount = database.ExecuteScalar(conn, CommandType.Text, sqlCmd);
+               if (objCount != null && objCount != DBNull.Value)
+                   count = (int)objCount;
             }
             return count;
         }
