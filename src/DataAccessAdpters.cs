@@ -66,7 +66,7 @@ namespace DataAccess
             }
             finally
             {
-                tran.Dispose();
+                if (tran != null) tran.Dispose();
             }
 
 
@@ -172,7 +172,7 @@ namespace DataAccess
             }
             finally
             {
-                tran.Dispose();
+                if (tran != null) tran.Dispose();
             }
         }
 
@@ -641,7 +641,7 @@ namespace DataAccess
             }
             finally
             {
-                tran.Dispose();
+                if (tran != null) tran.Dispose();
             }
         }
 
@@ -673,7 +673,7 @@ namespace DataAccess
             }
             finally
             {
-                tran.Dispose();
+                if (tran != null) tran.Dispose();
             }
         }
 

@@ -36,7 +36,7 @@ namespace DataAccess
             }
             finally
             {
-                tran.Dispose();
+                if (tran != null) tran.Dispose();
             }
         }
 

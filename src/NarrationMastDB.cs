@@ -46,7 +46,7 @@ namespace DataAccess
 			}
             finally
             {
-                tran.Dispose();
+                if (tran != null) tran.Dispose();
             }
         }		
 
@@ -82,7 +82,7 @@ namespace DataAccess
             }
             finally
             {
-                tran.Dispose();
+                if (tran != null) tran.Dispose();
             }
         }
 		

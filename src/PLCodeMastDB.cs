@@ -58,7 +58,7 @@ namespace DataAccess
             }
             finally
             {
-                transaction.Dispose();
+                if (transaction != null) transaction.Dispose();
             }
         }
 

@@ -48,7 +48,7 @@ namespace DataAccess
             }
             finally
             {
-                transaction.Dispose();
+                if (transaction != null) transaction.Dispose();
             }
         }
 
@@ -78,7 +78,7 @@ namespace DataAccess
             }
             finally
             {
-                transaction.Dispose();
+                if (transaction != null) transaction.Dispose();
             }
         }
 
