@@ -109,9 +109,9 @@ namespace DataAccess
         {
             DataBase dataBase = null;
             DataSet menuitemDS; string cmdString = string.Empty;
-            if (appuserid == "#ADMIN")
+            if (appuserid != null)
             {
-                cmdString = "SELECT MenuDesignerItemID AS MenuItemID,MenuName,AppUserID,ParentID,Type,FormType,MISelect,MIDelete,MIInsert,MIModify,MIViewAdv,FormId,MethodName,Parameter,DesignedBy,TestBy FROM MenuDesignerItem WHERE AppUserID='" + appuserid + "' and  RightsFor='M' and SoftwareId='" + (softwareId ?? string.Empty).Replace("'", "''") + "' and R=0 and T=0 order by PrintOrder";
+                cmdString = "SELECT MenuDesignerItemID AS MenuItemID,MenuName,AppUserID,ParentID,Type,FormType,MISelect,MIDelete,MIInsert,MIModify,MIViewAdv,FormId,MethodName,Parameter,DesignedBy,TestBy FROM MenuDesignerItem WHERE AppUserID='" + appuserid.Replace("'", "''") + "' and  RightsFor='M' and SoftwareId='" + (softwareId ?? string.Empty).Replace("'", "''") + "' and R=0 and T=0 order by PrintOrder";
             }
             if (strConn != null && strConn != string.Empty)
             {
