@@ -1,5 +1,5 @@
--- Vouchers and bills (VoucherDB, job 50), provisions (ProvTranDB, job 51), cancelled and deleted
--- transactions (CancelRuleDB, job 52) and bill-wise references (AcRefDB, job 53).
+-- Vouchers and bills (VoucherDB), provisions (ProvTranDB), cancelled and deleted
+-- transactions (CancelRuleDB) and bill-wise references (AcRefDB).
 -- A document is one Billmast row with its accounting lines (Voucher), item lines (BillDet), its
 -- narration and extra figures, its bill-wise references (AcRefMast/AcRefDet) and its stock movement
 -- (ItRefMast/ItRefDet, 420_inventory.sql). T: 0 active, 1 cancelled, -1/-2 awaiting the cashier;

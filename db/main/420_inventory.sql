@@ -1,4 +1,4 @@
--- Items and stock (jobs 56-64): item masters and their classifications, units and VAT classes, batches,
+-- Items and stock: item masters and their classifications, units and VAT classes, batches,
 -- stock levels, and the stock movement that bills post (ItRefMast/ItRefDet). The real database keeps the
 -- Trig_* tables by trigger; here they and the other stock summaries are views over the movement rows.
 

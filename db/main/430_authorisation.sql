@@ -1,4 +1,4 @@
--- Changes waiting for authorisation (job 54): the latest description (LogMast) of each row changed through a
+-- Changes waiting for authorisation: the latest description (LogMast) of each row changed through a
 -- menu that needs authorisation (MenuItem.AuthenticationModule set), with the menu and the user's name.
 CREATE VIEW AuthenMast
 AS

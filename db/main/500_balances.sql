@@ -1,4 +1,4 @@
--- Balances of accounts (jobs 65-76): the summaries that the reports read, the year-end carry-forward and the
+-- Balances of accounts: the summaries that the reports read, the year-end carry-forward and the
 -- balance functions. A balance is debit less credit (Dr - Cr) of the live voucher lines (R = 0, T = 0).
 -- A balance-sheet account (AcMast.BalSheet = 1) carries its balance from year to year; a trading (2) or
 -- profit-and-loss (3) account starts each year at nought. The year's net result is carried to the profit-

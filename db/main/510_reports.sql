@@ -1,4 +1,4 @@
--- The day book and the report procedures (jobs 65, 71-73): receipts and disbursements, trial balance and
+-- The day book and the report procedures: receipts and disbursements, trial balance and
 -- balance sheet. Figures come from the functions of 500_balances.sql; '#ALL' or NULL for a location or
 -- section means every one.
 

@@ -1,4 +1,4 @@
--- Head office to branches (job 83): DataForBR holds a DataSet (XML bytes) to distribute, DataForBRDet one row
+-- Head office to branches: DataForBR holds a DataSet (XML bytes) to distribute, DataForBRDet one row
 -- per receiving location with its sync flag. (Branch to head office is DataForHO in 010_core.sql.)
 IF OBJECT_ID('DataForBR') IS NULL
 CREATE TABLE DataForBR (

@@ -1,4 +1,4 @@
--- Synchronisation status (job 84). SyncMast (010_core.sql) holds, per location, the periods (fDt to TDt) that
+-- Synchronisation status. SyncMast (010_core.sql) holds, per location, the periods (fDt to TDt) that
 -- reached the head office; its row #FORBRANCH is this branch's own last push (VPN_HelperDB.getDataForHOandUpdate
 -- sets its TDt to the EDT of the row sent and never adds the row, so it is here).
 INSERT INTO SyncMast (SyncMastId, LocId, R, T) VALUES ('#FORBRANCH', NULL, 0, 0)

@@ -1,5 +1,5 @@
 -- The report builder (generic query reports), the saved queries it runs, the data dictionary and the
--- data-export mappings (jobs 77-80).
+-- data-export mappings.
 
 -- A generic query-report design.
 CREATE TABLE GQRptMast (

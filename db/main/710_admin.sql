@@ -1,6 +1,6 @@
 -- Administration: schedulers, version upgrades (one-time scripts, software modules, installer notes), the
 -- support-call log, authorised devices, the customer connection list of the developer checks and the
--- maintenance procedures (jobs 85-91).
+-- maintenance procedures.
 
 -- A scheduled job of the server-side scheduler and its last status.
 CREATE TABLE ScheduleMast (

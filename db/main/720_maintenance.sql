@@ -1,4 +1,4 @@
--- Database maintenance (job 85): the procedures of MaintenanceDB that bring back into line what posts keep in
+-- Database maintenance: the procedures of MaintenanceDB that bring back into line what posts keep in
 -- more than one place. The stock and account summaries are views here (420_inventory.sql, 500_balances.sql),
 -- so what can go stale is what a document's rows copy from each other: the bill's totals, the state, date and
 -- voucher type that its lines repeat from it, the item that a lot's movement repeats from the lot, and the

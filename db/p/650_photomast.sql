@@ -1,4 +1,4 @@
--- The photos and signatures of parties (AuthenticationLstDB.getPhotoSignAuthList, job 54): ImageCode 'P' a
+-- The photos and signatures of parties (AuthenticationLstDB.getPhotoSignAuthList): ImageCode 'P' a
 -- photo, otherwise a signature; UcId/Uc the user who verified it (empty while it waits for verification).
 CREATE TABLE PhotoMast (
     PhotoMastId varchar(50) NOT NULL PRIMARY KEY,

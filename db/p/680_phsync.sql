@@ -1,4 +1,4 @@
--- The synchronisation periods of each location's second database (the _P side of SyncMast, job 84):
+-- The synchronisation periods of each location's second database (the _P side of SyncMast):
 -- IntegStatusDB.getIntegrationStatus_P_ByCondi joins it to the company database's LocSec.
 CREATE TABLE PhSyncMast (
     PhSyncMastId varchar(50) NOT NULL PRIMARY KEY,
