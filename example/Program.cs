@@ -5,7 +5,7 @@ using DataAccess;
 
 namespace Example
 {
-    /// <summary>Does the front end's part: logs in, posts a PIN code, reads it back and lists the PIN codes.</summary>
+    /// <summary>Does the front end's part: sets Settings as after log-in, posts a PIN code, reads it back and lists the PIN codes.</summary>
     public static class Program
     {
         public static void Main(string[] args)

@@ -1,6 +1,6 @@
 namespace Common
 {
-    // The DataSets of the generic masters, codes, places, company and locations (db/main/2xx_*.sql).
+    // The DataSets of the generic masters, codes, places, company and locations (db/main/2xx_*.sql; Company and LocSec in 010_core.sql).
     internal static class MasterTables
     {
         /// <summary>The description of the last change of the fact row (db table LogMast).</summary>

@@ -95,7 +95,7 @@ CREATE TABLE P20AcHdExtra (
 GO
 
 -- What a sub-account adds to its AcMast row: its own id (AcSubBaseId), status, member number and the
--- holder's particulars as entered with the account (those of a party, when PartyMastId is set, are copied in).
+-- holder's particulars as entered with the account (for a party's account, AcSub reads the party's own and falls back on these).
 CREATE TABLE AcExtra (
     AcExtraId varchar(110) NOT NULL PRIMARY KEY,
     AcMastId varchar(100) NULL,
