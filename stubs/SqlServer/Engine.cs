@@ -49,7 +49,7 @@ namespace SqlServerStandIn
             Directory.CreateDirectory(dir);
             Conn = new SqliteConnection("Data Source=:memory:");
             Conn.Open();
-            SQLitePCL.raw.sqlite3_limit(Conn.Handle, 7 /* SQLITE_LIMIT_ATTACHED */, 125);
+            SQLitePCL.raw.sqlite3_limit(Conn.Handle, SQLitePCL.raw.SQLITE_LIMIT_ATTACHED, 125);
             Functions.Register(this);
             foreach (var f in Directory.GetFiles(dir, "*.sqlite").OrderBy(f => f))
                 Attach(Path.GetFileNameWithoutExtension(f));
@@ -66,7 +66,7 @@ namespace SqlServerStandIn
         }
 
         /// <summary>Runs a script file (batches split on lines that are just GO) in the given database, creating it
-        /// if needed. Returns the errors, each as "line N: message"; an empty list when all went well.</summary>
+        /// if needed. Returns the errors, each as "<file> line N: error <number>: <message>"; an empty list when all went well.</summary>
         public IReadOnlyList<string> LoadScript(string path, string database)
         {
             var errors = new List<string>();

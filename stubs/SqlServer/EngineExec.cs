@@ -166,11 +166,11 @@ namespace SqlServerStandIn
                 case SelectStatement s: RunSelect(s); break;
                 case InsertStatement ins:
                     if (ins.InsertSpecification.InsertSource is ExecuteInsertSource ex) InsertExec(ins.InsertSpecification, ex);
-                    else Dml(tx => { var sql = tx.Insert(ins.InsertSpecification, out var t); return (new List<string> { sql }, t); });
+                    else Dml(translator => { var sql = translator.Insert(ins.InsertSpecification, out var t); return (new List<string> { sql }, t); });
                     break;
-                case UpdateStatement u: Dml(tx => { var sql = tx.Update(u.UpdateSpecification, out var t); return (new List<string> { sql }, t); }); break;
-                case DeleteStatement d: Dml(tx => { var sql = tx.Delete(d.DeleteSpecification, out var t); return (new List<string> { sql }, t); }); break;
-                case MergeStatement m: Dml(tx => { var sqls = tx.Merge(m.MergeSpecification, out var t); return (sqls, t); }); break;
+                case UpdateStatement u: Dml(translator => { var sql = translator.Update(u.UpdateSpecification, out var t); return (new List<string> { sql }, t); }); break;
+                case DeleteStatement d: Dml(translator => { var sql = translator.Delete(d.DeleteSpecification, out var t); return (new List<string> { sql }, t); }); break;
+                case MergeStatement m: Dml(translator => { var sqls = translator.Merge(m.MergeSpecification, out var t); return (sqls, t); }); break;
                 case DeclareVariableStatement dv:
                     foreach (var d in dv.Declarations)
                     {
@@ -186,9 +186,9 @@ namespace SqlServerStandIn
                         if (sv.AssignmentKind == AssignmentKind.Equals) Assign(v, sv.Expression);
                         else
                         {
-                            var tx = new Translator(this);
-                            var x = tx.Compound(tx.VarExpr(sv.Variable.Name), sv.AssignmentKind, tx.Scalar(sv.Expression, new Scope()));
-                            var r = Rows("SELECT " + x.Sql, tx.Params);
+                            var translator = new Translator(this);
+                            var x = translator.Compound(translator.VarExpr(sv.Variable.Name), sv.AssignmentKind, translator.Scalar(sv.Expression, new Scope()));
+                            var r = Rows("SELECT " + x.Sql, translator.Params);
                             Store(v, r[0][0], x.Type);
                         }
                         break;
@@ -273,7 +273,7 @@ namespace SqlServerStandIn
                 case AlterTableAlterColumnStatement _: case AlterTableDropTableElementStatement _: AlterTable(st); break;
                 case AlterTableConstraintModificationStatement _: case AlterTableSetStatement _: break;   // CHECK/NOCHECK CONSTRAINT, SET (LOCK_ESCALATION…)
                 case DropTableStatement dt: DropTable(dt); break;
-                case TruncateTableStatement tt: Dml(tx => { var t = tx.ResolveTable(tt.TableName); return (new List<string> { "DELETE FROM " + t.Sql }, t); }, count: false); break;
+                case TruncateTableStatement tt: Dml(translator => { var t = translator.ResolveTable(tt.TableName); return (new List<string> { "DELETE FROM " + t.Sql }, t); }, count: false); break;
                 case ViewStatementBody vb: CreateView(vb); break;
                 case ProcedureStatementBody pb: CreateRoutine(pb, pb.ProcedureReference.Name, "P", pb is CreateProcedureStatement, pb is AlterProcedureStatement); break;
                 case FunctionStatementBody fb: CreateRoutine(fb, fb.Name, "FN", fb is CreateFunctionStatement, fb is AlterFunctionStatement); break;
@@ -325,9 +325,9 @@ namespace SqlServerStandIn
                 case OpenCursorStatement oc:
                     {
                         var c = Cur(oc.Cursor.Name.Value);
-                        var tx = new Translator(this);
-                        var q = tx.Select(c.Select.QueryExpression, null);
-                        c.Cols = q.Cols; c.Rows = Rows(q.Sql, tx.Params); c.Pos = 0;
+                        var translator = new Translator(this);
+                        var q = translator.Select(c.Select.QueryExpression, null);
+                        c.Cols = q.Cols; c.Rows = Rows(q.Sql, translator.Params); c.Pos = 0;
                         break;
                     }
                 case FetchCursorStatement fc:
@@ -360,10 +360,10 @@ namespace SqlServerStandIn
         public (object, SqlType) Eval(ScalarExpression e)
         {
             if (e is VariableReference vr) { var v = GetVar(vr.Name); return (Types.ToStorage(v.Value), v.Type); }
-            var tx = new Translator(this);
-            var x = tx.Scalar(e, new Scope());
+            var translator = new Translator(this);
+            var x = translator.Scalar(e, new Scope());
             if (x.Sql == "NULL") return (DBNull.Value, x.Type);
-            var r = Rows("SELECT " + x.Sql, tx.Params);
+            var r = Rows("SELECT " + x.Sql, translator.Params);
             return (r[0][0], x.Type);
         }
 
@@ -381,8 +381,8 @@ namespace SqlServerStandIn
 
         bool Test(BooleanExpression b)
         {
-            var tx = new Translator(this);
-            var r = Rows("SELECT CASE WHEN " + tx.Bool(b, new Scope()) + " THEN 1 ELSE 0 END", tx.Params);
+            var translator = new Translator(this);
+            var r = Rows("SELECT CASE WHEN " + translator.Bool(b, new Scope()) + " THEN 1 ELSE 0 END", translator.Params);
             return Convert.ToInt64(r[0][0]) == 1;
         }
 
@@ -418,17 +418,17 @@ namespace SqlServerStandIn
         /// <summary>Runs DML statements atomically (a savepoint per statement) and reports the rows affected.</summary>
         void Dml(Func<Translator, (List<string>, TableDef)> build, bool count = true)
         {
-            var tx = new Translator(this);
-            var (sqls, t) = build(tx);
+            var translator = new Translator(this);
+            var (sqls, t) = build(translator);
             if (S.FmtOnly) return;
             string sp = E.NewSavepoint();
             E.Exec("SAVEPOINT " + sp);
             long n = 0;
             try
             {
-                foreach (var sql in sqls) n += NonQuery(sql, tx.Params, t);
+                foreach (var sql in sqls) n += NonQuery(sql, translator.Params, t);
                 E.Exec("RELEASE " + sp);
-                E.LogWrite(S.Tx, sqls, tx.Params);
+                E.LogWrite(S.Tx, sqls, translator.Params);
             }
             catch { E.Exec("ROLLBACK TO " + sp); E.Exec("RELEASE " + sp); throw; }
             S.RowCount = n;
@@ -438,20 +438,20 @@ namespace SqlServerStandIn
         // ---------- SELECT ----------
         void RunSelect(SelectStatement ss)
         {
-            var tx = new Translator(this);
-            if (ss.Into != null) { SelectInto(ss, tx); return; }
-            var q = tx.Select(ss.QueryExpression, null, browse: S.Browse);
+            var translator = new Translator(this);
+            if (ss.Into != null) { SelectInto(ss, translator); return; }
+            var q = translator.Select(ss.QueryExpression, null, browse: S.Browse);
             if (q.Cols.Any(c => c.AssignVar != null))
             {
                 if (S.FmtOnly) return;
-                var rows = Rows(q.Sql, tx.Params);
+                var rows = Rows(q.Sql, translator.Params);
                 if (rows.Count > 0)
                     for (int i = 0; i < q.Cols.Count; i++)
                         if (q.Cols[i].AssignVar != null) Store(GetVar(q.Cols[i].AssignVar), rows[rows.Count - 1][i], q.Cols[i].Type);
                 S.RowCount = rows.Count;
                 return;
             }
-            var raw = S.FmtOnly ? new List<object[]>() : Rows(q.Sql, tx.Params);
+            var raw = S.FmtOnly ? new List<object[]>() : Rows(q.Sql, translator.Params);
             SendRows(q.Cols, raw);
         }
 
@@ -488,9 +488,9 @@ namespace SqlServerStandIn
             S.RowCount = rows.Count;
         }
 
-        void SelectInto(SelectStatement ss, Translator tx)
+        void SelectInto(SelectStatement ss, Translator translator)
         {
-            var q = tx.Select(ss.QueryExpression, null);
+            var q = translator.Select(ss.QueryExpression, null);
             string name = ss.Into.BaseIdentifier.Value;
             foreach (var c in q.Cols)
                 if (c.Name.Length == 0) throw new TsqlError(1038, "An object or column name is missing or empty. For SELECT INTO statements, verify each column has a name.");
@@ -501,7 +501,7 @@ namespace SqlServerStandIn
             var defs = q.Cols.Select(c => Engine.Q(c.Name) + " " + Types.DeclName(c.Type ?? Types.Int) + (Types.IsString(c.Type) ? " COLLATE CI" : ""));
             E.Exec("CREATE TABLE " + table + " (" + string.Join(", ", defs) + ")");
             Registered(ss.Into, temp, table);
-            long n = NonQuery("INSERT INTO " + table + " " + q.Sql, tx.Params, null);
+            long n = NonQuery("INSERT INTO " + table + " " + q.Sql, translator.Params, null);
             S.RowCount = n;
             if (!S.NoCount) sink.RowsAffected(n);
         }
@@ -549,7 +549,7 @@ namespace SqlServerStandIn
         /// <summary>The SQLite column and constraint definitions of a T-SQL table definition.</summary>
         List<string> TableParts(TableDefinition def, string tname, out List<string> pkCols, out string pkName)
         {
-            var tx = new Translator(this);
+            var translator = new Translator(this);
             pkCols = new List<string>(); pkName = null;
             var uniques = new List<List<string>>();
             foreach (var c in def.TableConstraints.OfType<UniqueConstraintDefinition>())
@@ -560,7 +560,7 @@ namespace SqlServerStandIn
             var parts = new List<string>();
             foreach (var cd in def.ColumnDefinitions)
             {
-                parts.Add(tx.ColumnSql(cd, pkCols.Contains(cd.ColumnIdentifier.Value, StringComparer.OrdinalIgnoreCase), out bool isPk, out bool isUnique));
+                parts.Add(translator.ColumnSql(cd, pkCols.Contains(cd.ColumnIdentifier.Value, StringComparer.OrdinalIgnoreCase), out bool isPk, out bool isUnique));
                 if (isPk)
                 {
                     pkCols = new List<string> { cd.ColumnIdentifier.Value };
@@ -575,12 +575,12 @@ namespace SqlServerStandIn
 
         void AlterTableAdd(AlterTableAddTableElementStatement at)
         {
-            var tx = new Translator(this);
-            var t = tx.ResolveTable(at.SchemaObjectName);
+            var translator = new Translator(this);
+            var t = translator.ResolveTable(at.SchemaObjectName);
             if (t.IsView || t.IsSystem) throw new TsqlError(4902, "Cannot find the object \"" + t.Name + "\" because it does not exist or you do not have permissions.");
             foreach (var cd in at.Definition.ColumnDefinitions)
             {
-                string col = tx.ColumnSql(cd, false, out bool isPk, out bool isUnique);
+                string col = translator.ColumnSql(cd, false, out bool isPk, out bool isUnique);
                 try { E.Exec("ALTER TABLE " + t.Sql + " ADD COLUMN " + col); }
                 catch (SqliteException x) when (x.Message.Contains("non-constant default"))
                 {
@@ -589,7 +589,7 @@ namespace SqlServerStandIn
                 }
                 if (isUnique || isPk) E.Exec("CREATE UNIQUE INDEX " + Engine.Q(t.Schema) + "." + Engine.Q(t.Name + "$" + cd.ColumnIdentifier.Value) + " ON " + Engine.Q(t.IsTemp ? t.Sql.Split('.')[1].Trim('"') : t.Name) + " (" + Engine.Q(cd.ColumnIdentifier.Value) + ")");
                 E.Invalidate();
-                t = tx.ResolveTable(at.SchemaObjectName);
+                t = translator.ResolveTable(at.SchemaObjectName);
             }
             foreach (var c in at.Definition.TableConstraints)
             {
@@ -603,9 +603,9 @@ namespace SqlServerStandIn
                 else if (c is DefaultConstraintDefinition dc)
                 {
                     var col = t.Col(dc.Column.Value) ?? throw new TsqlError(207, "Invalid column name '" + dc.Column.Value + "'.");
-                    string dflt = tx.Assign(col, tx.Scalar(dc.Expression, new Scope()));
+                    string dflt = translator.Assign(col, translator.Scalar(dc.Expression, new Scope()));
                     Rebuild(t, change: col.Name, changeDefault: dflt);
-                    t = tx.ResolveTable(at.SchemaObjectName);
+                    t = translator.ResolveTable(at.SchemaObjectName);
                 }
                 else if (!(c is ForeignKeyConstraintDefinition || c is CheckConstraintDefinition)) throw NotSupported(c);
             }
@@ -644,12 +644,12 @@ namespace SqlServerStandIn
 
         void AlterTable(TSqlStatement st)
         {
-            var tx = new Translator(this);
+            var translator = new Translator(this);
             switch (st)
             {
                 case AlterTableAlterColumnStatement ac:
                     {
-                        var t = tx.ResolveTable(ac.SchemaObjectName);
+                        var t = translator.ResolveTable(ac.SchemaObjectName);
                         var c = t.Col(ac.ColumnIdentifier.Value) ?? throw new TsqlError(4924, "ALTER TABLE ALTER COLUMN failed because column '" + ac.ColumnIdentifier.Value + "' does not exist in table '" + t.Name + "'.");
                         if (ac.DataType == null) break;   // ADD/DROP ROWGUIDCOL and the like
                         string type = Types.DeclName(Translator.TypeOf(ac.DataType, 1)) + (c.Identity ? " identity(" + c.Seed + "," + c.Step + ")" : "");
@@ -659,13 +659,13 @@ namespace SqlServerStandIn
                     }
                 case AlterTableDropTableElementStatement ad:
                     {
-                        var t = tx.ResolveTable(ad.SchemaObjectName);
+                        var t = translator.ResolveTable(ad.SchemaObjectName);
                         foreach (var el in ad.AlterTableDropTableElements)
                             if (el.TableElementType == TableElementType.Column)
                             {
                                 if (t.Col(el.Name.Value) == null) { if (el.IsIfExists) continue; throw new TsqlError(4924, "ALTER TABLE DROP COLUMN failed because column '" + el.Name.Value + "' does not exist in table '" + t.Name + "'."); }
                                 Rebuild(t, drop: el.Name.Value);
-                                t = tx.ResolveTable(ad.SchemaObjectName);
+                                t = translator.ResolveTable(ad.SchemaObjectName);
                             }
                             else if (el.TableElementType == TableElementType.Constraint || el.TableElementType == TableElementType.NotSpecified)
                             {
@@ -959,7 +959,7 @@ namespace SqlServerStandIn
             try { RunExecute(new ExecuteStatement { ExecuteSpecification = ex.Execute }); }
             finally { sink = saved; }
             var rows = capture.Rows; if (capture.Types == null) return;
-            Dml(tx => { var sql = tx.InsertRows(ins, rows, capture.Types, out var t); return (new List<string> { sql }, t); });
+            Dml(translator => { var sql = translator.InsertRows(ins, rows, capture.Types, out var t); return (new List<string> { sql }, t); });
         }
 
         sealed class CaptureSink : IResultSink

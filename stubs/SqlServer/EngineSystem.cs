@@ -127,7 +127,7 @@ namespace SqlServerStandIn
         static readonly HashSet<string> resolving = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>Tables (U) and views (V) of a database with their columns.</summary>
-        static IEnumerable<(TableDef Table, string Kind)> Objects(Translator tx, Engine e, string db)
+        static IEnumerable<(TableDef Table, string Kind)> Objects(Translator translator, Engine e, string db)
         {
             if (!e.DbExists(db)) yield break;
             foreach (var n in e.TableNames(db)) { var t = e.FindTable(db, n); if (t != null) yield return (t, "U"); }
@@ -136,7 +136,7 @@ namespace SqlServerStandIn
                 string key = db + "|" + (string)v[0];
                 if (!resolving.Add(key)) continue;   // a view over the catalog does not list itself while it is being read
                 TableDef t = null;
-                try { t = tx.ResolveTable(new SchemaObjectName { Identifiers = { new Identifier { Value = db }, new Identifier { Value = "dbo" }, new Identifier { Value = (string)v[0] } } }); }
+                try { t = translator.ResolveTable(new SchemaObjectName { Identifiers = { new Identifier { Value = db }, new Identifier { Value = "dbo" }, new Identifier { Value = (string)v[0] } } }); }
                 catch (TsqlError) { }
                 finally { resolving.Remove(key); }
                 if (t != null) yield return (t, "V");
@@ -144,9 +144,9 @@ namespace SqlServerStandIn
         }
 
         /// <summary>A system table or view, or null when the name is not one.</summary>
-        public static TableDef Find(Translator tx, string db, string schema, string name)
+        public static TableDef Find(Translator translator, string db, string schema, string name)
         {
-            var e = tx.R_Engine;
+            var e = translator.R_Engine;
             string s = schema?.ToLowerInvariant(), n = name.ToLowerInvariant();
             if (db.Equals("msdb", StringComparison.OrdinalIgnoreCase) && (s == null || s == "dbo"))
             {
@@ -187,7 +187,7 @@ namespace SqlServerStandIn
                 if (e.DbExists(db))
                 {
                     db = e.DbName(db);
-                    foreach (var (t, k) in Objects(tx, e, db))
+                    foreach (var (t, k) in Objects(translator, e, db))
                     {
                         if (!kinds.Contains(k)) continue;
                         rows.Add(new object[] { t.Name, Id(db, t.Name), k.PadRight(2), 0L, k.PadRight(2), k == "U" ? "USER_TABLE" : "VIEW" });
@@ -214,7 +214,7 @@ namespace SqlServerStandIn
                 if (e.DbExists(db))
                 {
                     db = e.DbName(db);
-                    foreach (var (t, k) in Objects(tx, e, db))
+                    foreach (var (t, k) in Objects(translator, e, db))
                         for (int i = 0; i < t.Cols.Count; i++)
                         {
                             var c = t.Cols[i];
@@ -234,7 +234,7 @@ namespace SqlServerStandIn
             if (s == "information_schema")
             {
                 string dbn = e.DbName(db) ?? db;
-                var objs = Objects(tx, e, db).ToList();
+                var objs = Objects(translator, e, db).ToList();
                 switch (n)
                 {
                     case "tables":

@@ -77,9 +77,9 @@ namespace SqlServerStandIn
             if (E.Cache.TryGetValue(key, out var cached)) return cached;
             var body = R.ParsedObject(db, name, "V") as ViewStatementBody;
             if (body == null) return null;
-            var tx = new Translator(R, db);
-            var q = tx.Select(body.SelectStatement.QueryExpression, null);
-            foreach (var p in tx.Params) Params[p.Key] = p.Value;
+            var translator = new Translator(R, db);
+            var q = translator.Select(body.SelectStatement.QueryExpression, null);
+            foreach (var p in translator.Params) Params[p.Key] = p.Value;
             var t = new TableDef { Db = db, Name = body.SchemaObjectName.BaseIdentifier.Value, IsView = true, Sql = "(" + q.Sql + ")" };
             for (int i = 0; i < q.Cols.Count; i++)
             {
@@ -89,7 +89,7 @@ namespace SqlServerStandIn
             // the view's columns are named by the view; rename them in its SQL
             if (body.Columns.Count > 0 || q.Cols.Any(c => c.SqlName != c.Name))
                 t.Sql = "(SELECT " + string.Join(", ", q.Cols.Select((c, i) => Q(c.SqlName) + " AS " + Q(t.Cols[i].Name))) + " FROM (" + q.Sql + "))";
-            if (tx.Params.Count == 0) E.Cache[key] = t;
+            if (translator.Params.Count == 0) E.Cache[key] = t;
             return t;
         }
 
