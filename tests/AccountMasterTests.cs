@@ -381,10 +381,10 @@ namespace DataAccess.Tests
             DALException invalid = Assert.Throws<DALException>(() => nomastDB.getNoConfig("#NOSUCH", new DateTime(2026, 5, 1), "#LOC1", "#SEC1"));
             Assert.Contains("Invalid NoId", invalid.Message);
             string noConfig = Id("NoMast");
-            DataSet empty = new NomastDS();
+            NomastDS empty = new NomastDS();
             Add(empty, "NoMast", "NoMastId", noConfig, "Name", Uniq("Empty"), "NoGenCode", "LS");
             AddLog(empty, noConfig, "NoMast");
-            nomastDB.post((NomastDS)empty, EntryEnum.New);
+            nomastDB.post(empty, EntryEnum.New);
             DALException noNumber = Assert.Throws<DALException>(() => subAccountDB.post(SubAccount(head, noConfig, Uniq("None")), EntryEnum.New));
             Assert.Equal("Invalid Number (Number is Empty)", noNumber.InnerException.Message);
         }

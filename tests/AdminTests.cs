@@ -92,13 +92,13 @@ namespace DataAccess.Tests
 
             VoucherDB voucherDB = new VoucherDB();
             ITStockDB itStock = new ITStockDB();
-            string totDr = "BillmastId = '" + BillId(buy) + "'", onNewDate = "SELECT COUNT(*) FROM Voucher WHERE BillmastId = '" + BillId(buy) + "' AND Dt = '2026-07-05' AND R = 0";
-            Assert.Equal(500m, voucherDB.getTotVouchers(totDr).Tables[0].Rows[0]["totdr"]);
+            string buyCondition = "BillmastId = '" + BillId(buy) + "'", onNewDate = "SELECT COUNT(*) FROM Voucher WHERE BillmastId = '" + BillId(buy) + "' AND Dt = '2026-07-05' AND R = 0";
+            Assert.Equal(500m, voucherDB.getTotVouchers(buyCondition).Tables[0].Rows[0]["totdr"]);
             Assert.Equal(6m, itStock.getCurrentItStock(stockOf));
             Assert.Equal(0m, itStock.getItAcStock(stockOf + " AND Dt = '2026-07-05'"));
             MaintenanceDB maintenanceDB = new MaintenanceDB();
             maintenanceDB.rebuildVoucher();
-            Assert.Equal(600m, voucherDB.getTotVouchers(totDr).Tables[0].Rows[0]["totdr"]);
+            Assert.Equal(600m, voucherDB.getTotVouchers(buyCondition).Tables[0].Rows[0]["totdr"]);
             Assert.Equal(2, Scalar(onNewDate));
             maintenanceDB.rebuildInventory();
             Assert.Equal(10m, itStock.getCurrentItStock(stockOf));
@@ -111,7 +111,7 @@ namespace DataAccess.Tests
             Assert.Equal(10m, itStock.getCurrentItStock(stockOf));
             maintenanceDB.rebuildVoucher();
             maintenanceDB.rebuildInventory();
-            Assert.Equal(0, voucherDB.getNumberOfAcTransactions(totDr));
+            Assert.Equal(0, voucherDB.getNumberOfAcTransactions(buyCondition));
             Assert.Equal(0m, itStock.getCurrentItStock(stockOf));
         }
 
@@ -182,7 +182,7 @@ namespace DataAccess.Tests
             BackLogDB backLogDB = new BackLogDB();
             DataRow[] log = backLogDB.getBackLogLstByCondi("BackLog.FactId = '" + pinId + "'").Tables[0].Rows.Cast<DataRow>().ToArray();
             Assert.Equal(new[] { "Delete", "Modification", "Modification" }, log.Select(r => (string)r["LogType"]).OrderBy(t => t));
-            Assert.All(log, r => Assert.Contains("PIN codes " + id, r.ItemArray));   // the menu's name (its column: "+MenuItem.MenuName")
+            Assert.All(log, r => Assert.Contains("PIN codes " + id, r.ItemArray));   // the menu's name (column MenuName)
             Assert.All(log, r => Assert.Equal("Auditor " + id, r["AppUserName"]));
             Assert.Contains(post + " North", (string)log.Single(r => 1.Equals(r["LogFlag"]))["xmlDs"]);   // the before-image of the delete
             Assert.Equal(3, backLogDB.getBackLogList().Tables[0].Rows.Cast<DataRow>().Count(r => pinId.Equals(r["FactId"])));

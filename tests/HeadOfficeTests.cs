@@ -16,7 +16,7 @@ namespace DataAccess.Tests
     public sealed class HeadOfficeHost : IDisposable
     {
         public const int HoPort = 14349;
-        public const string Url = "http://127.0.0.1:14349/";
+        public static readonly string Url = "http://127.0.0.1:" + HoPort + "/";
         public const string DeadUrl = "http://127.0.0.1:14347/";
         private readonly Process process;
 

@@ -20,7 +20,7 @@ namespace DataAccess.Tests
         internal static string NewItem(string name, string code)
         {
             DataSet ds = new DataSet();
-            DataTable table = DataSetSchemaFor(ds);
+            DataTable table = AddItMastTable(ds);
             DataRow row = table.NewRow();
             row["ItMastId"] = new ControlDB().NewPrimaryId("ItMast");
             row["CitCode"] = code;
@@ -34,7 +34,7 @@ namespace DataAccess.Tests
             return row["ItMastId"].ToString();
         }
 
-        private static DataTable DataSetSchemaFor(DataSet ds)
+        private static DataTable AddItMastTable(DataSet ds)
         {
             DataTable table = ds.Tables.Add("ItMast");
             foreach (string c in new[] { "ItMastId", "CitCode", "ItName", "LocId", "mid", "uid", "TNo", "PhId" })

@@ -8,7 +8,7 @@ namespace DataAccess.Tests
 {
     /// <summary>
     /// Starts the SQL Server stand-in (stubs/SqlServer) on the port that App.config names, with db/ loaded
-    /// into DACompany and DACompany_P, and sets Settings as the front end does after log-in.
+    /// into DACompany and DACompany_P (the branch) and DAHeadOffice and DAHeadOffice_P (the head office), and sets Settings as the front end does after log-in.
     /// </summary>
     public sealed class StandIn : IDisposable
     {

@@ -16,7 +16,7 @@ namespace DataAccess.Tests
             StandIn.LogIn();
         }
 
-        internal static string U(string prefix)
+        internal static string Unique(string prefix)
         {
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 12);
         }
@@ -76,7 +76,7 @@ namespace DataAccess.Tests
         [Fact]
         public void UsersArePostedReadBackEditedAndListed()
         {
-            string name = U("usr"), id = PostUser(name, "pw1");
+            string name = Unique("usr"), id = PostUser(name, "pw1");
             UserDB userDB = new UserDB();
             UserDS ds = new UserDS();
             userDB.fillByID(ds, id);
@@ -101,18 +101,18 @@ namespace DataAccess.Tests
         [Fact]
         public void UserPostsRefuseDuplicateNamesAndMissingTNoAndDeletesAreHidden()
         {
-            string name = U("dup"), id = PostUser(name, "pw");
+            string name = Unique("dup"), id = PostUser(name, "pw");
             UserDB userDB = new UserDB();
-            DALException error = Assert.Throws<DALException>(() => userDB.post(NewUser(U("ID"), name, "x"), EntryEnum.New));
+            DALException error = Assert.Throws<DALException>(() => userDB.post(NewUser(Unique("ID"), name, "x"), EntryEnum.New));
             Assert.StartsWith("DUPLICATE USER NAME", error.Message);
 
-            string otherId = PostUser(U("oth"), "pw");
+            string otherId = PostUser(Unique("oth"), "pw");
             UserDS other = new UserDS();
             userDB.fillByID(other, otherId);
             other.Tables["AppUser"].Rows[0]["AppUserName"] = name;
             Assert.StartsWith("DUPLICATE USER NAME", Assert.Throws<DALException>(() => userDB.post(other, EntryEnum.Modify)).Message);
 
-            UserDS noTNo = NewUser(U("ID"), U("not"), "x");
+            UserDS noTNo = NewUser(Unique("ID"), Unique("not"), "x");
             noTNo.Tables["AppUser"].Rows[0]["TNo"] = DBNull.Value;
             Assert.Contains("(TNO) is not filled", Assert.Throws<DALException>(() => userDB.post(noTNo, EntryEnum.New)).Message);
 
@@ -131,7 +131,7 @@ namespace DataAccess.Tests
         [Fact]
         public void LogInChecksTheNameAndPasswordAndTracksTheSession()
         {
-            string name = U("log"), id = new ControlDB().NewPrimaryId("AppUser");
+            string name = Unique("log"), id = new ControlDB().NewPrimaryId("AppUser");
             UserDS ds = NewUser(id, name, "secret");
             ds.Tables["AppUser"].Rows[0]["LastLogSystem"] = "PC-7";
             ds.Tables["AppUser"].Rows[0]["SecurePwd"] = "1";
@@ -152,10 +152,10 @@ namespace DataAccess.Tests
             Assert.Equal(string.Empty, userDB.getLastLogSystemByAppUserId(id));
         }
 
-        /// <summary>Published menus of a new software: a group and its items, each with the given designed rights.</summary>
+        /// <summary>Published menus of a new software: a group and its items, each selectable (MISelect 1).</summary>
         internal static string[] Menus(string softwareId, int count)
         {
-            string[] ids = Enumerable.Range(0, count).Select(i => U("MI")).ToArray();
+            string[] ids = Enumerable.Range(0, count).Select(i => Unique("MI")).ToArray();
             for (int i = 0; i < count; i++)
                 Sql("INSERT INTO MenuItem (MenuItemID, SoftwareId, MenuName, ParentId, Type, RightsFor, FormId, FormType, MISelect, PrintOrder, R, T) " +
                     "VALUES (@p0, @p1, @p2, @p3, @p4, 'M', @p5, 1, 1, @p6, 0, 0)",
@@ -170,7 +170,7 @@ namespace DataAccess.Tests
             UserRoleDS ds = new UserRoleDS();
             Add(ds, "Rolemast", "RolemastID", roleId, "RoleName", name);
             for (int i = 0; i < rights.Length; i += 4)
-                Add(ds, "UserM", "UserMID", U("UM"), "RolemastID", roleId, "MenuItemID", rights[i], "Type", 2,
+                Add(ds, "UserM", "UserMID", Unique("UM"), "RolemastID", roleId, "MenuItemID", rights[i], "Type", 2,
                     "MISelect", rights[i + 1], "MIModify", rights[i + 2], "MIPrint", rights[i + 3]);
             Log(ds, roleId, "Rolemast");
             new UserRoleDB().post(ds, EntryEnum.New);
@@ -180,9 +180,9 @@ namespace DataAccess.Tests
         [Fact]
         public void RolesArePostedWithTheirMenuRightsAndEdited()
         {
-            string sw = U("SW");
+            string sw = Unique("SW");
             string[] menus = Menus(sw, 3);
-            string name = U("role"), roleId = PostRole(name, menus[1], 1, 1, 0);
+            string name = Unique("role"), roleId = PostRole(name, menus[1], 1, 1, 0);
             UserRoleDB roleDB = new UserRoleDB();
             UserRoleDS ds = new UserRoleDS();
             roleDB.fillByID(ds, roleId);
@@ -217,21 +217,21 @@ namespace DataAccess.Tests
                 foreach (DataRow blank in ds.Tables[table].Select(ds.Tables[table].Columns[0].ColumnName + " IS NULL"))
                     blank.Delete();
             foreach (string role in roles)
-                Add(ds, "UserRole", "UserRoleID", U("UR"), "AppUserID", userId, "RolemastID", role);
+                Add(ds, "UserRole", "UserRoleID", Unique("UR"), "AppUserID", userId, "RolemastID", role);
             for (int i = 0; i < rights.Length; i += 4)
-                Add(ds, "UserM", "UserMID", U("UM"), "AppUserID", userId, "MenuItemID", rights[i], "Type", 2,
+                Add(ds, "UserM", "UserMID", Unique("UM"), "AppUserID", userId, "MenuItemID", rights[i], "Type", 2,
                     "MISelect", rights[i + 1], "MIModify", rights[i + 2], "MIPrint", rights[i + 3]);
             for (int i = 0; i < limits.Length; i += 2)
-                Add(ds, "AcPermission", "AcPermissionId", U("AP"), "AppUserID", userId, "MenuItemId", limits[i], "FactTableId", limits[i + 1]);
+                Add(ds, "AcPermission", "AcPermissionId", Unique("AP"), "AppUserID", userId, "MenuItemId", limits[i], "FactTableId", limits[i + 1]);
             userMenuItemDB.post(ds, EntryEnum.Modify);
         }
 
         [Fact]
         public void MenuRightsRolesAndAccountLimitsAreAssignedToAUser()
         {
-            string sw = U("SW"), account = U("AC");
+            string sw = Unique("SW"), account = Unique("AC");
             string[] menus = Menus(sw, 3);
-            string roleName = U("role"), roleId = PostRole(roleName, menus[1], 1, 0, 0), userId = PostUser(U("usr"), "pw");
+            string roleName = Unique("role"), roleId = PostRole(roleName, menus[1], 1, 0, 0), userId = PostUser(Unique("usr"), "pw");
             Assign(userId, new[] { roleId }, new object[] { menus[2], 1, 1, 0 }, menus[2], account);
 
             UserMenuItemDS ds = new UserMenuItemDS();
@@ -245,7 +245,7 @@ namespace DataAccess.Tests
             Assert.NotNull(new UserRoleDB().checkUserRoleByRoleId(roleId));
             Assert.Equal(roleName, new AcPermissionDB().getNameByRolemastId(roleId));
             Assert.Contains(roleId, Column(new AcPermissionDB().getRolemast(), "RolemastID"));
-            string entity = U("#EN"), master = U("AM");
+            string entity = Unique("#EN"), master = Unique("AM");
             Sql("INSERT INTO Entity (EntityId, Name, R, T) VALUES (@p0, @p1, 0, 0)", entity, "Entity " + entity);
             Sql("INSERT INTO AllMast (AllMastId, Name, EntityId, Type, R, T) VALUES (@p0, 'Caste A', @p1, 2, 0, 0)", master, entity);
             AllPermissionDB allPermissionDB = new AllPermissionDB();
@@ -260,10 +260,10 @@ namespace DataAccess.Tests
         [Fact]
         public void EffectiveRightsJoinRolesAndOwnRowsAndADenyOutweighsAYes()
         {
-            string sw = U("SW"), account = U("AC"), master = U("AM");
+            string sw = Unique("SW"), account = Unique("AC"), master = Unique("AM");
             string[] menus = Menus(sw, 4);
-            string roleId = PostRole(U("role"), menus[1], 1, 1, 0, menus[2], 1, 0, 0, menus[3], 1, 0, 0);
-            string userId = PostUser(U("usr"), "pw");
+            string roleId = PostRole(Unique("role"), menus[1], 1, 1, 0, menus[2], 1, 0, 0, menus[3], 1, 0, 0);
+            string userId = PostUser(Unique("usr"), "pw");
             Assign(userId, new[] { roleId }, new object[] { menus[1], 0, 2, 0, menus[2], 0, 0, 1 }, menus[2], account, menus[3], master);
 
             UserDB userDB = new UserDB();
@@ -276,10 +276,10 @@ namespace DataAccess.Tests
             Assert.Equal(3, new UserMenuItemDB().getUserRoleByAppUserID(userId).Tables[0].Rows.Count);
 
             Assert.Single(userDB.getPermission(menus[2], account, userId).Tables[0].Rows);
-            Assert.Empty(userDB.getPermission(menus[2], U("AC"), userId).Tables[0].Rows);
-            Assert.Single(userDB.getPermission(menus[1], U("AC"), userId).Tables[0].Rows);
+            Assert.Empty(userDB.getPermission(menus[2], Unique("AC"), userId).Tables[0].Rows);
+            Assert.Single(userDB.getPermission(menus[1], Unique("AC"), userId).Tables[0].Rows);
             Assert.Single(userDB.getPermission(menus[3], null, master, userId).Tables[0].Rows);
-            Assert.Empty(userDB.getPermission(menus[3], null, U("AM"), userId).Tables[0].Rows);
+            Assert.Empty(userDB.getPermission(menus[3], null, Unique("AM"), userId).Tables[0].Rows);
 
             Assert.Equal(new[] { menus[1], menus[2], menus[3] }, Column(userDB.getSubPermission(menus[0]), "MenuItemID"));
             Assert.False(userDB.hasAdminRole(userId));
@@ -293,7 +293,7 @@ namespace DataAccess.Tests
         [Fact]
         public void MenusAreDesignedPublishedAndEdited()
         {
-            string sw = U("SW"), swName = U("Soft"), group = U("MD"), item = U("MD");
+            string sw = Unique("SW"), swName = Unique("Soft"), group = Unique("MD"), item = Unique("MD");
             MenuDesignerItemDS ds = new MenuDesignerItemDS();
             Add(ds, "Software", "SoftwareId", sw, "SoftwareName", swName);
             Add(ds, "MenuDesignerItem", "MenuDesignerItemID", group, "SoftwareId", sw, "MenuName", "Masters", "AppUserID", "#ADMIN",
@@ -312,7 +312,7 @@ namespace DataAccess.Tests
             Assert.Equal(new[] { group, item }, Column(menuMastDB.getDesignerMenuItemByAppUserID("#ADMIN", "M", sw), "MenuItemID"));
             Assert.Equal(new[] { group, item }, Column(new MenuPakageDB().getDesignerMenuItemByAppUserID("#ADMIN", sw), "MenuItemID"));
             Assert.Contains(group, Column(menuMastDB.getDesignerMenuItemByAppUserID("#ADMIN"), "MenuItemID"));
-            Assert.Empty(menuMastDB.getDesignerMenuItemByAppUserID(U("US"), "M", sw).Tables[0].Rows);   // another user has none designed
+            Assert.Empty(menuMastDB.getDesignerMenuItemByAppUserID(Unique("US"), "M", sw).Tables[0].Rows);   // another user has none designed
             Assert.Equal("WinUI." + item, menuMastDB.getMenuDesignerByMenuItemId(item).Tables[0].Rows[0]["FormId"]);
             Assert.True(menuMastDB.getTotMenus() >= 2);
 
@@ -342,7 +342,7 @@ namespace DataAccess.Tests
         [Fact]
         public void MenuPackagesArePostedEditedAndDeleted()
         {
-            string id = new ControlDB().NewPrimaryId("PakageMast"), name = U("pkg");
+            string id = new ControlDB().NewPrimaryId("PakageMast"), name = Unique("pkg");
             MenuPakageDS ds = new MenuPakageDS();
             Add(ds, "PakageMast", "PakageMastId", id, "Name", name, "mid", "#MENU1");
             Log(ds, id, "PakageMast");
@@ -365,17 +365,17 @@ namespace DataAccess.Tests
         [Fact]
         public void FavouritesAreKeptPerUserAndNeedATNo()
         {
-            string sw = U("SW"), userId = U("US");
+            string sw = Unique("SW"), userId = Unique("US");
             string[] menus = Menus(sw, 3);
             FavoriteDB favoriteDB = new FavoriteDB();
             DataSet ds = favoriteDB.fillByID(new DataSet(), userId);
             string tno = TranDB.getTranNo();
-            DataRow first = Add(ds, "Favorite", "FavoriteId", U("FV"), "AppUserId", userId, "MenuItemId", menus[1], "PrintOrder", 1, "TNo", tno);
-            Add(ds, "Favorite", "FavoriteId", U("FV"), "AppUserId", userId, "MenuItemId", menus[2], "PrintOrder", 2, "TNo", tno);
+            DataRow first = Add(ds, "Favorite", "FavoriteId", Unique("FV"), "AppUserId", userId, "MenuItemId", menus[1], "PrintOrder", 1, "TNo", tno);
+            Add(ds, "Favorite", "FavoriteId", Unique("FV"), "AppUserId", userId, "MenuItemId", menus[2], "PrintOrder", 2, "TNo", tno);
             favoriteDB.post(ds, EntryEnum.New);
 
             Assert.Equal(new[] { menus[1], menus[2] }, Column(favoriteDB.getFavoriteByappUserID(userId, sw), "MenuItemId"));
-            Assert.Empty(favoriteDB.getFavoriteByappUserID(userId, U("SW")).Tables[0].Rows);
+            Assert.Empty(favoriteDB.getFavoriteByappUserID(userId, Unique("SW")).Tables[0].Rows);
             Assert.Equal(first["FavoriteId"], favoriteDB.getFavoriteMenuIsExist(menus[1], userId));
             Assert.Equal(string.Empty, favoriteDB.getFavoriteMenuIsExist(menus[0], userId));
             Assert.Equal(first["FavoriteId"], favoriteDB.getByMenuItemId(menus[1]));
@@ -385,21 +385,21 @@ namespace DataAccess.Tests
             favoriteDB.post(ds, EntryEnum.Delete);
             Assert.Equal(new[] { menus[1] }, Column(favoriteDB.fillByID(new DataSet(), userId), "MenuItemId"));
 
-            ds = favoriteDB.fillByID(new DataSet(), U("US"));
-            Add(ds, "Favorite", "FavoriteId", U("FV"), "AppUserId", userId, "MenuItemId", menus[0]);
+            ds = favoriteDB.fillByID(new DataSet(), Unique("US"));
+            Add(ds, "Favorite", "FavoriteId", Unique("FV"), "AppUserId", userId, "MenuItemId", menus[0]);
             Assert.Contains("(TNO) is not filled", Assert.Throws<DALException>(() => favoriteDB.post(ds, EntryEnum.New)).Message);
         }
 
         [Fact]
         public void FormsAndReportsAreRegisteredAndEdited()
         {
-            string formId = U("WinUI.F"), reportId = U("RP"), sourceId = U("SR");
+            string formId = Unique("WinUI.F"), reportId = Unique("RP"), sourceId = Unique("SR");
             FormDS formDS = new FormDS();
             Add(formDS, "Form", "FormId", formId, "Remark", "Users form");
             FormDB formDB = new FormDB();
             formDB.post(formDS, EntryEnum.New);
             Assert.Equal(formId, formDB.getFormIDIsExist(formId));
-            Assert.Equal(string.Empty, formDB.getFormIDIsExist(U("WinUI.F")));
+            Assert.Equal(string.Empty, formDB.getFormIDIsExist(Unique("WinUI.F")));
             formDS.Tables["Form"].Rows[0]["Remark"] = "App users form";
             formDB.post(formDS, EntryEnum.Modify);
             Assert.Equal("App users form", formDB.getByCondi("Form.FormId = '" + formId + "'").Tables[0].Rows[0]["Remark"]);
@@ -408,13 +408,13 @@ namespace DataAccess.Tests
             Add(reportDS, "Report", "ReportId", reportId, "FormId", formId, "Remark", "User list");
             ReportDetDB reportDB = new ReportDetDB();
             reportDB.post(reportDS, EntryEnum.New);
-            DataSet filled = new ReportDetDS();
+            ReportDetDS filled = new ReportDetDS();
             reportDB.fillByID(filled, reportId);
             Assert.Equal("User list", filled.Tables["Report"].Rows[0]["Remark"]);
             Assert.Equal(reportId, reportDB.getReportIDIsExist(reportId));
             Assert.Equal(formId, reportDB.getFormID(reportId));
             filled.Tables["Report"].Rows[0]["Remark"] = "Users";
-            reportDB.post((ReportDetDS)filled, EntryEnum.Modify);
+            reportDB.post(filled, EntryEnum.Modify);
             Assert.Equal("Users", reportDB.getByCondi("Report.FormId = '" + formId + "'").Tables[0].Rows[0]["Remark"]);
 
             Sql("INSERT INTO Source (SourceId, Fname, R, T) VALUES (@p0, 'users.rpt', 0, 0)", sourceId);
