@@ -305,16 +305,16 @@ namespace DataAccess
         public DataSet getBalSheetGroup(string fromDate, string toDate, string strLocation, string strSubLocation, string condiString, string orderSting, string strYrStartDt)
         {
             DataBase dbase = new DataBase();
-            string strCondition;
+            string strSql;
 
-            strCondition = @"SELECT  AcMastId,Account,AcParentId, ISNULL(" + Settings.dbFuncPfix + "ACBAL(ACMASTID,'" + escapeSql(toDate) + "','" + escapeSql(strYrStartDt) + "','" + escapeSql(strLocation) + "','" + escapeSql(strSubLocation) + "'),0) AS BAL FROM AccountGrp  " + Settings.dbNoLockString + "  WHERE BALSHEET = 1";
+            strSql = @"SELECT  AcMastId,Account,AcParentId, ISNULL(" + Settings.dbFuncPfix + "ACBAL(ACMASTID,'" + escapeSql(toDate) + "','" + escapeSql(strYrStartDt) + "','" + escapeSql(strLocation) + "','" + escapeSql(strSubLocation) + "'),0) AS BAL FROM AccountGrp  " + Settings.dbNoLockString + "  WHERE BALSHEET = 1";
 
             IDbConnection dbConnection = dbase.GetConnection();
 
             DataSet ds = null;
             try
             {
-                ds = dbase.ExecuteDataset(dbConnection, CommandType.Text, strCondition);
+                ds = dbase.ExecuteDataset(dbConnection, CommandType.Text, strSql);
             }
             finally
             {
@@ -333,16 +333,16 @@ namespace DataAccess
         public DataSet getBalSheetAccount(string fromDate, string toDate, string strLocation, string strSubLocation, string condiString, string orderSting, string strYrStartDt)
         {
             DataBase dbase = new DataBase();
-            string strCondition;
+            string strSql;
 
-            strCondition = @"SELECT  AcMastId,Account,AcParentId, ISNULL(" + Settings.dbFuncPfix + "ACBAL(ACMASTID,'" + escapeSql(toDate) + "','" + escapeSql(strYrStartDt) + "','" + escapeSql(strLocation) + "','" + escapeSql(strSubLocation) + "'),0) AS BAL FROM Account  " + Settings.dbNoLockString + "  WHERE BALSHEET = 1";
+            strSql = @"SELECT  AcMastId,Account,AcParentId, ISNULL(" + Settings.dbFuncPfix + "ACBAL(ACMASTID,'" + escapeSql(toDate) + "','" + escapeSql(strYrStartDt) + "','" + escapeSql(strLocation) + "','" + escapeSql(strSubLocation) + "'),0) AS BAL FROM Account  " + Settings.dbNoLockString + "  WHERE BALSHEET = 1";
 
             IDbConnection dbConnection = dbase.GetConnection();
 
             DataSet ds = null;
             try
             {
-                ds = dbase.ExecuteDataset(dbConnection, CommandType.Text, strCondition);
+                ds = dbase.ExecuteDataset(dbConnection, CommandType.Text, strSql);
             }
             finally
             {

@@ -42,14 +42,14 @@ namespace DataAccess
         private DataSet getDayBookOLd(string fromDate, string toDate, string locId, string secId, string condiString)
         {
             /////////To get by LocId, Security and If Id is all////////
-            string empString = "1=1";
+            string strWhere = "1=1";
             if (locId != "#ALL")
             {
-                empString = "Billmast.LocId ='" + QuoteSqlText(locId) + "'";
+                strWhere = "Billmast.LocId ='" + QuoteSqlText(locId) + "'";
             }
             if (secId != "#ALL")
             {
-                empString = empString + " AND Billmast.SecId ='" + QuoteSqlText(secId) + "'";
+                strWhere = strWhere + " AND Billmast.SecId ='" + QuoteSqlText(secId) + "'";
             }
             /////////////////
             string lockString = Common.Settings.dbNoLockString;
@@ -105,7 +105,7 @@ namespace DataAccess
                                          + " LEFT OUTER JOIN PartyAll " + lockString
                                          + " ON AcSub.PartyMastId = PartyAll.PartyMastId "                                         
                                          + " WHERE Billmast.R = 0 AND Billmast.T = 0 AND Voucher.R =0  AND Voucher.Dt >= '" + QuoteSqlText(fromDate) + "' AND Voucher.Dt<='" + QuoteSqlText(toDate) + "'"
-                                         + " AND ISNULL(ACCOUNT.ACACTID,'') != '#ACACTCASH' AND " + empString
+                                         + " AND ISNULL(ACCOUNT.ACACTID,'') != '#ACACTCASH' AND " + strWhere
                                          + " GROUP BY Billmast.Dt,voucher.AcMastId, "
                                          + " CASE WHEN Account.ShrinkType<>0 OR Billmast.ShrinkType =1 or (Billmast.ShrinkType = 2 and Voucher.Dr <> 0) or (Billmast.ShrinkType = 3 and Voucher.Cr <> 0)  THEN voucher.ACMASTID ELSE voucher.ACHEADID END , "
                                          + " CASE WHEN Account.ShrinkType=1  OR Billmast.ShrinkType = 1 or (Account.ShrinkType=0 AND Billmast.ShrinkType = 2 and Voucher.Dr <> 0) or (Account.ShrinkType=0 AND Billmast.ShrinkType = 3 and Voucher.Cr <> 0) THEN voucher.AcMastId ELSE  "
@@ -129,8 +129,8 @@ namespace DataAccess
                                          + " ORDER BY Account.Pname";
 
             ConfigMastDB cConfigDB = new ConfigMastDB();
-            int result1 = (int)cConfigDB.getConfigNByID("#CM547", Common.Settings.userInfo.userId);
-            if (result1 == 1)
+            int dayBookConfig = (int)cConfigDB.getConfigNByID("#CM547", Common.Settings.userInfo.userId);
+            if (dayBookConfig == 1)
             {
                 commandStr += ",CASE WHEN Account.ShrinkType<>0 OR Billmast.ShrinkType = 1 OR (Billmast.ShrinkType = 2 and Voucher.Dr <> 0) or (Billmast.ShrinkType = 3 and Voucher.Cr <> 0) THEN '' ELSE AcSub.Pfix END,  "
                                    + "CASE WHEN Account.ShrinkType<>0 OR Billmast.ShrinkType = 1 OR (Billmast.ShrinkType = 2 and Voucher.Dr <> 0) or (Billmast.ShrinkType = 3 and Voucher.Cr <> 0) THEN 0 ELSE ISNULL(AcSub.Vcno,0) END, "
@@ -158,14 +158,14 @@ namespace DataAccess
         public DataSet getMultiColumnDayBook(string fromDate, string toDate, string locId, string secId, string condiString, string orderString)
         {
             /////////To get by LocId, Security and If Id is all////////
-            string empString = "1=1";
+            string strWhere = "1=1";
             if (locId != "#ALL")
             {
-                empString = "Billmast.LocId ='" + QuoteSqlText(locId) + "'";
+                strWhere = "Billmast.LocId ='" + QuoteSqlText(locId) + "'";
             }
             if (secId != "#ALL")
             {
-                empString = empString + " AND Billmast.SecId ='" + QuoteSqlText(secId) + "'";
+                strWhere = strWhere + " AND Billmast.SecId ='" + QuoteSqlText(secId) + "'";
             }
             /////////////////
             string lockString = Common.Settings.dbNoLockString;
@@ -211,7 +211,7 @@ namespace DataAccess
                                          + " LEFT OUTER JOIN VoucherPreFix " + lockString
                                          + " ON Voucher.PrefixId =  VoucherPreFix.VoucherPreFixid AND VoucherPreFix.R = 0 "
                                          + " WHERE Billmast.R = 0 AND Billmast.T = 0  AND Voucher.Dt >= '" + QuoteSqlText(fromDate) + "' AND Voucher.Dt<='" + QuoteSqlText(toDate) + "' "
-                                         + " AND " + empString
+                                         + " AND " + strWhere
                                          + " GROUP BY Billmast.Dt,Billmast.TNo,voucher.slno,BillAdd.PartyBillNo,voucher.AcMastId, "
                                          + " CASE WHEN Billmast.ShrinkType <>0 THEN voucher.AcMastId ELSE voucher.AcHeadId END , "
                                          + " CASE WHEN Billmast.ShrinkType = 1 THEN voucher.AcMastId ELSE  "

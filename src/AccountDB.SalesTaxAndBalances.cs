@@ -17,17 +17,17 @@ namespace DataAccess
             DataBase db = new DataBase();
 
             string vatCondiString = condiString + " AND VatClass.VatType = 'SALE'";
-            string s1 = "(SELECT Account.vatClassId,Account.Account,VatClass.TaxGroup, ISNULL(" + Common.Settings.dbFuncPfix + "AcTrade(Account.AcmastId,'" + fromDate + "','" + toDate + "','" + strLocID + "','" + strSecID + "',0),0) AS Amount " +
+            string totSalesSql = "(SELECT Account.vatClassId,Account.Account,VatClass.TaxGroup, ISNULL(" + Common.Settings.dbFuncPfix + "AcTrade(Account.AcmastId,'" + fromDate + "','" + toDate + "','" + strLocID + "','" + strSecID + "',0),0) AS Amount " +
                 " FROM Account  " + Common.Settings.dbNoLockString + "  INNER JOIN  VatClass  " + Common.Settings.dbNoLockString + "  ON Account.vatClassId = VatClass.VatClassId  WHERE " + vatCondiString + " ) AS TOTSALES";
 
             string outPutCondiString = condiString + " AND VatClass.VatType IN ('OUTPUT','OUTPUTCST')";
 
-            string s2 = "(SELECT Account.vatClassId,Account.Account,VatClass.TaxGroup, ISNULL(" + Common.Settings.dbFuncPfix + "AcTrade(Account.AcmastId,'" + fromDate + "','" + toDate + "','" + strLocID + "','" + strSecID + "',0),0) AS Amount " +
+            string totOutputSql = "(SELECT Account.vatClassId,Account.Account,VatClass.TaxGroup, ISNULL(" + Common.Settings.dbFuncPfix + "AcTrade(Account.AcmastId,'" + fromDate + "','" + toDate + "','" + strLocID + "','" + strSecID + "',0),0) AS Amount " +
                 " FROM Account  " + Common.Settings.dbNoLockString + "  INNER JOIN  VatClass  " + Common.Settings.dbNoLockString + "  ON Account.vatClassId = VatClass.VatClassId  WHERE " + outPutCondiString + " ) AS TOTVOUTPUT";
 
             string cmdString =
                 "SELECT TOTSALES.Account,TOTSALES.TaxGroup,TOTSALES.Amount, TOTVOUTPUT.Account AS Vaccount,TOTVOUTPUT.TaxGroup,TOTVOUTPUT.Amount As Vamount " +
-                " FROM " + s1 + " LEFT OUTER JOIN " + s2 + " ON TOTSALES.TaxGroup = TOTVOUTPUT.TaxGroup ";
+                " FROM " + totSalesSql + " LEFT OUTER JOIN " + totOutputSql + " ON TOTSALES.TaxGroup = TOTVOUTPUT.TaxGroup ";
 
             using (IDbConnection connection = db.GetConnection())
             {

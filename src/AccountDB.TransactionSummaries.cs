@@ -273,7 +273,7 @@ namespace DataAccess
             }
             #endregion
 
-            string tableName = Common.Settings.dbNoLockString;
+            string noLock = Common.Settings.dbNoLockString;
 
             sqlCmd = "SELECT A.LOCID,A.SECID,A.DT,A.BILLMASTID,A.SFIX,A.VCNO,A.PFIX,A.BILLNO,A.MID, A.DR,A.CR,A.REFNO, "
                 + " ISNULL(ACCOUNT.ACCOUNT,'') AS ACCOUNT, ISNULL(ACCOUNT.PFIX,'') AS ACPFIX, ISNULL(ACHEAD.PFIX,'') AS ACHEADPFIX,"
@@ -292,30 +292,30 @@ namespace DataAccess
                 + "BILLMAST.BILLNO,BILLMAST.REFNO,BILLMAST.VCTYPESUBID,BILLMAST.MID,SUM(VOUCHER.CR) AS CR, SUM(VOUCHER.DR) AS DR, "
                 + "MAX(VOUCHER.ACMASTID) AS ACMASTID,"
                 + " MAX(VOUCHER.ACHEADID) AS ACHEADID,MAX(VOUCHER.ACSUBID) AS ACSUBID "
-                + " FROM BILLMAST " + tableName + " INNER JOIN VOUCHER " + tableName
+                + " FROM BILLMAST " + noLock + " INNER JOIN VOUCHER " + noLock
                 + " ON BILLMAST.BILLMASTID = VOUCHER.BILLMASTID AND VOUCHER.R = 0 "
                 + " WHERE BILLMAST.T = 0 AND BILLMAST.R = 0 AND " + condiString + " AND " + userDefine +
                 " AND "
                 + " BILLMAST.DT >='" + fromDate + "' AND BILLMAST.DT <='" + toDate + "'"
                 + " GROUP BY BILLMAST.BILLMASTID, BILLMAST.PFIX,BILLMAST.VCNO,BILLMAST.SFIX,"
                 + "BILLMAST.BILLNO,BILLMAST.VCTYPESUBID,BILLMAST.DT, BILLMAST.MID,BILLMAST.REFNO,BILLMAST.NOMASTID,BILLMAST.LOCID,BILLMAST.SECID) AS A "
-                + " LEFT JOIN BILLADD " + tableName
+                + " LEFT JOIN BILLADD " + noLock
                 + " ON A.BILLMASTID = BILLADD.BILLMASTID AND BILLADD.R = 0 "
-                + " LEFT JOIN NARRATION " + tableName
+                + " LEFT JOIN NARRATION " + noLock
                 + " ON A.BILLMASTID = NARRATION.BILLMASTID AND NARRATION.R = 0 "
-                + " INNER JOIN ACCOUNT " + tableName
+                + " INNER JOIN ACCOUNT " + noLock
                 + " ON A.ACMASTID = ACCOUNT.ACMASTID  "
-                + " LEFT JOIN ACHEAD " + tableName
+                + " LEFT JOIN ACHEAD " + noLock
                 + " ON A.ACHEADID = ACHEAD.ACMASTID "
-                + " LEFT JOIN ACSUB " + tableName
+                + " LEFT JOIN ACSUB " + noLock
                 + " ON A.ACSUBID = ACSUB.ACMASTID "
-                + " INNER JOIN NOMAST " + tableName
+                + " INNER JOIN NOMAST " + noLock
                 + " ON A.NOMASTID = NOMAST.NOMASTID "
-                + " INNER JOIN VoucherBillType  " + tableName
+                + " INNER JOIN VoucherBillType  " + noLock
                 + " ON A.VCTYPESUBID = VoucherBillType.VoucherBillTypeiD "
-                + " INNER JOIN LOCSEC " + tableName
+                + " INNER JOIN LOCSEC " + noLock
                 + " ON A.LOCID = LOCSEC.LOCSECID AND LOCSEC.R = 0 "
-                + " INNER JOIN LOCSEC LOCSEC_A " + tableName
+                + " INNER JOIN LOCSEC LOCSEC_A " + noLock
                 + " ON A.SECID = LOCSEC_A.LOCSECID AND LOCSEC_A.R = 0 "
                 + " ORDER BY " + orderString;
 
