@@ -37,7 +37,7 @@ namespace DataAccess
                 using (IDbConnection dbCon = db.GetConnection())
                 {
                     dbTran = dbCon.BeginTransaction(IsolationLevel.ReadCommitted);
-                    db.TrackUpdate((DataSet)ds, entry, dbTran, "Acmast", "AcMastId");
+                    db.TrackUpdate(ds, entry, dbTran, "Acmast", "AcMastId");
                     switch (entry)
                     {
                         case EntryEnum.New:
@@ -610,7 +610,6 @@ namespace DataAccess
             DataBase db = new DataBase();
             string sql;
             string stWhere = "1=1";
-            double retTotal;
             //if location param is "#ALL" then value is returned for all location
             if (location != "#ALL")
             {
@@ -634,9 +633,7 @@ namespace DataAccess
             {
                 result = db.ExecuteScalar(dbCon, CommandType.Text, sql);
             }
-            double ret = (result == null ? 0 : double.Parse(result.ToString()));
-            retTotal = ret;
-            return ret;
+            return result == null ? 0 : double.Parse(result.ToString());
         }
         private double getTrade(string acmastId, string fromDate, string toDate, int returnType, string location, string subLocation)
         {
@@ -665,12 +662,12 @@ namespace DataAccess
             object dr = (ds.Tables[0].Rows[0]["dr"] == DBNull.Value ? 0 : ds.Tables[0].Rows[0]["dr"]);
             switch (returnType)
             {
-                case 1://opening
+                case 1: // total debit in the range
                     {
                         retTotal = double.Parse(dr.ToString());
                         break;
                     }
-                case 2://closing
+                case 2: // total credit in the range
                     {
                         retTotal = double.Parse(cr.ToString());
                         break;
