@@ -22,7 +22,7 @@ namespace DataAccess
             string strAcActId = string.Empty;
             Int32 intBalSheet = 0; 
             Int32 intDrCr = 0;
-            string strRefAcMastId = string.Empty;
+            string strRefAcmastIdMast = string.Empty;
             string strAcmastId = string.Empty;
             string strAcSuperIdMast = string.Empty;
             string strAcParentIdMast = string.Empty;
@@ -74,7 +74,7 @@ namespace DataAccess
                         intDrCr = int.Parse(dataSetToCheckAcMastId.Tables[0].Rows[0]["DrCr"].ToString());
                         //##HO If Ref A/c is changed we have to force a complete sync process
 
-                        strRefAcMastId = ds.Tables["Acmast"].Rows[0]["RefAcmastId"].ToString();
+                        strRefAcmastIdMast = ds.Tables["Acmast"].Rows[0]["RefAcmastId"].ToString();
                         strAcmastId = ds.Tables["Acmast"].Rows[0]["AcmastId"].ToString();
 
                         strAcActIDMast = ds.Tables["Acmast"].Rows[0]["AcActId"].ToString();
@@ -92,7 +92,7 @@ namespace DataAccess
                     if (entry == EntryEnum.Modified)
                     {
                         //##HO If Ref A/c is changed we have to force a complete sync process
-                        if (!(strRefAcmastId.Equals(strRefAcMastId)
+                        if (!(strRefAcmastId.Equals(strRefAcmastIdMast)
                             && intBalSheet.Equals(intNewBalSheet) && intDrCr.Equals(intNewDrCr)))
                         {
                             string strqueryParentGrp = string.Empty;
@@ -100,7 +100,7 @@ namespace DataAccess
                             dataSetParentGroup = getChildGroupTreeList(strAcmastId, dataBase, tran, "1=1");
                             foreach (DataRow drParentVal in dataSetParentGroup.Tables[0].Rows)
                             {
-                                strqueryParentGrp = "UPDATE ACMAST SET REFACMASTID ='" + strRefAcMastId +
+                                strqueryParentGrp = "UPDATE ACMAST SET REFACMASTID ='" + strRefAcmastIdMast +
                                                     "', BALSHEET = " + intNewBalSheet +
                                                     ", DRCR = " + intNewDrCr + ", EDt='" + strNewEDt + "' WHERE AcmastId ='"
                                                     + drParentVal["AcmastId"] + "'";
@@ -111,13 +111,13 @@ namespace DataAccess
 
                         if (!strAcActId.Equals(strAcActIDMast))
                         {
-                            string strqueryParentGrp = "AcActId = '" + strAcActId + "'";
+                            string oldValueFilter = "AcActId = '" + strAcActId + "'";
                             if (string.IsNullOrEmpty(strAcActId))
                             {
-                                strqueryParentGrp = "AcActId IS NULL";
+                                oldValueFilter = "AcActId IS NULL";
                             }
 
-                            DataSet dataSetParentGroup = getChildGroupTreeList(strAcmastId, dataBase, tran, strqueryParentGrp);
+                            DataSet dataSetParentGroup = getChildGroupTreeList(strAcmastId, dataBase, tran, oldValueFilter);
                             foreach (DataRow drParentVal in dataSetParentGroup.Tables[0].Rows)
                             {
                                 string strNewQuery = "UPDATE ACMAST SET ACACTID ='" + strAcActIDMast +
@@ -129,13 +129,13 @@ namespace DataAccess
 
                         if (!strAcSuperId.Equals(strAcSuperIdMast))
                         {
-                            string strqueryParentGrp = "AcSuperId ='" + strAcSuperId + "'";
+                            string oldValueFilter = "AcSuperId ='" + strAcSuperId + "'";
                             if (string.IsNullOrEmpty(strAcSuperId))
                             {
-                                strqueryParentGrp = "AcSuperId IS NULL";
+                                oldValueFilter = "AcSuperId IS NULL";
                             }
 
-                            DataSet dataSetParentGroup = getChildGroupTreeList(strAcmastId, dataBase, tran, strqueryParentGrp);
+                            DataSet dataSetParentGroup = getChildGroupTreeList(strAcmastId, dataBase, tran, oldValueFilter);
                             foreach (DataRow drParentVal in dataSetParentGroup.Tables[0].Rows)
                             {
                                 string strNewQuery = "UPDATE ACMAST SET ACSUPERID ='" + strAcSuperIdMast +
@@ -212,7 +212,7 @@ namespace DataAccess
             string strQuery2 = " SELECT AcList.AcParentId,AcList.AcMastId FROM Aclist " +
                 Settings.dbNoLockString + "  WHERE  AcList.AcParentId = '" + strAcMastId + "'";
 
-            int row = 1;
+            int slno = 1;
 
             DataTable dtAclist = aclistDS.Tables["AcList"];
 
@@ -238,13 +238,13 @@ namespace DataAccess
                 string chilAcMastId = newDs.Tables[0].Rows[ch]["AcmastId"].ToString();
                 while (strAcMastId != string.Empty)
                 {
-                    row++;
+                    slno++;
                     DataRow newRow = dtAclist.NewRow();
                     ControlDB db = new ControlDB();
                     newRow["AcListId"] = db.NewPrimaryId("AcList");
                     newRow["AcParentId"] = strAcMastId;
                     newRow["AcMastId"] = chilAcMastId;
-                    newRow["Slno"] = row;
+                    newRow["Slno"] = slno;
                     newRow["R"] = 0;
                     newRow["T"] = 0;
                     newRow["Edt"] = ds.Tables["Acmast"].Rows[0]["Edt"];
