@@ -118,7 +118,7 @@ namespace DataAccess
 			IDbConnection conn = dataBase.GetConnection();
 			try
 			{
-				dataBase.FillDatasetByID((DataSet)ds,conn ,"Allmastid" ,allMastId );	
+				dataBase.FillDatasetByID(ds,conn ,"Allmastid" ,allMastId );	
 			}
 			finally
 			{
@@ -188,7 +188,7 @@ namespace DataAccess
 			IDbConnection conn = dataBase.GetConnection();
 			try
 			{
-				dataBase.FillDatasetByID((DataSet)allListDS,conn ,"AllMastId" ,allmastId );		
+				dataBase.FillDatasetByID(allListDS,conn ,"AllMastId" ,allmastId );		
 				TableHelper.deleteRows(allListDS.Tables["AllList"]);
 
 			}
@@ -251,7 +251,7 @@ namespace DataAccess
 					IDbTransaction tran = conn.BeginTransaction(IsolationLevel.ReadCommitted);
 					if (entry == EntryEnum.Modify)
 					{
-						dataBase.UpdateDataset((DataSet)ds,entry,tran);
+						dataBase.UpdateDataset(ds,entry,tran);
 						dataBase.UpdateDataForHO(ds , entry , tran , string.Empty , " "); 
 					}
 					tran.Commit();
@@ -903,7 +903,7 @@ return getByEntityID(entityID, string.Empty);
 			conn = dataBase.GetConnection();
 			try
 			{
-				obj = (object)dataBase.ExecuteScalar(conn,CommandType.Text,strSQL);
+				obj = dataBase.ExecuteScalar(conn,CommandType.Text,strSQL);
 			}
 			finally
 			{
