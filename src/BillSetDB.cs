@@ -42,7 +42,7 @@ namespace DataAccess
             IDbTransaction Transaction = null;
             try
             {
-                AllListDS allMastDs = new AllListDS();
+                AllListDS allListDS = new AllListDS();
                 // Only new entries get a fresh transaction number. For modify and delete, the TNo
                 // already stored on the row is kept.
                 if (entry == EntryEnum.New)
@@ -60,7 +60,7 @@ namespace DataAccess
 
                     // The duplicate check runs inside the transaction, so it sees the same
                     // uncommitted state that the updates will write to.
-                    if (allDb.validateDuplicateName((DataRow)ds.Tables["Allmast"].Rows[0], entry, Transaction, db) == false)
+                    if (allDb.validateDuplicateName(ds.Tables["Allmast"].Rows[0], entry, Transaction, db) == false)
                         throw new Exception("DUPLICATE NAME");
 
                     db.TrackUpdate(ds, entry, Transaction, "Allmast", "AllmastId");
@@ -72,19 +72,19 @@ namespace DataAccess
                     switch (entry)
                     {
                         case EntryEnum.New:
-                            allDb.prepareAllList(ds.Tables["Allmast"], allMastDs);
+                            allDb.prepareAllList(ds.Tables["Allmast"], allListDS);
                             break;
 
                         case EntryEnum.Modified:
-                            // deleteAllList fills allMastDs on its own connection, outside this
+                            // deleteAllList fills allListDS on its own connection, outside this
                             // transaction, then marks those rows deleted. prepareAllList then adds
                             // the new rows to the same table, so one UpdateDataset call does both.
-                            deleteAllList(ds.Tables["Allmast"].Rows[0]["AllmastId"].ToString(), allMastDs);
-                            allDb.prepareAllList(ds.Tables["Allmast"], allMastDs);
+                            deleteAllList(ds.Tables["Allmast"].Rows[0]["AllmastId"].ToString(), allListDS);
+                            allDb.prepareAllList(ds.Tables["Allmast"], allListDS);
                             break;
 
                         case EntryEnum.Delete:
-                            deleteAllList(ds.Tables["Allmast"].Rows[0]["AllmastId"].ToString(), allMastDs);
+                            deleteAllList(ds.Tables["Allmast"].Rows[0]["AllmastId"].ToString(), allListDS);
                             break;
                     }
 
@@ -92,13 +92,13 @@ namespace DataAccess
                     // The log description follows the bill type's current name on every save.
                     ds.Tables["LogMast"].Rows[0]["LogDesc"] = ds.Tables["Allmast"].Rows[0]["Name"];
 
-                    // The flag travels with allMastDs into UpdateDataset. Nothing in this class
+                    // The flag travels with allListDS into UpdateDataset. Nothing in this class
                     // reads it.
-                    allMastDs.ExtendedProperties.Add("PrepareDSForUpdation", true);
+                    allListDS.ExtendedProperties.Add("PrepareDSForUpdation", true);
                     // The AllList chain is written before AllMast, and each table is sent to both
                     // the local database and the head office through the same transaction.
-                    db.UpdateDataset(allMastDs, entry, Transaction, "AllList", "AllListId");
-                    db.UpdateDataForHO(allMastDs, entry, Transaction, "AllList", "AllListId");
+                    db.UpdateDataset(allListDS, entry, Transaction, "AllList", "AllListId");
+                    db.UpdateDataForHO(allListDS, entry, Transaction, "AllList", "AllListId");
 
                     db.UpdateDataset(ds, entry, Transaction, "AllMast", "AllMastId");
                     db.UpdateDataForHO(ds, entry, Transaction, "AllMast", "AllMastId");
@@ -181,8 +181,8 @@ namespace DataAccess
             parentid = getParentById(ds.Tables["Allmast"].Rows[0]["AllParentId"].ToString());
             allmastid = ds.Tables["Allmast"].Rows[0]["AllmastId"].ToString();
 
-            // The walk ends only when a parent lookup finds no row, so a cycle in AllParentId
-            // would loop forever. Each level costs one extra query on its own connection.
+            // The walk ends when a parent lookup finds no live row or a null/empty parent, so a cycle
+            // in AllParentId would loop forever. Each level costs one extra query on its own connection.
             while (parentid != string.Empty)
             {
                 slno++;
@@ -769,7 +769,6 @@ namespace DataAccess
             DataBase db = new DataBase();
 
             string sql;
-            int val;
             object obj;
 
             // This query has no R or T filter, so deleted rows can match. A missing row or a
@@ -783,9 +782,8 @@ namespace DataAccess
             }
             if (obj == null || obj == DBNull.Value)
                 return false;
-            val = (int)obj;
             // Only the value 1 means locked. Any other number means not locked.
-            if (val == 1)
+            if ((int)obj == 1)
                 return true;
             else
                 return false;
@@ -795,16 +793,16 @@ namespace DataAccess
         {
             // Counts all rows, including ones marked with R or T.
             string sqlBillTypeSet = "SELECT COUNT(*) AS TotRec FROM BillTypeSet " + Settings.dbNoLockString;
-            int TotRecRptSet;
+            int totBillTypeSetRecs;
             DataBase dbBillset = new DataBase();
 
             using (IDbConnection Cnn = dbBillset.GetConnection())
             {
                 // The cast assumes COUNT(*) returns an int, which it does on SQL Server.
-                TotRecRptSet = (int)dbBillset.ExecuteScalar(Cnn, CommandType.Text, sqlBillTypeSet);
+                totBillTypeSetRecs = (int)dbBillset.ExecuteScalar(Cnn, CommandType.Text, sqlBillTypeSet);
             }
 
-            return TotRecRptSet;
+            return totBillTypeSetRecs;
 
         }
 
