@@ -116,7 +116,7 @@ namespace DataAccess
             DataBase db = new DataBase();
             string strStartDate = Settings.locationInfo.yearStartDt;
             string strEndDate = Settings.locationInfo.yearEndDt;
-            string strInsertQueryLocSec= "UPDATE LocSec SET LocSec.YearStartDt = '"+escapeSql(strStartDate)+"'" + 
+            string strUpdateQueryLocSec= "UPDATE LocSec SET LocSec.YearStartDt = '"+escapeSql(strStartDate)+"'" + 
                 ", LocSec.YearEndDt = '"+escapeSql(strEndDate)+"'"+
                 " ,LastEDt = getdate() "+
                 " WHERE LocSec.R = 0 AND LocSec.T = 0 ";
@@ -127,16 +127,16 @@ namespace DataAccess
 
             
             string FinPeriodId = "#F";
-            DateTime d = DateTime.Parse(strStartDate);
-            string sYears = d.Year.ToString();
-            int k = sYears.Length;
+            DateTime startDate = DateTime.Parse(strStartDate);
+            string startYear = startDate.Year.ToString();
+            int startYearLength = startYear.Length;
 
-            DateTime f = DateTime.Parse(strEndDate);
-            string sYeare = f.Year.ToString();
-            int k1 = sYeare.Length;
+            DateTime endDate = DateTime.Parse(strEndDate);
+            string endYear = endDate.Year.ToString();
+            int endYearLength = endYear.Length;
 
-            FinPeriodId = FinPeriodId + sYears.Substring(k - 2, 2);
-            FinPeriodId = FinPeriodId + sYeare.Substring(k1 - 2, 2);             
+            FinPeriodId = FinPeriodId + startYear.Substring(startYearLength - 2, 2);
+            FinPeriodId = FinPeriodId + endYear.Substring(endYearLength - 2, 2);             
             string entrydt = Utility.CleanDate(db.GetEntrydt().ToString());
             string strInsertQueryForFinPeriod = "INSERT INTO FinPeriod " +
                                                 "(FinPeriodId,YearStartDt,YearEndDt,LocId,EDT,PHID) VALUES ('"+ FinPeriodId +
@@ -149,7 +149,7 @@ namespace DataAccess
                 {
                     IDbTransaction transaction;
                     transaction = connection.BeginTransaction(IsolationLevel.ReadCommitted);
-                    db.ExecuteNonQuery(transaction, CommandType.Text, strInsertQueryLocSec);
+                    db.ExecuteNonQuery(transaction, CommandType.Text, strUpdateQueryLocSec);
                     DataSet ds;
                     ds = db.ExecuteDataset(transaction, CommandType.Text, strFinPeriod);
                     if (ds.Tables[0].Rows.Count == 0 && ds.Tables[0] != null)
@@ -233,13 +233,13 @@ namespace DataAccess
             DataBase db = new DataBase();
             string strQry = "SELECT sendTno FROM Company " + Settings.dbNoLockString +
                             " WHERE R = 0 AND T = 0 ";
-            string strRetVer;
+            string strSendTno;
             using (IDbConnection connection = db.GetConnection())
             {
-                strRetVer = db.ExecuteScalar(connection, CommandType.Text, strQry).ToString();
+                strSendTno = db.ExecuteScalar(connection, CommandType.Text, strQry).ToString();
             }
             db = null;
-            return strRetVer;
+            return strSendTno;
         }
         public string getVersionDt()
         {
@@ -292,12 +292,12 @@ namespace DataAccess
                             " FROM Company " + Settings.dbNoLockString +
                             " WHERE R = 0 AND T = 0";
             DataBase db = new DataBase();
-            string strRetVer;
+            string strActivePhId;
             using (IDbConnection connection = db.GetConnection())
             {
-                strRetVer = (String)db.ExecuteScalar(connection, CommandType.Text, strQry);
+                strActivePhId = (String)db.ExecuteScalar(connection, CommandType.Text, strQry);
             }
-            return strRetVer;
+            return strActivePhId;
         }
 
         /// <summary>
