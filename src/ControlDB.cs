@@ -129,10 +129,7 @@ namespace DataAccess
                 // get the output parameter value 
                 returnValue = _db.getParameterValue(cmd, "@returnId");
             }
-            String returnString = returnValue == null || returnValue == DBNull.Value ? string.Empty : returnValue.ToString();
-
-           
-            return returnString;
+            return returnValue == null || returnValue == DBNull.Value ? string.Empty : returnValue.ToString();
         }
 
         public String getImpCode(String controlID) {

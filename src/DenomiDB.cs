@@ -127,10 +127,7 @@ namespace DataAccess
 			string sqlCmd = "SELECT DenomiId from Denomi " + Common.Settings.dbNoLockString + " where R= 0 AND T = 0  AND LocId ='" 
 				+sqlEscape(strLocId)+"' AND Dt ='"+ sqlEscape(strDt) + "'";
 
-			string strDenomiId = (string)dataBase.ExecuteScalar(tran, CommandType.Text, sqlCmd);
-			
-
-			return strDenomiId;
+			return (string)dataBase.ExecuteScalar(tran, CommandType.Text, sqlCmd);
 		}
 
 		#endregion
