@@ -215,12 +215,12 @@ namespace DataAccess
 
         public DataSet getCalcTmps()
         {
-            string usrGrp = "SELECT CalcTmpMId,TmpName FROM CalcTmpM " + Common.Settings.dbNoLockString + " WHERE CalcTmpM.R = 0 AND CalcTmpM.T = 0 ORDER BY CalcTmpM.TmpName";
+            string calcTmpsQuery = "SELECT CalcTmpMId,TmpName FROM CalcTmpM " + Common.Settings.dbNoLockString + " WHERE CalcTmpM.R = 0 AND CalcTmpM.T = 0 ORDER BY CalcTmpM.TmpName";
             DataSet dS;
             DataBase db = new DataBase();
             using (IDbConnection cnn = db.GetConnection())
             {
-                dS = db.ExecuteDataset(cnn, CommandType.Text, usrGrp);
+                dS = db.ExecuteDataset(cnn, CommandType.Text, calcTmpsQuery);
             }
             return dS;
         }
@@ -231,7 +231,7 @@ namespace DataAccess
 
         public DataSet getCalcTmpByID(string calcTmpID)
         {
-            string userGroupDtl = "SELECT CalcTmpM.CalcTmpMID, CalcTmpD.CalcTmpDID, CalcTmpD.Calctype, " +
+            string calcTmpDtlQuery = "SELECT CalcTmpM.CalcTmpMID, CalcTmpD.CalcTmpDID, CalcTmpD.Calctype, " +
                 "CalcTmpD.PrcntRate, CalcTmpD.Amount,  CalcTmpD.PrdSlabTrId, CalcTmpD.AmountType, " +
                 "CalcTmpD.AcmastId,CalcTmpD.PrintOrder " +
                 "FROM CalcTmpM INNER JOIN  CalcTmpD ON CalcTmpM.CalcTmpMID = CalcTmpD.CalcTmpMId " +
@@ -241,7 +241,7 @@ namespace DataAccess
             DataBase db = new DataBase();
             using (IDbConnection cnn = db.GetConnection())
             {
-                dS = db.ExecuteDataset(cnn, CommandType.Text, userGroupDtl);
+                dS = db.ExecuteDataset(cnn, CommandType.Text, calcTmpDtlQuery);
             }
             return dS;
         }
@@ -335,7 +335,7 @@ namespace DataAccess
         public DataSet getDeletedTranMastlst(string strCondi)
         {
             DataBase db = new DataBase();
-            DataSet cancelTranMastDS;
+            DataSet deletedTranMastDS;
             string getDeletedTranMastQuery = "SELECT DeletedBillMast.BillmastId,DeletedBillMast.Dt,DeletedBillMast.edt, DeletedBillMast.BillNo,"
                 + "DeletedBillMast.VcTypeSubId,ISNULL(VoucherBillType.Name,' ') AS VcTypeSubName, DeletedBillMast.un,DeletedBillMast.uid, "
                 + "DeletedBillMast.mid,DeletedBillMast.TotCr,DeletedBillMast.UCID, DeletedBillMast.LocId,MenuItem.MenuName,MenuItem.parentID,"
@@ -346,8 +346,8 @@ namespace DataAccess
             System.Data.IDbConnection cnn = db.GetConnection();
             try
             {
-                cancelTranMastDS = db.ExecuteDataset(cnn, CommandType.Text, getDeletedTranMastQuery);
-                return cancelTranMastDS;
+                deletedTranMastDS = db.ExecuteDataset(cnn, CommandType.Text, getDeletedTranMastQuery);
+                return deletedTranMastDS;
             }
             finally
             {
