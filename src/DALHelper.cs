@@ -295,7 +295,7 @@ namespace DataAccess
         //--------------Run DBCC command and get status string ---------------
         private string getDBCCStatus(string dbccCmd)
         {
-            object scalar = null;
+            object status = null;
             try
             {
                 DataBase db = new DataBase();
@@ -314,15 +314,15 @@ namespace DataAccess
                     }
                     else
                     {
-                        scalar = "Execution error..!";
+                        status = "Execution error..!";
                     }
                 }
             }
             catch (Exception ex)
             {
-                scalar = ex.Message;
+                status = ex.Message;
             }
-            return (scalar != null) ? scalar.ToString() : string.Empty;
+            return (status != null) ? status.ToString() : string.Empty;
         }
 
         /// <summary>
