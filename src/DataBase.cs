@@ -991,14 +991,14 @@ namespace DataAccess
         private void UpdateDataset(DataSet ds, EntryEnum entry, IDbConnection c, IDbTransaction t, DataTable tbl)
         {
             string commandText = "";
-            foreach (DataColumn Cell in tbl.Columns)
+            foreach (DataColumn col in tbl.Columns)
             {
-                if (Cell.ReadOnly || Cell.ColumnName.ToLower() == "cdt")
+                if (col.ReadOnly || col.ColumnName.ToLower() == "cdt")
                 {
                     //do nothing
                 }
                 else
-                    commandText = commandText + Cell.ColumnName.ToString() + ",";
+                    commandText = commandText + col.ColumnName.ToString() + ",";
             }
 
             commandText = commandText.Remove(commandText.Length - 1, 1);
@@ -1087,24 +1087,24 @@ namespace DataAccess
                         {
                             if (cType == "oledbconnection")
                             {
-                                System.Data.OleDb.OleDbDataAdapter del = new System.Data.OleDb.OleDbDataAdapter(commandText, (System.Data.OleDb.OleDbConnection)sqlCon);
-                                del.TableMappings.Clear();
-                                System.Data.OleDb.OleDbCommandBuilder cb = new System.Data.OleDb.OleDbCommandBuilder(del);
+                                System.Data.OleDb.OleDbDataAdapter da = new System.Data.OleDb.OleDbDataAdapter(commandText, (System.Data.OleDb.OleDbConnection)sqlCon);
+                                da.TableMappings.Clear();
+                                System.Data.OleDb.OleDbCommandBuilder cb = new System.Data.OleDb.OleDbCommandBuilder(da);
 
-                                del.InsertCommand = cb.GetInsertCommand();
-                                del.UpdateCommand = cb.GetUpdateCommand();
-                                del.DeleteCommand = cb.GetDeleteCommand();
+                                da.InsertCommand = cb.GetInsertCommand();
+                                da.UpdateCommand = cb.GetUpdateCommand();
+                                da.DeleteCommand = cb.GetDeleteCommand();
 
-                                del.InsertCommand.Connection = (System.Data.OleDb.OleDbConnection)c;
-                                del.UpdateCommand.Connection = (System.Data.OleDb.OleDbConnection)c;
-                                del.DeleteCommand.Connection = (System.Data.OleDb.OleDbConnection)c;
+                                da.InsertCommand.Connection = (System.Data.OleDb.OleDbConnection)c;
+                                da.UpdateCommand.Connection = (System.Data.OleDb.OleDbConnection)c;
+                                da.DeleteCommand.Connection = (System.Data.OleDb.OleDbConnection)c;
 
-                                del.InsertCommand.Transaction = (System.Data.OleDb.OleDbTransaction)t;
-                                del.UpdateCommand.Transaction = (System.Data.OleDb.OleDbTransaction)t;
-                                del.DeleteCommand.Transaction = (System.Data.OleDb.OleDbTransaction)t;
+                                da.InsertCommand.Transaction = (System.Data.OleDb.OleDbTransaction)t;
+                                da.UpdateCommand.Transaction = (System.Data.OleDb.OleDbTransaction)t;
+                                da.DeleteCommand.Transaction = (System.Data.OleDb.OleDbTransaction)t;
 
 
-                                del.Update(ds, tbl.TableName);
+                                da.Update(ds, tbl.TableName);
                             }
                         }
                     }
@@ -1253,7 +1253,7 @@ namespace DataAccess
 
             #region Variable Declaration
 
-            string strWhere;
+            string strSet;
 
             string primaryKey;
 
@@ -1300,15 +1300,15 @@ namespace DataAccess
                             }
                             string pValue = row[primaryKey].ToString();
 
-                            strWhere = string.Empty;
+                            strSet = string.Empty;
                             List<string> setValues = new List<string>();
 
                             //Build the set list
                             foreach (DataColumn col1 in tbl.Columns)
                             {
-                                if (strWhere != string.Empty)
+                                if (strSet != string.Empty)
                                 {
-                                    strWhere = strWhere + " , ";
+                                    strSet = strSet + " , ";
                                 }
 
 
@@ -1316,23 +1316,23 @@ namespace DataAccess
                                 {
                                     DateTime updateValue = new DateTime();
                                     updateValue = System.DateTime.Parse(row[col1].ToString());
-                                    strWhere = strWhere + " " + col1.ColumnName + "=@p" + setValues.Count + " ";
+                                    strSet = strSet + " " + col1.ColumnName + "=@p" + setValues.Count + " ";
                                     setValues.Add(Common.Utility.CleanDateTime(updateValue.ToString()));
                                 }
                                 else
                                 {
                                     if (tbl.Columns[col1.ColumnName].DataType.ToString() != "System.DateTime")
                                     {
-                                        strWhere = strWhere + " " + col1.ColumnName + "=@p" + setValues.Count + " ";
+                                        strSet = strSet + " " + col1.ColumnName + "=@p" + setValues.Count + " ";
                                         setValues.Add(row[col1].ToString());
                                     }
 
                                 }
                             }
 
-                            if (strWhere != string.Empty)
+                            if (strSet != string.Empty)
                             {
-                                string sqlstr = "UPDATE " + tbl.TableName + " SET " + strWhere + " WHERE " + primaryKey + "=@pkValue";
+                                string sqlstr = "UPDATE " + tbl.TableName + " SET " + strSet + " WHERE " + primaryKey + "=@pkValue";
 
                                 DbCommand updateCommand = getSqlStringCommand(sqlstr);
                                 for (int i = 0; i < setValues.Count; i++)
@@ -1818,17 +1818,17 @@ namespace DataAccess
                     {
                         if (tableList != null) // include or exclude if specified
                         {
-                            bool boolset = false;
+                            bool isListed = false;
                             if (includeExclude == 1)//if list is to include
                             {
                                 foreach (string s in tableList)
                                 {
                                     if (tbl.TableName.ToString().ToLower() == s.ToLower())
                                     {
-                                        boolset = true;
+                                        isListed = true;
                                     }
                                 }
-                                if (!boolset)
+                                if (!isListed)
                                 {
                                     continue;
                                 }
@@ -1839,10 +1839,10 @@ namespace DataAccess
                                 {
                                     if (tbl.TableName.ToString().ToLower() == s.ToLower())
                                     {
-                                        boolset = true;
+                                        isListed = true;
                                     }
                                 }
-                                if (boolset)
+                                if (isListed)
                                 {
                                     continue;
                                 }
@@ -1853,14 +1853,14 @@ namespace DataAccess
                         if (tbl.TableName.ToLower() == "logmast")
                         {
                             commandText = string.Empty;
-                            foreach (DataColumn Cell in tbl.Columns)
+                            foreach (DataColumn col in tbl.Columns)
                             {
-                                if (Cell.ColumnName.ToLower() == "cdt")
+                                if (col.ColumnName.ToLower() == "cdt")
                                 {
                                     //do nothing
                                 }
                                 else
-                                    commandText = commandText + "," + Cell.ColumnName;
+                                    commandText = commandText + "," + col.ColumnName;
                             }
 
                             commandText = commandText.Substring(1);
@@ -1871,19 +1871,19 @@ namespace DataAccess
                         else if (Common.Settings.companyInfo.IsVPNUpdate)
                         {
                             commandText = string.Empty;
-                            foreach (DataColumn Cell in tbl.Columns)
+                            foreach (DataColumn col in tbl.Columns)
                             {
-                                if (Cell.ReadOnly)
+                                if (col.ReadOnly)
                                 {
                                     //do nothing
                                 }
                                 else
                                 {
-                                    if (Cell.ColumnName.ToLower() == "cdt")
+                                    if (col.ColumnName.ToLower() == "cdt")
                                     {
                                         continue; //do nothing
                                     }
-                                    commandText = commandText + "," + Cell.ColumnName;
+                                    commandText = commandText + "," + col.ColumnName;
                                 }
                             }
 
@@ -1923,9 +1923,9 @@ namespace DataAccess
                         }
                     }
                 }
-                catch (Exception rut)
+                catch (Exception ex)
                 {
-                    throw (new DALException("Error Retriving Data", rut, ds));
+                    throw (new DALException("Error Retriving Data", ex, ds));
                 }
             }
 
@@ -2222,7 +2222,7 @@ namespace DataAccess
 
         private void PerformLogData(DataTable oldtbl, DataTable newtbl, DataTable modifiedTbl)
         {
-            string ind = oldtbl.PrimaryKey[0].ColumnName.ToString().ToLower();
+            string primaryKeyName = oldtbl.PrimaryKey[0].ColumnName.ToString().ToLower();
 
             foreach (DataRow rw in oldtbl.Rows)
             {
@@ -2249,7 +2249,7 @@ namespace DataAccess
                             throw (new Exception("Please don't give oldId field Name"));
                         }
                         modifiedRow[col.ToString()] = rw[col, DataRowVersion.Original];
-                        if (col.ToString().ToLower() == ind)
+                        if (col.ToString().ToLower() == primaryKeyName)
                         {
                             oldId = rw[col].ToString();
                             modifiedRow[col.ToString()] = backlogId;
@@ -2487,7 +2487,7 @@ namespace DataAccess
                     isNewData = "0";
                 }
                 ControlDB controlDB = new ControlDB();
-                string dataForHoId = Common.Utility.GenerateId("DataPForHO");
+                string dataPForHoId = Common.Utility.GenerateId("DataPForHO");
                 string seqNo = controlDB.newSequenceID("DataPForHO");
 
                 if (dataPForHoDS != null && dataPForHoDS.Tables.Count > 0 && dataPForHoDS.Tables[factTableName].Rows.Count > 0)
@@ -2517,7 +2517,7 @@ namespace DataAccess
                                            "values (@DataPForHoId, @strFactTableIdVal, @strEDt,  @strLocID, @strPhID, @factTableName, @strFactCode, @strIsNewData, @strTno, @strFactEdt, @bytes, @SeqNo)";
 
                     DbCommand command = getSqlStringCommand(commandText);
-                    addInParameter(command, "@DataPForHoId", DbType.String, dataForHoId);
+                    addInParameter(command, "@DataPForHoId", DbType.String, dataPForHoId);
                     addInParameter(command, "@strFactTableIdVal", DbType.String, strFactTableIdVal);
                     addInParameter(command, "@strEDt", DbType.DateTime, strEDt);
                     addInParameter(command, "@strLocID", DbType.String, strLocID);
@@ -2681,7 +2681,7 @@ namespace DataAccess
 
         private void PerformProposedData(DataTable oldtbl, DataTable newtbl, DataTable modifiedTbl)
         {
-            string ind = oldtbl.PrimaryKey[0].ColumnName.ToString().ToLower();
+            string primaryKeyName = oldtbl.PrimaryKey[0].ColumnName.ToString().ToLower();
 
             foreach (DataRow rw in oldtbl.Rows)
             {
@@ -2698,7 +2698,7 @@ namespace DataAccess
                 foreach (DataColumn col in oldtbl.Columns)
                 {
                     modifiedRow[col.ToString()] = rw[col, DataRowVersion.Current];
-                    if (col.ToString().ToLower() == ind)
+                    if (col.ToString().ToLower() == primaryKeyName)
                     {
                         oldId = rw[col].ToString();
                         modifiedRow[col.ToString()] = backlogId;
@@ -3032,18 +3032,18 @@ namespace DataAccess
         public string modifyTimeout(string connectionString, string newTimeout)
         {
             string result = string.Empty;
-            string[] s1 = connectionString.Split(';');
-            int l = 0;
-            while (l < s1.Length)
+            string[] parts = connectionString.Split(';');
+            int i = 0;
+            while (i < parts.Length)
             {
-                if (s1.GetValue(l).ToString().ToLower().StartsWith("timeout"))
+                if (parts.GetValue(i).ToString().ToLower().StartsWith("timeout"))
                 {
-                    s1.SetValue("timeout=" + newTimeout + ";", l);
+                    parts.SetValue("timeout=" + newTimeout + ";", i);
                     break;
                 }
-                l++;
+                i++;
             }
-            return String.Join(";", s1);
+            return String.Join(";", parts);
 
         }
 
@@ -3239,17 +3239,17 @@ namespace DataAccess
                     foreach (DataRow rw in tbl.Rows)
                     {
                         DataRow newrow = appendingDS.Tables[tbl.TableName].NewRow();
-                        foreach (DataColumn Cell in tbl.Columns)
+                        foreach (DataColumn col in tbl.Columns)
                         {
-                            if (Cell.ColumnName.ToLower() != "r")
+                            if (col.ColumnName.ToLower() != "r")
                             {
-                                newrow[Cell.ColumnName] = rw[Cell.ColumnName, DataRowVersion.Original];
+                                newrow[col.ColumnName] = rw[col.ColumnName, DataRowVersion.Original];
                             }
                             else
                             {
-                                if (Cell.ColumnName.ToLower() == "r")
+                                if (col.ColumnName.ToLower() == "r")
                                 {
-                                    newrow[Cell.ColumnName] = 5;
+                                    newrow[col.ColumnName] = 5;
                                 }
                             }
                         }
@@ -3710,9 +3710,9 @@ namespace DataAccess
 
 
             }
-            catch (Exception cube)
+            catch (Exception ex)
             {
-                throw new DALException("Merge to local DB Failed !", cube, serverDS);
+                throw new DALException("Merge to local DB Failed !", ex, serverDS);
             }
 
         }
