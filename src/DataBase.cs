@@ -416,8 +416,6 @@ namespace DataAccess
         /// <returns></returns>
         public int ExecuteNonQuery(IDbConnection connection, DbCommand command)
         {
-            int returnValue;
-
             if (connection == null) throw new ArgumentNullException("connection");
             if (connection.State == ConnectionState.Closed)
             {
@@ -426,8 +424,7 @@ namespace DataAccess
             try
             {
                 command.Connection = (DbConnection)connection;
-                returnValue = command.ExecuteNonQuery();
-                return returnValue;
+                return command.ExecuteNonQuery();
             }
             catch (Exception)
             {
@@ -780,8 +777,8 @@ namespace DataAccess
                 {
                     dbCommand.CommandType = commandType;
                     if (transaction == null)
-                        return ExecuteReader(connection, (IDbCommand)dbCommand);
-                    return ExecuteReader(transaction, (IDbCommand)dbCommand);
+                        return ExecuteReader(connection, dbCommand);
+                    return ExecuteReader(transaction, dbCommand);
                 }
             }
             catch
@@ -1423,7 +1420,7 @@ namespace DataAccess
             if (dbCommand != null)
             {
                 dbCommand.CommandType = commandType;
-                return this.ExecuteScalar(connection, (IDbCommand)dbCommand);
+                return this.ExecuteScalar(connection, dbCommand);
             }
             else
                 return DBNull.Value;
@@ -1475,7 +1472,7 @@ namespace DataAccess
             if (dbCommand != null)
             {
                 dbCommand.CommandType = commandType;
-                return this.ExecuteScalar(transaction, (IDbCommand)dbCommand);
+                return this.ExecuteScalar(transaction, dbCommand);
             }
             else
                 return DBNull.Value;
@@ -1984,7 +1981,7 @@ namespace DataAccess
             //update relation in newDs based on RelationDs;
             if (RelationDs != null)
             {
-                foreach (DataRow rw in ((DataSet)RelationDs).Tables[0].Rows)
+                foreach (DataRow rw in RelationDs.Tables[0].Rows)
                 {
                     string childtableName = rw["child"].ToString();
                     DataTable masterTbl = newDs.Tables[childtableName];
@@ -2047,7 +2044,6 @@ namespace DataAccess
             int logflag = 0;
             string logflagdesc = "";
 
-            string userid = UserID;
             string tNo = ds.Tables[factTableName].Rows[0]["TNo"].ToString();
 
             DataSet ds1 = ds.Copy();
@@ -2113,7 +2109,7 @@ namespace DataAccess
             addInParameter(backlogCommand, "@PhId", DbType.String, ds.Tables[factTableName].Rows[0]["PhId"].ToString());
             addInParameter(backlogCommand, "@FactTblName", DbType.String, factTableName);
             addInParameter(backlogCommand, "@TNo", DbType.String, tNo);
-            addInParameter(backlogCommand, "@BID", DbType.String, userid);
+            addInParameter(backlogCommand, "@BID", DbType.String, UserID);
             IDbConnection c = t.Connection;
             string dbname = c.Database;
 
@@ -2665,12 +2661,10 @@ namespace DataAccess
 
         public void ProposedUpdate(DataSet ds, EntryEnum entry, IDbTransaction t)
         {
-            DataSet fullDs = new DataSet();
-            fullDs = ds;
-            DataSet modifiedDs = fullDs.Clone();
+            DataSet modifiedDs = ds.Clone();
 
-            fullDs.EnforceConstraints = false;
-            foreach (DataTable tbl in fullDs.Tables)
+            ds.EnforceConstraints = false;
+            foreach (DataTable tbl in ds.Tables)
             {
                 PerformProposedData(tbl, ds.Tables[tbl.TableName], modifiedDs.Tables[tbl.TableName]);
             }
