@@ -1740,7 +1740,7 @@ namespace DataAccess
         /// <summary>
         /// Fills a data set.
         /// </summary>
-        /// <param name="transaction">The transaction to use for the profile data service.</param>
+        /// <param name="transaction">The transaction to use.</param>
         /// <param name="command">The command.</param>
         /// <param name="dataSet">The data set.</param>
         /// <param name="tableName">Name of the table.</param>
@@ -1755,7 +1755,7 @@ namespace DataAccess
         /// <summary>
         /// Fills a data set.
         /// </summary>
-        /// <param name="transaction">The transaction to use for the profile data service.</param>
+        /// <param name="transaction">The transaction to use.</param>
         /// <param name="connection">The connection.</param>
         /// <param name="command">The command.</param>
         /// <param name="dataSet">The data set.</param>
@@ -3105,7 +3105,7 @@ namespace DataAccess
         /// add a connection string in the application config. then refresh it so it can be used immediatly
         /// </summary>
         /// <param name="connectionString">the connection string to use.</param>
-        /// <returns>the key name reference to the new connection key since i injected the db id.</returns>
+        /// <returns>the key name under which the connection string was saved.</returns>
         public static string AddConnectionKey(string connectionString, string strProviderName)
         {
             string keyName = "Temp" + Common.Settings.userInfo.userId.Replace('#', 'S');
@@ -3119,7 +3119,7 @@ namespace DataAccess
         /// </summary>
         /// <param name="keyName"></param>
         /// <param name="connectionString">the connection string to use.</param>
-        /// <returns>the key name reference to the new connection key since i injected the db id.</returns>
+        /// <returns>the key name under which the connection string was saved.</returns>
         public static string AddConnectionKey(string keyName, string connectionString, string strProviderName)
         {
             System.Configuration.Configuration config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Reflection.Assembly.GetEntryAssembly().Location);
