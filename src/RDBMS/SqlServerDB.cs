@@ -98,18 +98,18 @@ namespace DataAccess.RDBMS
 		public override void builder(IDbDataAdapter dataAdapter, IDbConnection	c, IDbTransaction t)
 		{
 			SqlCommandBuilder cb = new SqlCommandBuilder((SqlDataAdapter) dataAdapter);
-			dataAdapter.InsertCommand = (System.Data.IDbCommand)cb.GetInsertCommand();
-			dataAdapter.UpdateCommand = (System.Data.IDbCommand)cb.GetUpdateCommand();
-			dataAdapter.DeleteCommand = (System.Data.IDbCommand)cb.GetDeleteCommand();
+			dataAdapter.InsertCommand = cb.GetInsertCommand();
+			dataAdapter.UpdateCommand = cb.GetUpdateCommand();
+			dataAdapter.DeleteCommand = cb.GetDeleteCommand();
 
-			dataAdapter.InsertCommand.Connection = (IDbConnection)(SqlConnection)c;
-			dataAdapter.UpdateCommand.Connection = (IDbConnection)(SqlConnection)c;
-			dataAdapter.DeleteCommand.Connection = (IDbConnection)(SqlConnection)c;
+			dataAdapter.InsertCommand.Connection = (SqlConnection)c;
+			dataAdapter.UpdateCommand.Connection = (SqlConnection)c;
+			dataAdapter.DeleteCommand.Connection = (SqlConnection)c;
 
 
-			dataAdapter.InsertCommand.Transaction = (IDbTransaction)(SqlTransaction)t;
-			dataAdapter.UpdateCommand.Transaction = (IDbTransaction)(SqlTransaction)t;
-			dataAdapter.DeleteCommand.Transaction = (IDbTransaction)(SqlTransaction)t;
+			dataAdapter.InsertCommand.Transaction = (SqlTransaction)t;
+			dataAdapter.UpdateCommand.Transaction = (SqlTransaction)t;
+			dataAdapter.DeleteCommand.Transaction = (SqlTransaction)t;
 
 		}
 
@@ -125,13 +125,13 @@ namespace DataAccess.RDBMS
 
 		public override IDbDataAdapter adapter(string sqlString, IDbConnection c)
 		{
-			return (IDbDataAdapter)new SqlDataAdapter(sqlString,(SqlConnection)c);
+			return new SqlDataAdapter(sqlString,(SqlConnection)c);
 		}
 
 
 		public override IDbDataAdapter adapter()
 		{
-			return (IDbDataAdapter)new SqlDataAdapter();
+			return new SqlDataAdapter();
 		}
 
 		#endregion
@@ -140,7 +140,7 @@ namespace DataAccess.RDBMS
 
 		public override IDbCommand commmand()
 		{
-			return (IDbCommand)new SqlCommand();
+			return new SqlCommand();
 		}
 
 		#endregion
