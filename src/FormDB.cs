@@ -90,7 +90,7 @@ namespace DataAccess
             DataBase db = new DataBase();
             string query = "SELECT FormId,Remark FROM Form where Form.R=0 and Form.T=0 and Form.FormId=@formId";
 
-            string remark = string.Empty;
+            string existingFormId = string.Empty;
 
             IDbConnection conn = db.GetConnection();
             try
@@ -101,7 +101,7 @@ namespace DataAccess
                 object checkexist = (resultDs.Tables.Count == 0 || resultDs.Tables[0].Rows.Count == 0) ? null : resultDs.Tables[0].Rows[0][0];
                 if (checkexist != null && checkexist != DBNull.Value)
                 {
-                    remark = (string)checkexist;
+                    existingFormId = (string)checkexist;
                 }
             }
 
@@ -109,7 +109,7 @@ namespace DataAccess
             {
                 if (conn != null) conn.Dispose();
             }
-            return remark;
+            return existingFormId;
         }
 
         #endregion getFormIDIs Exist

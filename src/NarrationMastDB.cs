@@ -99,13 +99,13 @@ namespace DataAccess
         private bool validateNarrationU(DataRow myNarrationMastRow, EntryEnum entry, IDbTransaction tran, DataBase dataBase)
         {
             bool result = true;
-            string tempMsg = string.Empty;
+            string existingNarrationMastId = string.Empty;
 
             if (myNarrationMastRow["NarrationU"].ToString() != string.Empty)
             {
-                tempMsg = getNarrationMastIdByNarrationU(myNarrationMastRow["NarrationU"].ToString(), tran, dataBase,myNarrationMastRow["LocId"].ToString());
+                existingNarrationMastId = getNarrationMastIdByNarrationU(myNarrationMastRow["NarrationU"].ToString(), tran, dataBase,myNarrationMastRow["LocId"].ToString());
 
-                if (tempMsg != null && tempMsg != string.Empty)
+                if (existingNarrationMastId != null && existingNarrationMastId != string.Empty)
                 {
                     if (entry == EntryEnum.New)
                     {
@@ -113,7 +113,7 @@ namespace DataAccess
                     }
                     else
                     {
-                        if (tempMsg != myNarrationMastRow["NarrationMastID"].ToString())
+                        if (existingNarrationMastId != myNarrationMastRow["NarrationMastID"].ToString())
                         {
                             result = false;
                         }

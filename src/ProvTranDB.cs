@@ -127,12 +127,12 @@ namespace DataAccess
 		{
 			
 			DataBase dataBase=new DataBase();
-			string condition="SELECT ProvTrMast.VcTypeId from ProvTrMast WHERE ProvTrMast.R = 0 and ProvTrMast.BillMastID='"+ sqlValue(displayId) +"'";
+			string strSql="SELECT ProvTrMast.VcTypeId from ProvTrMast WHERE ProvTrMast.R = 0 and ProvTrMast.BillMastID='"+ sqlValue(displayId) +"'";
 								 
 		
 			using(IDbConnection cn = dataBase.GetConnection())
 			{
-				return dataBase.ExecuteDataset(cn,CommandType.Text,condition);
+				return dataBase.ExecuteDataset(cn,CommandType.Text,strSql);
 			}
 
 		}

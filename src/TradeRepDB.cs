@@ -82,9 +82,9 @@ namespace DataAccess
                     db.addInParameter(cmdGetCost, "@BillMastId", DbType.String, dr["BillMastId"]);
                     db.ExecuteNonQuery(cn, cmdGetCost);
 
-                    Object oTestTran = db.getParameterValue(cmdGetCost, "@Cost");
+                    Object cost = db.getParameterValue(cmdGetCost, "@Cost");
 
-                    dr[columnName] = (oTestTran == null ? 0 : oTestTran);
+                    dr[columnName] = (cost == null ? 0 : cost);
                 }
 
 
