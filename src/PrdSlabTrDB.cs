@@ -23,21 +23,21 @@ namespace DataAccess
         /// <returns></returns>
         public bool post(PrdSlabTrDS prdSlabTrDS, EntryEnum entry)
         {
-            DataBase prdSlabTrDB = new DataBase();
+            DataBase db = new DataBase();
             IDbTransaction transaction = null;
 
             try
             {
-                using (IDbConnection cnection = prdSlabTrDB.GetConnection())
+                using (IDbConnection cnection = db.GetConnection())
                 {
                     transaction = cnection.BeginTransaction(IsolationLevel.ReadCommitted);
-                    prdSlabTrDB.prepareDsForUpdation(prdSlabTrDS, "PrdSlabTr", entry);
+                    db.prepareDsForUpdation(prdSlabTrDS, "PrdSlabTr", entry);
 
-                    prdSlabTrDB.TrackUpdate(prdSlabTrDS, entry, transaction, "PrdSlabTr", "PrdSlabTrId");
+                    db.TrackUpdate(prdSlabTrDS, entry, transaction, "PrdSlabTr", "PrdSlabTrId");
 
-                    prdSlabTrDB.UpdateDataset(prdSlabTrDS, entry, transaction, "PrdSlabTr", "PrdSlabTrId");
+                    db.UpdateDataset(prdSlabTrDS, entry, transaction, "PrdSlabTr", "PrdSlabTrId");
 
-                    prdSlabTrDB.UpdateDataForHO(prdSlabTrDS, entry, transaction, "PrdSlabTr", "PrdSlabTrId");
+                    db.UpdateDataForHO(prdSlabTrDS, entry, transaction, "PrdSlabTr", "PrdSlabTrId");
                     transaction.Commit();
                     return true;
                 }
@@ -54,20 +54,20 @@ namespace DataAccess
 
         public bool postEntryMode(PrdSlabTrDS prdSlabTrDS, EntryEnum entry, int billTypeSecurity)
         {
-            DataBase prdSlabTrDB = new DataBase();
+            DataBase db = new DataBase();
             IDbTransaction transaction = null;
             try
             {
                 Utility.fillEntryModeFlag(prdSlabTrDS, billTypeSecurity);
 
-                using (IDbConnection cnection = prdSlabTrDB.GetConnection())
+                using (IDbConnection cnection = db.GetConnection())
                 {
                     transaction = cnection.BeginTransaction(IsolationLevel.ReadCommitted);
-                    prdSlabTrDB.prepareDsForUpdation(prdSlabTrDS, "PrdSlabTr", entry);
+                    db.prepareDsForUpdation(prdSlabTrDS, "PrdSlabTr", entry);
 
-                    prdSlabTrDB.UpdateDataset(prdSlabTrDS, entry, transaction, "PrdSlabTr", "PrdSlabTrId");
+                    db.UpdateDataset(prdSlabTrDS, entry, transaction, "PrdSlabTr", "PrdSlabTrId");
 
-                    prdSlabTrDB.UpdateDataForHO(prdSlabTrDS, entry, transaction, "PrdSlabTr", "PrdSlabTrId");
+                    db.UpdateDataForHO(prdSlabTrDS, entry, transaction, "PrdSlabTr", "PrdSlabTrId");
                     transaction.Commit();
                     return true;
                 }
@@ -90,11 +90,11 @@ namespace DataAccess
         public void fillByID(PrdSlabTrDS prdSlabTrDS, string prdSlabTrId)
         {
 
-            DataBase prdSlabTrDB = new DataBase();
+            DataBase db = new DataBase();
 
-            using (IDbConnection cnection = prdSlabTrDB.GetConnection())
+            using (IDbConnection cnection = db.GetConnection())
             {
-                prdSlabTrDB.FillDatasetByID(prdSlabTrDS, cnection, "PrdSlabTrId", prdSlabTrId);
+                db.FillDatasetByID(prdSlabTrDS, cnection, "PrdSlabTrId", prdSlabTrId);
             }
         }
 
