@@ -23,31 +23,31 @@ namespace DataAccess
         public bool post(PlCodeMastDS plCodeMastDS, EntryEnum entry)
         {
 
-            DataBase plCodeMastDB = new DataBase();
+            DataBase db = new DataBase();
             IDbTransaction transaction = null;
 
             try
             {
-                plCodeMastDB.prepareDsForUpdation(plCodeMastDS, "Plcodemast", entry);
+                db.prepareDsForUpdation(plCodeMastDS, "Plcodemast", entry);
 
-                using (IDbConnection cnection = plCodeMastDB.GetConnection())
+                using (IDbConnection cnection = db.GetConnection())
                 {
                     transaction = cnection.BeginTransaction(System.Data.IsolationLevel.ReadCommitted);
 
                     bool namevalidation =
-                        this.validatePlcodeName(plCodeMastDS.Tables["Plcodemast"].Rows[0], entry, transaction, plCodeMastDB);
+                        this.validatePlcodeName(plCodeMastDS.Tables["Plcodemast"].Rows[0], entry, transaction, db);
 
                     if (namevalidation == false)
                     {
                         throw new Exception("DUPLICATE NAME");
                     }
                     //track Update
-                    plCodeMastDB.TrackUpdate(plCodeMastDS, entry, transaction, "Plcodemast", "PlcodemastId");
+                    db.TrackUpdate(plCodeMastDS, entry, transaction, "Plcodemast", "PlcodemastId");
                     plCodeMastDS.Tables["LogMast"].Rows[0]["LogDesc"] = plCodeMastDS.Tables["Plcodemast"].Rows[0]["PlcodeName"];
                     //Update PlCode
-                    plCodeMastDB.UpdateDataset(plCodeMastDS, entry, transaction, "Plcodemast", "PlcodemastId");
+                    db.UpdateDataset(plCodeMastDS, entry, transaction, "Plcodemast", "PlcodemastId");
                     //Prepare Dt and SeqNo For Ho
-                    plCodeMastDB.UpdateDataForHO(plCodeMastDS, entry, transaction, "Plcodemast", "PlcodemastId");
+                    db.UpdateDataForHO(plCodeMastDS, entry, transaction, "Plcodemast", "PlcodemastId");
                     transaction.Commit();
                     return true;
                 }
@@ -64,11 +64,11 @@ namespace DataAccess
 
         public void fillByID(PlCodeMastDS plCodeMastDS, string plcodemastId)
         {
-            DataBase plCodeMastDB = new DataBase();
+            DataBase db = new DataBase();
 
-            using (IDbConnection cnection = plCodeMastDB.GetConnection())
+            using (IDbConnection cnection = db.GetConnection())
             {
-                plCodeMastDB.FillDatasetByID(plCodeMastDS, cnection, "PlcodeMastId", plcodemastId);
+                db.FillDatasetByID(plCodeMastDS, cnection, "PlcodeMastId", plcodemastId);
             }
         }
 
@@ -285,8 +285,8 @@ namespace DataAccess
 
             DataTable plCodeTable = new DataTable("PLCode");
 
-            plCodeTable.Columns.Add(strIntCodeOrStrCode, (Type)(typeof(System.Object)));
-            plCodeTable.Columns.Add("PLCodeName", (Type)(typeof(System.String)));
+            plCodeTable.Columns.Add(strIntCodeOrStrCode, typeof(object));
+            plCodeTable.Columns.Add("PLCodeName", typeof(string));
 
             DataRow[] plCodeRows = plCodeDS.Tables[0].Select(strCondi);
 
