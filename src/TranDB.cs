@@ -187,9 +187,9 @@ namespace DataAccess
         {
             if (!string.IsNullOrEmpty(PHIDlist))
             {
-                string cmdstrLockItTbl = @"SELECT locsecid FROM locsec WITH (UPDLOCK ROWLOCK)" +
+                string cmdstrLockLocSecTbl = @"SELECT locsecid FROM locsec WITH (UPDLOCK ROWLOCK)" +
                                         " WHERE locsecid IN (" + PHIDlist + ")";
-                dataBase.ExecuteNonQuery(tran, CommandType.Text, cmdstrLockItTbl);
+                dataBase.ExecuteNonQuery(tran, CommandType.Text, cmdstrLockLocSecTbl);
             }
         }
         public string getLockItmastIDList(DataTable itmastIdTable, EntryEnum entry)
@@ -225,7 +225,7 @@ namespace DataAccess
         }
         private string getItmastIDINString(DataTable myIdTable)
         {
-            string returnACIDListString = string.Empty;
+            string returnIDListString = string.Empty;
 
             foreach (DataRow retDR in myIdTable.Rows)
             {
@@ -240,17 +240,17 @@ namespace DataAccess
                     continue;
                 }
 
-                if (string.IsNullOrEmpty(returnACIDListString))
+                if (string.IsNullOrEmpty(returnIDListString))
                 {
-                    returnACIDListString = "'" + escapeLiteral(retDR["ItMastId"].ToString()) + "'";
+                    returnIDListString = "'" + escapeLiteral(retDR["ItMastId"].ToString()) + "'";
                 }
                 else
                 {
-                    returnACIDListString = returnACIDListString + ",'" + escapeLiteral(retDR["ItmastId"].ToString()) + "'";
+                    returnIDListString = returnIDListString + ",'" + escapeLiteral(retDR["ItmastId"].ToString()) + "'";
                 }
 
             }
-            return returnACIDListString;
+            return returnIDListString;
         }
         public string getLockIDList(DataTable myIdTable, string myIDColumn, EntryEnum entry)
         {
@@ -285,7 +285,7 @@ namespace DataAccess
         }
         private string getIDINString(DataTable myIdTable, string myIDColumn)
         {
-            string returnACIDListString = string.Empty;
+            string returnIDListString = string.Empty;
 
             foreach (DataRow retDR in myIdTable.Rows)
             {
@@ -300,17 +300,17 @@ namespace DataAccess
                     continue;
                 }
 
-                if (string.IsNullOrEmpty(returnACIDListString))
+                if (string.IsNullOrEmpty(returnIDListString))
                 {
-                    returnACIDListString = "'" + escapeLiteral(retDR[myIDColumn].ToString()) + "'";
+                    returnIDListString = "'" + escapeLiteral(retDR[myIDColumn].ToString()) + "'";
                 }
                 else
                 {
-                    returnACIDListString = returnACIDListString + ",'" + escapeLiteral(retDR[myIDColumn].ToString()) + "'";
+                    returnIDListString = returnIDListString + ",'" + escapeLiteral(retDR[myIDColumn].ToString()) + "'";
                 }
 
             }
-            return returnACIDListString;
+            return returnIDListString;
         }
         public static void lockAnyMast(DataBase dataBase, IDbTransaction tran, string tableName, string lockIDList)
         {
@@ -356,7 +356,7 @@ namespace DataAccess
         }
         private string getConsItemIDINString(DataTable myIdTable)
         {
-            string returnACIDListString = string.Empty;
+            string returnIDListString = string.Empty;
 
             foreach (DataRow retDR in myIdTable.Rows)
             {
@@ -371,17 +371,17 @@ namespace DataAccess
                     continue;
                 }
 
-                if (string.IsNullOrEmpty(returnACIDListString))
+                if (string.IsNullOrEmpty(returnIDListString))
                 {
-                    returnACIDListString = "'" + escapeLiteral(retDR["ConsItemID"].ToString()) + "'";
+                    returnIDListString = "'" + escapeLiteral(retDR["ConsItemID"].ToString()) + "'";
                 }
                 else
                 {
-                    returnACIDListString = returnACIDListString + ",'" + escapeLiteral(retDR["ConsItemID"].ToString()) + "'";
+                    returnIDListString = returnIDListString + ",'" + escapeLiteral(retDR["ConsItemID"].ToString()) + "'";
                 }
 
             }
-            return returnACIDListString;
+            return returnIDListString;
         }
         public static void lockConsItem(DataBase dataBase, IDbTransaction tran, string consItemIdList)
         {
