@@ -106,9 +106,7 @@ namespace DataAccess
                             " WHERE Placemast.PlaceParentId = '" + escapeSqlValue(myPlaceMastRow[Common.PlaceMast.PLACEPARENTID_FLD].ToString()) + "'" +
                             " AND Placemast.PlaceName ='" + Common.Utility.CleanString(myPlaceMastRow[Common.PlaceMast.PLACENAME_FLD].ToString()) + "'" + " AND R = 0";
 
-            string retPlaceMastID = (string)dataBase.ExecuteScalar(tran, CommandType.Text, sqlQry);
-
-            return retPlaceMastID;
+            return (string)dataBase.ExecuteScalar(tran, CommandType.Text, sqlQry);
         }
 
         public string getIdByName(string paraName, string parentId)
@@ -124,12 +122,12 @@ namespace DataAccess
             {
                 sqlcmd += " AND PlaceParentId = '" + escapeSqlValue(parentId) + "'";
             }
-            string retDS;
+            string placeMastId;
             using (IDbConnection connection = dataBase.GetConnection())
             {
-                retDS = (string)dataBase.ExecuteScalar(connection, CommandType.Text, sqlcmd);
+                placeMastId = (string)dataBase.ExecuteScalar(connection, CommandType.Text, sqlcmd);
             }
-            return retDS;
+            return placeMastId;
         }
 
 
@@ -452,12 +450,12 @@ namespace DataAccess
                             "from placemast  " + Common.Settings.dbNoLockString +
                             " WHERE (T = 0) AND (R = 0) " +
                             "AND placemastId = '" + escapeSqlValue(placemastId) + "'";
-            string retPlaceMastID;
+            string parentPlaceMastId;
             using (IDbConnection connection = dataBase.GetConnection())
             {
-                retPlaceMastID = (string)dataBase.ExecuteScalar(connection, CommandType.Text, sqlQry);
+                parentPlaceMastId = (string)dataBase.ExecuteScalar(connection, CommandType.Text, sqlQry);
             }
-            return retPlaceMastID;
+            return parentPlaceMastId;
         }
 
 
