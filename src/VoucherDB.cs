@@ -23,12 +23,12 @@ namespace DataAccess
             try
             {
                 /*Track the entries made*/
-                dataBase.TrackUpdate((DataSet)ds, entry, tran, "Billmast", "BillmastId");
+                dataBase.TrackUpdate(ds, entry, tran, "Billmast", "BillmastId");
 
                 /*Now Set the transaction number*/
                 if (entry == Common.EntryEnum.Normal)
                 {
-                    nomastDB.createNewTransactionNumber(((DataSet)ds).Tables["Billmast"].Rows[0], "BillNo", "Dt", tran, dataBase);
+                    nomastDB.createNewTransactionNumber(ds.Tables["Billmast"].Rows[0], "BillNo", "Dt", tran, dataBase);
                     /*Now Change all the child ref numbers*/
                     replaceRefNo(ds, tran, dataBase);
                 }
@@ -37,22 +37,22 @@ namespace DataAccess
                 replanceTranNoToOthers(ds);
 
                 /*if the tran no already exists then exception wheill be thrown */
-                bool result = nomastDB.validateDuplicateTransactionManualNumber(((DataSet)ds).Tables["Billmast"].Rows[0], ((DataSet)ds).Tables["Billmast"], "BillNo", "Dt", tran, dataBase);
+                bool result = nomastDB.validateDuplicateTransactionManualNumber(ds.Tables["Billmast"].Rows[0], ds.Tables["Billmast"], "BillNo", "Dt", tran, dataBase);
 
                 if (!result)
                 {
                     throw (new Exception("Duplicate Number"));
                 }
 
-                ((DataSet)ds).Tables["LogMast"].Rows[0]["LogDesc"] = ((DataSet)ds).Tables["Billmast"].Rows[0]["BillNo"];
+                ds.Tables["LogMast"].Rows[0]["LogDesc"] = ds.Tables["Billmast"].Rows[0]["BillNo"];
                 /*Now Change the timestamps and update records*/
-                dataBase.UpdateDataset((DataSet)ds, entry, tran, "Billmast", "BillmastId");
+                dataBase.UpdateDataset(ds, entry, tran, "Billmast", "BillmastId");
                 dataBase.UpdateDataForHO(ds, entry, tran, "Billmast", "BillmastId");
                 return true;
             }
             catch (Exception ex)
             {
-                throw new Common.DALException(ex.Message + " [Updatefailure]", ex, ((DataSet)ds));
+                throw new Common.DALException(ex.Message + " [Updatefailure]", ex, ds);
             }
         }
 
@@ -63,16 +63,16 @@ namespace DataAccess
 
             try
             {
-                Utility.fillEntryModeFlag((DataSet)voucherDS, entrySecurity);
-                dataBase.prepareDsForUpdation((DataSet)voucherDS, "BillMast", entry);
+                Utility.fillEntryModeFlag(voucherDS, entrySecurity);
+                dataBase.prepareDsForUpdation(voucherDS, "BillMast", entry);
                 using (System.Data.IDbConnection conn = dataBase.GetConnection())
                 {
                     tran = conn.BeginTransaction(System.Data.IsolationLevel.ReadCommitted);
                     NomastDB nomastDb = new NomastDB();
-                    nomastDb.createNewTransactionNumber(((DataSet)voucherDS).Tables["Billmast"].Rows[0],
+                    nomastDb.createNewTransactionNumber(voucherDS.Tables["Billmast"].Rows[0],
                        "BillNo", "Dt", tran, dataBase);
                         
-                    dataBase.UpdateDataset((DataSet)voucherDS, entry, tran);
+                    dataBase.UpdateDataset(voucherDS, entry, tran);
                     dataBase.UpdateDataForHO(voucherDS, entry, tran, "BillMast", "BillMastId");
                     tran.Commit();
                     return true;
@@ -80,7 +80,7 @@ namespace DataAccess
             }
             catch (Exception ex)
             {
-                throw new Common.DALException(ex.Message + " [Updatefailure]", ex, ((DataSet)voucherDS));
+                throw new Common.DALException(ex.Message + " [Updatefailure]", ex, voucherDS);
             }
             finally
             {
@@ -93,25 +93,22 @@ namespace DataAccess
 
         private void replanceTranNoToOthers(Common.VoucherDS ds)
         {
-            System.Data.DataRow dr;
-            foreach (DataRow dr_loopVariable in ((DataSet)ds).Tables["ItRefMast"].Rows)
+            foreach (DataRow dr in ds.Tables["ItRefMast"].Rows)
             {
-                dr = dr_loopVariable;
                 if (dr.RowState == DataRowState.Deleted)
                 {
                     continue;
                 }
-                dr["TNO"] = ((DataSet)ds).Tables["Billmast"].Rows[0]["TNO"];
+                dr["TNO"] = ds.Tables["Billmast"].Rows[0]["TNO"];
             }
 
-            foreach (DataRow dr_loopVariable in ((DataSet)ds).Tables["LogMast"].Rows)
+            foreach (DataRow dr in ds.Tables["LogMast"].Rows)
             {
-                dr = dr_loopVariable;
                 if (dr.RowState == DataRowState.Deleted)
                 {
                     continue;
                 }
-                dr["TNO"] = ((DataSet)ds).Tables["Billmast"].Rows[0]["TNO"];
+                dr["TNO"] = ds.Tables["Billmast"].Rows[0]["TNO"];
             }
         }
 
@@ -241,13 +238,13 @@ namespace DataAccess
 
         public string getByBillNo(string billNo)
         {
-            DataBase DataBase = new DataBase();
+            DataBase dataBase = new DataBase();
             string sBillMastID;
             string sqlCmd = " SELECT Billmast.BillmastId FROM Billmast " + Common.Settings.dbNoLockString +
                   " WHERE  Billmast.R = 0 AND Billmast.T = 0 AND Billmast.BillNo = '" + escapeSql(billNo) + "'";
-            using (System.Data.IDbConnection conn = DataBase.GetConnection())
+            using (System.Data.IDbConnection conn = dataBase.GetConnection())
             {
-                sBillMastID = (string)DataBase.ExecuteScalar(conn, CommandType.Text, sqlCmd);
+                sBillMastID = (string)dataBase.ExecuteScalar(conn, CommandType.Text, sqlCmd);
             }
             return sBillMastID;
          }
@@ -299,14 +296,14 @@ namespace DataAccess
             DataBase database = new DataBase();
             string sqlCmd = " SELECT BillToBill FROM AcMast " + Common.Settings.dbNoLockString +
                             "  WHERE (Type = 2) AND AcMastId = '" + escapeSql(acMastId) + "' AND R=0 AND T=0";
-            int count = 0;
+            int billToBill = 0;
             using (System.Data.IDbConnection conn = database.GetConnection())
             {
-               object objCount = database.ExecuteScalar(conn, CommandType.Text, sqlCmd);
-               if (objCount != null && objCount != DBNull.Value)
-                   count = (int)objCount;
+               object objBillToBill = database.ExecuteScalar(conn, CommandType.Text, sqlCmd);
+               if (objBillToBill != null && objBillToBill != DBNull.Value)
+                   billToBill = (int)objBillToBill;
             }
-            return count;
+            return billToBill;
         }
 
         public System.Data.DataSet getSummerisedCurVoucher(string billmastId, string acmastId, string acHeadId, string acSubId)
