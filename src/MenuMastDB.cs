@@ -134,7 +134,7 @@ namespace DataAccess
         public DataSet getDesignerMenuItemByAppUserID(string appuserid,string rightsFor,string softwareId)
         {
             DataBase dbase = new DataBase();
-            DataSet ProductDS;
+            DataSet designerMenuDS;
             string sql = string.Empty;
             if (appuserid != null)
             {
@@ -142,9 +142,9 @@ namespace DataAccess
             }
             using (IDbConnection conn = dbase.GetConnection())
             {
-                ProductDS = dbase.ExecuteDataset(conn, CommandType.Text, sql);
+                designerMenuDS = dbase.ExecuteDataset(conn, CommandType.Text, sql);
             }
-            return ProductDS;
+            return designerMenuDS;
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace DataAccess
         public DataSet getDesignerMenuItemByAppUserID(string appuserid)
         {
             DataBase dbase = new DataBase();
-            DataSet ProductDS;
+            DataSet designerMenuDS;
             string sql = string.Empty;
             if (appuserid != null)
             {
@@ -163,9 +163,9 @@ namespace DataAccess
             }
             using (IDbConnection conn = dbase.GetConnection())
             {
-                ProductDS = dbase.ExecuteDataset(conn, CommandType.Text, sql);
+                designerMenuDS = dbase.ExecuteDataset(conn, CommandType.Text, sql);
             }
-            return ProductDS;
+            return designerMenuDS;
         }
         /// <summary>
         /// This Method is to get the Menu Item by AppUserID
@@ -199,12 +199,12 @@ namespace DataAccess
         {
             DataBase dbase = new DataBase();
             string sql = "SELECT AppUserID,AppUserName FROM AppUser where AppUser.R=0 and AppUser.T=0 and AppUser.AppUserName='" + escapeSql(userName) + "' ";
-            string appuserName;
+            string appUserId;
             using (IDbConnection conn = dbase.GetConnection())
             {
-                appuserName = (string)dbase.ExecuteScalar(conn, CommandType.Text, sql);
+                appUserId = (string)dbase.ExecuteScalar(conn, CommandType.Text, sql);
             }
-            return appuserName;
+            return appUserId;
         }
 
         /// <summary>
@@ -216,12 +216,12 @@ namespace DataAccess
         {
             DataBase dbase = new DataBase();
             string sql = "SELECT SoftwareID,SoftwareName FROM Software where Software.R=0 and Software.T=0 and Software.SoftwareName='" + escapeSql(softwareName) + "' ";
-            string appuserName;
+            string softwareId;
             using (IDbConnection conn = dbase.GetConnection())
             {
-                appuserName = (string)dbase.ExecuteScalar(conn, CommandType.Text, sql);
+                softwareId = (string)dbase.ExecuteScalar(conn, CommandType.Text, sql);
             }
-            return appuserName;
+            return softwareId;
         }
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// This Method is to check Tran No
+        /// Replaces the row's TNo with a new number from TranDB.getTranNo()
         /// </summary>
         /// <param name="menuDesignerItemDS"></param>
         private void replanceTranNo(MenuDesignerItemDS menuDesignerItemDS)
@@ -336,7 +336,7 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// This Method is to check Tran No
+        /// Replaces the row's TNo with a new number from TranDB.getTranNo()
         /// </summary>
         /// <param name="menuItemDS"></param>
         private void replanceTranNoMenu(MenuItemDS menuItemDS)
