@@ -32,7 +32,7 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// This Method is to check Tran No
+        /// Replaces the row's TNo with a new number from TranDB.getTranNo()
         /// </summary>
         /// <param name="ds"></param>
         private void replanceTranNo(KindDS ds)
