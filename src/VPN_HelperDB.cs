@@ -97,8 +97,7 @@ namespace DataAccess
         public DataSet getDataSetFromHO(string classWithNamespace, string methodName, object[] objParameters)
         {
             VPN_ServerHelperDB vpnServerHelperDB = new VPN_ServerHelperDB();
-            DataSet reqDS = vpnServerHelperDB.getDataSetFromHO(classWithNamespace, methodName, objParameters);
-            return reqDS;
+            return vpnServerHelperDB.getDataSetFromHO(classWithNamespace, methodName, objParameters);
         }
 
 
@@ -420,8 +419,8 @@ namespace DataAccess
 
         public void prepareDSForUpdation(DataSet distDS)
         {
-            DataBase dacSysConfig = new DataBase();
-            dacSysConfig.prepareDsForUpdation(distDS, "DataForBR", EntryEnum.Data);
+            DataBase db = new DataBase();
+            db.prepareDsForUpdation(distDS, "DataForBR", EntryEnum.Data);
         }
 
         public DataSet getDistDataForBR(string strNotifyId, string strDistLocId)
@@ -484,8 +483,8 @@ namespace DataAccess
             bool blnStatus = false;
             try
             {
-                DataBase dacSysConfig = new DataBase();
-                dacSysConfig.MergeMasterData(mergeDistDS);
+                DataBase db = new DataBase();
+                db.MergeMasterData(mergeDistDS);
                 blnStatus = true;
             }
             catch (Exception e)
@@ -691,8 +690,8 @@ namespace DataAccess
                         DataSet sendDS = new DataSet();
                         string strDataForHOId = dr["DataForHOId"].ToString();
                         byte[] byteData = (Byte[])dr["byteData"];
-                        MemoryStream xmlDestStream = new MemoryStream(byteData);
-                        sendDS.ReadXml(xmlDestStream, XmlReadMode.ReadSchema);
+                        MemoryStream xmlSourceStream = new MemoryStream(byteData);
+                        sendDS.ReadXml(xmlSourceStream, XmlReadMode.ReadSchema);
 
                         if (sendDataForBR(sendDS))
                         {
