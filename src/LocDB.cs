@@ -58,8 +58,7 @@ namespace DataAccess
 			}
 			catch (Exception ex)
 			{
-				DALException dalEx = new DALException(ex.Message + " [Update failure] ", ex, ds);
-				throw dalEx;
+				throw new DALException(ex.Message + " [Update failure] ", ex, ds);
 			}
 			finally
 			{
@@ -766,12 +765,12 @@ namespace DataAccess
 		{
 			string sqlString = "SELECT  BookBeginDT FROM LocSec " + Settings.dbNoLockString + " WHERE LocSecID ='" + sqlText(locID) + "'";
 			DataBase dbe = new DataBase();
-			object loc;
+			object bookBeginDt;
 			using(IDbConnection conn = dbe.GetConnection())
 			{
-				loc = dbe.ExecuteScalar(conn, CommandType.Text, sqlString);
+				bookBeginDt = dbe.ExecuteScalar(conn, CommandType.Text, sqlString);
 			}
-			return loc.ToString();
+			return bookBeginDt.ToString();
 		}
 
 		/// <summary>
@@ -783,12 +782,12 @@ namespace DataAccess
 		{
 			string sqlString = "SELECT  YearStartDt FROM LocSec " + Settings.dbNoLockString + " WHERE LocSecID ='" + sqlText(locID) + "'";
 			DataBase dbe = new DataBase();
-			object loc;
+			object yearStartDt;
 			using(IDbConnection conn = dbe.GetConnection())
 			{
-				loc = dbe.ExecuteScalar(conn, CommandType.Text, sqlString);
+				yearStartDt = dbe.ExecuteScalar(conn, CommandType.Text, sqlString);
 			}
-			return loc.ToString();
+			return yearStartDt.ToString();
 		}
 
 		/// <summary>
@@ -800,36 +799,36 @@ namespace DataAccess
 		{
 			string sqlString = "SELECT  YearEndDt FROM LocSec " + Settings.dbNoLockString + " WHERE LocSecID ='" + sqlText(locID) + "'";
 			DataBase dbe = new DataBase();
-			object loc;
+			object yearEndDt;
 			using(IDbConnection conn = dbe.GetConnection())
 			{
-				loc = dbe.ExecuteScalar(conn, CommandType.Text, sqlString);
+				yearEndDt = dbe.ExecuteScalar(conn, CommandType.Text, sqlString);
 			}
-			return loc.ToString();
+			return yearEndDt.ToString();
 		}
 
 		public string getDayBeginDate(string locID)
 		{
 			string sqlString = "SELECT DayBeginDt FROM LocSec " + Settings.dbNoLockString + " WHERE LocSecID ='" + sqlText(locID) + "'";
 			DataBase dbe = new DataBase();
-			object loc;
+			object dayBeginDt;
 			using(IDbConnection conn = dbe.GetConnection())
 			{
-				loc = dbe.ExecuteScalar(conn, CommandType.Text, sqlString);
+				dayBeginDt = dbe.ExecuteScalar(conn, CommandType.Text, sqlString);
 			}
-			return (loc != null && loc != DBNull.Value) ? loc.ToString() : string.Empty;
+			return (dayBeginDt != null && dayBeginDt != DBNull.Value) ? dayBeginDt.ToString() : string.Empty;
 		}
 
 		public string getDayEndDt(string locID)
 		{
 			string sqlString = "SELECT DayEndDt FROM LocSec " + Settings.dbNoLockString + " WHERE LocSecID ='" + sqlText(locID) + "'";
 			DataBase dbe = new DataBase();
-			object loc;
+			object dayEndDt;
 			using(IDbConnection conn = dbe.GetConnection())
 			{
-				loc = dbe.ExecuteScalar(conn, CommandType.Text, sqlString);
+				dayEndDt = dbe.ExecuteScalar(conn, CommandType.Text, sqlString);
 			}
-			return (loc != null && loc != DBNull.Value) ? loc.ToString() : string.Empty;
+			return (dayEndDt != null && dayEndDt != DBNull.Value) ? dayEndDt.ToString() : string.Empty;
 		}
 
 		public int isEntryLocSecRight(string strUserID, string strLocSecID)
@@ -945,13 +944,13 @@ namespace DataAccess
 		public int getIsOnline(string locID)
 		{
 			string sqlString = "SELECT IsOnline FROM LocSec " + Settings.dbNoLockString + " WHERE LocSecId ='" + sqlText(locID) + "'";
-			object loc;
+			object isOnline;
 			DataBase dbe = new DataBase();
 			using(IDbConnection conn = dbe.GetConnection())
 			{
-				loc = dbe.ExecuteScalar(conn, CommandType.Text, sqlString);
+				isOnline = dbe.ExecuteScalar(conn, CommandType.Text, sqlString);
 			}
-			return int.Parse(loc.ToString());
+			return int.Parse(isOnline.ToString());
 		}
 
         public DataSet getAllLocations(string filterString)
