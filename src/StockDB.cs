@@ -793,12 +793,12 @@ namespace DataAccess
         public DataSet getStockSttLandedCost(string strCondistrig, string strFieldList, string strToDt, string strLocID, string strSecID)
         {
             string strSql = "SELECT ItRefDet.ITMASTID, ItParent.ItName as ItParentname,  sum (PurchQty) -Sum(SalesQty) as BalQty , sum (PhyPurchQty) -Sum(PhySalesQty) as PhyClBal, itMast.ItName, itMast.CItCode,itrefmast.trackno, itMast.itnamek , dbo.LandedItemRate(ItRefDet.ITMASTID ,'" + strToDt + "','" + strLocID + "','" + strSecID + "') as Rate, " + strFieldList + " FROM ItRefDet inner join itmast on ItRefDet.ItMastId = ItMast.ItmastId LEFT JOIN ITMAST as ItParent on itmast.itparentid = itParent.itmastid  LEFT JOIN RACK ON ItRefDet.RackId = Rack.Rackid LEFT JOIN ITRefMast ON ItRefDet.itrefmastid = ITRefMast.itrefmastid  WHERE itrefdet.r = 0 and itrefdet.t = 0 and " + strCondistrig + " and ItRefDet.Dt <='" + strToDt + "' GROUP BY ItRefDet.ITMASTID,ItRefDet.itrefmastid, ItRefDet.RackId, ItRefDet.StockBookId, ItParent.ItName,  itMast.ItName, itMast.CItCode, itMast.itnamek,ItRefDet.LocID,itrefmast.trackno, " + strFieldList + " having sum (PurchQty) -Sum(SalesQty)  <> 0 ";
-            DataBase sdrBase = new DataBase();
+            DataBase dbBase = new DataBase();
 
             DataSet value;
-            using (IDbConnection cn = sdrBase.GetConnection())
+            using (IDbConnection cn = dbBase.GetConnection())
             {
-                value = sdrBase.ExecuteDataset(cn, CommandType.Text, strSql);
+                value = dbBase.ExecuteDataset(cn, CommandType.Text, strSql);
             }
 
             return value;
