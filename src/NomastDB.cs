@@ -888,10 +888,10 @@ namespace DataAccess
                                 break;
 
                             case "#NT" : //To check Duplication cycle Monthwise
-                                DateTime strStartMonthDt = Utility.getMonthStartDt(DateTime.Parse(myRow[dtFieldName].ToString()));
-                                DateTime strEndMonthDt = strStartMonthDt.AddMonths(1);
-                                string strstartMonthDt = Utility.CleanDate(strStartMonthDt.ToString());
-                                string strEnddMonthDt = Utility.CleanDate(strEndMonthDt.ToString());
+                                DateTime startMonthDate = Utility.getMonthStartDt(DateTime.Parse(myRow[dtFieldName].ToString()));
+                                DateTime endMonthDate = startMonthDate.AddMonths(1);
+                                string strstartMonthDt = Utility.CleanDate(startMonthDate.ToString());
+                                string strEnddMonthDt = Utility.CleanDate(endMonthDate.ToString());
                                 noConfigCondi = noConfigCondi + " AND " + myTable + "." + dtFieldName + ">= '" + strstartMonthDt + "'";
                                 noConfigCondi = noConfigCondi + " AND " + myTable + "." + dtFieldName + "<= '" + strEnddMonthDt + "'";
                                 mastID = getMastID(myTable, noFieldName, myRow[noFieldName].ToString(), noConfigCondi, tran, dataBase);
@@ -919,15 +919,15 @@ namespace DataAccess
         {
             DataColumn[] dcMyTabPrimaryKeys = myTable.PrimaryKey;
             string strMyTabMastId = dcMyTabPrimaryKeys[0].ColumnName;
-            string strCondi = "Select " + myTable + "." + strMyTabMastId + " FROM " + myTable + "  " + Settings.dbNoLockString 
+            string strSql = "Select " + myTable + "." + strMyTabMastId + " FROM " + myTable + "  " + Settings.dbNoLockString 
                             + "  WHERE "
                             + myTable + "." + noFieldName + " = @No AND "
                             + myTable + ".R = 0 ";
              if ((noconfigCondi != string.Empty) && (noconfigCondi != null))
             {
-                strCondi = strCondi + " AND " + noconfigCondi;
+                strSql = strSql + " AND " + noconfigCondi;
             }
-            DbCommand cmd = createTextCommand(tran, strCondi);
+            DbCommand cmd = createTextCommand(tran, strSql);
             dataBase.addInParameter(cmd, "@No", System.Data.DbType.String, number);
             object mastID = cmd.ExecuteScalar();
             return (mastID == null ? string.Empty : mastID.ToString());
@@ -1442,7 +1442,7 @@ namespace DataAccess
             {
                DbCommand cmd = createTextCommand(conn, strQry);
                db.addInParameter(cmd, "@NoConfigId", System.Data.DbType.String, strNoConfigID);
-               ob = (object)cmd.ExecuteScalar();
+               ob = cmd.ExecuteScalar();
             }
             return ((ob != null && ob != System.DBNull.Value && ob.ToString() != string.Empty) ? ob.ToString() : "0");
         }
