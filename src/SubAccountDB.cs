@@ -658,12 +658,12 @@ namespace DataAccess
 
 		public string getShortAc(string acmastID)
 		{
-			string strShortCode = "SELECT ShortAc FROM AcSub "+
+			string strSQL = "SELECT ShortAc FROM AcSub "+
 				Settings.dbNoLockString+" WHERE AcmastId ='" + acmastID + "'";
 			DataBase dataBase = new DataBase();
             using (IDbConnection connection = dataBase.GetConnection())
 			{
-                return dataBase.ExecuteScalar(connection, CommandType.Text, strShortCode).ToString();
+                return dataBase.ExecuteScalar(connection, CommandType.Text, strSQL).ToString();
 			}
 		}
 		public string getSubAcNote(string acmastID)
@@ -1515,13 +1515,13 @@ namespace DataAccess
 
 		public string getAcmastID(string filterString)
 		{
-            string strAcmastId = "select acmastid  from acsub " + 
+            string strSQL = "select acmastid  from acsub " + 
 				Settings.dbNoLockString +" WHERE IsClosed = 0 AND " + filterString;
 			DataBase dataBase = new DataBase();
 			object objResult;
             using (IDbConnection connection = dataBase.GetConnection())
 			{
-                objResult= dataBase.ExecuteScalar(connection, CommandType.Text, strAcmastId);
+                objResult= dataBase.ExecuteScalar(connection, CommandType.Text, strSQL);
 			}
 			return (objResult != null && objResult != System.DBNull.Value) ? objResult.ToString() : string.Empty;
 		}
