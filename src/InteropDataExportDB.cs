@@ -22,13 +22,13 @@ namespace DataAccess
             IDbTransaction tran = null;
             try
             {
-                db.prepareDsForUpdation((DataSet)ds, "IntExportMast", entry);
+                db.prepareDsForUpdation(ds, "IntExportMast", entry);
                 using (IDbConnection cnn = db.GetConnection())
                 {
                     tran = cnn.BeginTransaction(IsolationLevel.ReadCommitted);
-                    db.TrackUpdate((DataSet)ds, entry, tran, "IntExportMast", "IntExportMastId");
+                    db.TrackUpdate(ds, entry, tran, "IntExportMast", "IntExportMastId");
                     ds.Tables["LogMast"].Rows[0]["LogDesc"] = ds.Tables["IntExportMast"].Rows[0]["Name"];
-                    db.UpdateDataset((DataSet)ds, entry, tran, "IntExportMast", "IntExportMastId");
+                    db.UpdateDataset(ds, entry, tran, "IntExportMast", "IntExportMastId");
                     db.UpdateDataForHO(ds, entry, tran, "IntExportMast", "IntExportMastId");
                     tran.Commit();
                     return true;
@@ -49,15 +49,15 @@ namespace DataAccess
         public DataSet getExportMasterList()
         {
             string strSql;
-            DataSet dsSIH;
+            DataSet ds;
             strSql
                      = " SELECT IntExportMastID, Name from IntExportMast where IntExportMast.R =0 and IntExportMast.T = 0 ";
             DataBase db = new DataBase();
             using (IDbConnection cnn = db.GetConnection())
             {
-                dsSIH = db.ExecuteDataset(cnn, CommandType.Text, strSql);
+                ds = db.ExecuteDataset(cnn, CommandType.Text, strSql);
             }
-            return dsSIH;
+            return ds;
         }
         /// <summary>		
         /// This method is used to get an export master by its id
@@ -65,15 +65,15 @@ namespace DataAccess
         public DataSet getExportMasterListByID(string exportMastID)
         {
             string strSql;
-            DataSet dsSIH;
+            DataSet ds;
             strSql = "SELECT * FROM IntExportMast WHERE R=0 AND T=0 AND IntExportMastID ='"
                 + EscapeSql(exportMastID) + "'";
             DataBase db = new DataBase();
             using (IDbConnection cnn = db.GetConnection())
             {
-                dsSIH = db.ExecuteDataset(cnn, CommandType.Text, strSql);
+                ds = db.ExecuteDataset(cnn, CommandType.Text, strSql);
             }
-            return dsSIH;
+            return ds;
         }
         /// <summary>		
         /// This method is used to get the export details of an export master
@@ -81,15 +81,15 @@ namespace DataAccess
         public DataSet getExportMapDetList(string exportMapMastID)
         {
             string strSql;
-            DataSet dsSIH;
+            DataSet ds;
             strSql = "SELECT * FROM IntExportDet WHERE R=0 AND T=0 and IntExportMastID='"
                 + EscapeSql(exportMapMastID) + "' order by ColOrder";
             DataBase db = new DataBase();
             using (IDbConnection cnn = db.GetConnection())
             {
-                dsSIH = db.ExecuteDataset(cnn, CommandType.Text, strSql);
+                ds = db.ExecuteDataset(cnn, CommandType.Text, strSql);
             }
-            return dsSIH;
+            return ds;
         }
         /// <summary>
         /// This method is used to set value in Dataset
@@ -99,7 +99,7 @@ namespace DataAccess
             DataBase db = new DataBase();
             using (IDbConnection cnn = db.GetConnection())
             {
-                db.FillDatasetByID((DataSet)ds, cnn, "IntExportMastID", exportMapMastID);
+                db.FillDatasetByID(ds, cnn, "IntExportMastID", exportMapMastID);
             }
         }
 
