@@ -20,7 +20,7 @@ namespace DataAccess
             DataBase db=new DataBase();
             using (IDbConnection conn = db.GetConnection())
             {
-                db.FillDatasetByID((DataSet)ds, conn, "ItemLevelMastID", strItemLevelMastID);
+                db.FillDatasetByID(ds, conn, "ItemLevelMastID", strItemLevelMastID);
             }
         }
 
@@ -28,7 +28,7 @@ namespace DataAccess
         {
             string tranNo;
             tranNo = TranDB.getTranNo();
-            DataRow dr= ((DataSet)ds).Tables["ItemLevelMast"].Rows[0];
+            DataRow dr= ds.Tables["ItemLevelMast"].Rows[0];
             dr["TNo"] = tranNo;
         }
 
@@ -37,13 +37,13 @@ namespace DataAccess
             try
             {
                 DataBase db = new DataBase();
-                db.prepareDsForUpdation((DataSet)ds, "ItemLevelMast", entry);
+                db.prepareDsForUpdation(ds, "ItemLevelMast", entry);
                 using (IDbConnection conn = db.GetConnection())
                 {
                     IDbTransaction tran = conn.BeginTransaction(IsolationLevel.ReadCommitted);
-                    db.TrackUpdate((DataSet)ds, entry, tran, "ItemLevelMast", "ItemLevelMastId");
-                    ((DataSet)ds).Tables["LogMast"].Rows[0]["LogDesc"] = ((DataSet)ds).Tables["ItemLevelMast"].Rows[0]["ItemLevelMastId"];
-                    db.UpdateDataset((DataSet)ds, entry, tran, "ItemLevelMast", "ItemLevelMastID");
+                    db.TrackUpdate(ds, entry, tran, "ItemLevelMast", "ItemLevelMastId");
+                    ds.Tables["LogMast"].Rows[0]["LogDesc"] = ds.Tables["ItemLevelMast"].Rows[0]["ItemLevelMastId"];
+                    db.UpdateDataset(ds, entry, tran, "ItemLevelMast", "ItemLevelMastID");
                     db.UpdateDataForHO(ds, entry, tran, "ItemLevelMast", "ItemLevelMastID");
                     tran.Commit();
                     return true;
@@ -51,7 +51,7 @@ namespace DataAccess
             }
             catch (Exception error)
             {
-                throw new Common.DALException(error.Message + " [Updatefailure]", error, (DataSet)ds);
+                throw new Common.DALException(error.Message + " [Updatefailure]", error, ds);
             }
         }
 
