@@ -164,7 +164,7 @@ namespace DataAccess
         public string getDataBaseList()
         {
             DataBase dbase = new DataBase();
-            string dbaseName = string.Empty;
+            string dbaseNames = string.Empty;
             //Get the configured data server name.
             String dataSourceName = dbase.getDataSourceName();
             //Create an instance of the server.
@@ -172,10 +172,10 @@ namespace DataAccess
             //Loop through each database
             foreach (Microsoft.SqlServer.Management.Smo.Database database in srv.Databases)
             {
-                dbaseName = dbaseName + "," + database.Name;
+                dbaseNames = dbaseNames + "," + database.Name;
             }
-            dbaseName = dbaseName.Substring(1);
-            return dbaseName;
+            dbaseNames = dbaseNames.Substring(1);
+            return dbaseNames;
         }
 
         /// <summary>
