@@ -259,12 +259,10 @@ namespace DataAccess
 
           
             
-            //If Communication Address
-
             string categoryCondi = " AND AddressAll.AddcategoryId = '" + addCatergory + "' ";
             if (addCatergory == "#CA")
             {
-                //append the Category id
+                // communication address: the category is the party's ComAddressId
                 categoryCondi = " AND PartyAll.ComAddressId = AddressAll.AddcategoryId ";
             }
           
@@ -540,7 +538,7 @@ namespace DataAccess
             {
                 nameK = database.ExecuteScalar(con,CommandType.Text,strsql);
             }
-            if (nameK == null || nameK==(object)DBNull.Value)
+            if (nameK == null || nameK==DBNull.Value)
             {
                 return string.Empty;
             }
