@@ -22,11 +22,10 @@ namespace DataAccess
             {
                 //Entering the main tables in this function
                 DataBase dbHelp = new DataBase();
-                IDbConnection mainconnection = null;
                 //A query transaction is started and continues until commit or rollback
 
                 dbHelp.prepareDsForUpdation(ds, entry, dbHelp.GetEntrydt(), string.Empty);
-                using (mainconnection = dbHelp.GetConnection())
+                using (IDbConnection mainconnection = dbHelp.GetConnection())
                 using (IDbTransaction transaction = mainconnection.BeginTransaction(IsolationLevel.ReadCommitted))
                 {
                     dbHelp.UpdateDataset(ds, entry, transaction);
@@ -84,8 +83,7 @@ namespace DataAccess
             {
                 DateTime ysDate = DateTime.Parse(Utility.CleanDate(yearStartDate));
                 ysDate = ysDate.AddDays(-1);
-                string dtEndDt = Utility.CleanDate(ysDate.ToString());
-                dtValue = dtEndDt;
+                dtValue = Utility.CleanDate(ysDate.ToString());
                 query = " select sum(cr)-sum(dr) from ywise where r=0 and t=0 and  acmastid='#ACMASPANDLAC' and dt=@dt AND " + locIdCondi;
             }
             DataBase db = new DataBase();
@@ -163,9 +161,7 @@ namespace DataAccess
                 db.addInParameter(cmd, "@finYearStart", DbType.String, finYearStart);
                 db.addInParameter(cmd, "@locId", DbType.String, strLocID);
                 db.addInParameter(cmd, "@secId", DbType.String, strSecID);
-                DataSet getDataSet = db.ExecuteDataset(myConn, cmd);
-
-                return getDataSet;
+                return db.ExecuteDataset(myConn, cmd);
 
             }
 
