@@ -162,8 +162,7 @@ namespace DataAccess
                             "FROM PinMast  " +
                             Settings.dbNoLockString +
                             " WHERE Post ='" + escapeSqlValue(paraPost.Trim()) + "'";
-            string retString = (string)dataBase.ExecuteScalar(tran, CommandType.Text, sqlCmd);
-            return retString;
+            return (string)dataBase.ExecuteScalar(tran, CommandType.Text, sqlCmd);
         }
 
         public DataSet getPinAndPostList()

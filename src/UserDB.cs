@@ -154,8 +154,7 @@ namespace DataAccess
         {
             string sqlCommand;
             sqlCommand = "SELECT AppUser.AppUserId FROM AppUser " + Settings.dbNoLockString + " WHERE AppUser.R=0 and AppUser.T=0 and AppUser.AppUserName = '" + Escape(userName) + "'";
-            string appUserID = (string)dataBase.ExecuteScalar(tran,CommandType.Text,sqlCommand);
-            return appUserID;
+            return (string)dataBase.ExecuteScalar(tran,CommandType.Text,sqlCommand);
         }
 
         public void fillByID(UserDS ds, string appUserId)
