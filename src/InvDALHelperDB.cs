@@ -26,7 +26,7 @@ namespace DataAccess
             return ds;
         }
 
-        /// <param name="itCodeOrName">Condition string, used to get ItGrp</param>
+        /// <param name="itCodeOrName">The typed item name or item code (CitCode) to search for</param>
         /// <returns>DataSet</returns>
         public DataSet getListByCodeOrItName(string itCodeOrName, out string citCodeORitName)
         {

@@ -335,7 +335,7 @@ namespace DataAccess
         #region getLandedRateByItRefMastID
 
         /// <summary>
-        /// 根据商品主档id以及当前的新增或修改日期得到相应的landed rate
+        /// Gets the landed rate of the given item-reference (batch) id, ItRefMastId, for the given date, location and section.
         /// </summary>
         /// <param name="strItRefMastId"></param>
         /// <param name="strDt"></param>

@@ -183,7 +183,7 @@ namespace DataAccess
 
 
         /// <summary>
-        /// 根据传入的名称，取得项目要使用的前项目属性
+        /// For the given report (GQRptMastID), returns that report's auto-filled default fields (GQField.IsAutoFill = 1).
         /// </summary>
         public System.Data.DataSet getGqFieldDefautDataList(string strGqTblMastID)
         {
