@@ -2575,8 +2575,6 @@ namespace DataAccess
             try
             {
 
-                IDbConnection insertConnection = null;
-
                 if (connectionString != null && connectionString != string.Empty)
                 {
                     db = CreateDataBase(getDefaultProviderName(), connectionString);
@@ -2586,8 +2584,7 @@ namespace DataAccess
                     db = CreateDataBase();
                 }
 
-                insertConnection = GetConnection();
-                using (insertConnection)
+                using (IDbConnection insertConnection = GetConnection())
                 {
                     if (entry == EntryEnum.Create)
                     {

@@ -67,10 +67,12 @@ namespace DataAccess
             string vcTypeId = provTrDS.Tables["ProvTrMast"].Rows[0]["VcTypeId"].ToString();
 
             string tableName = "ProvTrMast";
+            string tableField = "ProvTrMastId";
 
             if (vcTypeId == "#403")
             {
                 tableName = "BillMast";
+                tableField = "BillMastId";
             }
 
             try
@@ -86,7 +88,7 @@ namespace DataAccess
                     NomastDB nomastDB = new NomastDB();
                     nomastDB.createNewTransactionNumber(provTrDS.Tables[tableName].Rows[0], "BillNO", "dt", transaction, dataBase);
                     dataBase.UpdateDataset(provTrDS, entry, transaction);
-                    dataBase.UpdateDataForHO(provTrDS, entry, transaction, tableName, tableName == "BillMast" ? "BillMastId" : "ProvTrMastId");
+                    dataBase.UpdateDataForHO(provTrDS, entry, transaction, tableName, tableField);
                     transaction.Commit();
                     return true;
                 }
