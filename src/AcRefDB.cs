@@ -430,9 +430,9 @@ namespace DataAccess
                 + dbNoLockString
                 + " ON AcRefmast.AcRefMastId = AcRefDet.AcRefMastId AND AcRefMast.R = 0 LEFT OUTER JOIN Narration "
                 + dbNoLockString
-                + " ON Billmast.BillmastId = Narration.BillMastId INNER JOIN  VoucherBillType  "
+                + " ON Billmast.BillmastId = Narration.BillMastId AND Narration.R = 0 INNER JOIN  VoucherBillType  "
                 + dbNoLockString
-                + " ON Billmast.VcTypeSubId = VoucherBillType.VoucherbilltypeId  left join billextra on billmast.billmastid = billextra.BillMastId and billextra.R = 0  Left join AcMast on billExtra.CollectorsubId = acmast.acmastid WHERE Billmast.R = 0 AND Billmast.T = 0 AND Narration.R = 0 AND " + filterExpr + " ORDER BY Billmast.Dt,Billmast.TNo,AcRefMast.AcRefMastId";
+                + " ON Billmast.VcTypeSubId = VoucherBillType.VoucherbilltypeId  left join billextra on billmast.billmastid = billextra.BillMastId and billextra.R = 0  Left join AcMast on billExtra.CollectorsubId = acmast.acmastid WHERE Billmast.R = 0 AND Billmast.T = 0 AND " + filterExpr + " ORDER BY Billmast.Dt,Billmast.TNo,AcRefMast.AcRefMastId";
 
       var db = new DataBase ();
       using(var cn = db.GetConnection())

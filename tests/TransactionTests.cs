@@ -271,6 +271,7 @@ namespace DataAccess.Tests
             VoucherDS pay = Typed(NewBill("#2", new DateTime(2026, 6, 20), party, 250m), InventoryTests.BillType("#2", "Payment"));
             string payId = pay.Tables["Billmast"].Rows[0]["BillmastId"].ToString();
             pay.Tables["BillExtra"].Rows[0]["CollectorSubId"] = collector;
+            pay.Tables["Narration"].Clear();   // a bill without narration keeps its line in the reference's ledger
             Add(pay, "AcRefDet", "AcRefMastId", refId, "AcMastId", head, "AcSubId", party, "BillmastId", payId, "Dr", 200m, "VoucherId", pay.Tables["Voucher"].Rows[1][0]);
             Add(pay, "AcRefDet", "AcMastId", head, "AcSubId", party, "BillmastId", payId, "Dr", 50m, "VoucherId", pay.Tables["Voucher"].Rows[1][0]);   // on account
             Post(pay, EntryEnum.New);
