@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.Common;
 
 using Common;
 
@@ -373,12 +374,14 @@ namespace DataAccess
         /// <returns></returns>
         public DataSet getCustomerListByParentID(String strParentId)
         {
-            string strsqlqpart = "SELECT PartyAll.PartyMastId, PartyAll.dt, PartyAll.Pfix, PartyAll.Pzero, PartyAll.Vcno, PartyAll.Sfix,  PartyAll.PartyNo, PartyAll.Name, PartyAll.Prelation, PartyAll.Pname, PartyAll.DoorNo, PartyAll.Add1,  PartyAll.Add2, PartyAll.Add3, PartyAll.post, PartyAll.PinCode, PartyAll.sex, PartyAll.MobileNo,  PartyAll.VillageName, PartyAll.AreaName,partyall.TalukName  ,PartyAll.DistrictName,  PartyMem.name AS memName,PartyMem.PhoneCode,PartyMem.PhoneNo,PartyMem.Code FROM  PartyAll Left JOIN  PartyMem ON PartyAll.PartyMastId = PartyMem.PartyMastId Order By PartyAll.VCNo,PartyMem.Code";
+            string strsqlqpart = "SELECT PartyAll.PartyMastId, PartyAll.dt, PartyAll.Pfix, PartyAll.Pzero, PartyAll.Vcno, PartyAll.Sfix,  PartyAll.PartyNo, PartyAll.Name, PartyAll.Prelation, PartyAll.Pname, PartyAll.DoorNo, PartyAll.Add1,  PartyAll.Add2, PartyAll.Add3, PartyAll.post, PartyAll.PinCode, PartyAll.sex, PartyAll.MobileNo,  PartyAll.VillageName, PartyAll.AreaName,partyall.TalukName  ,PartyAll.DistrictName,  PartyMem.name AS memName,PartyMem.PhoneCode,PartyMem.PhoneNo,PartyMem.Code FROM  PartyAll Left JOIN  PartyMem ON PartyAll.PartyMastId = PartyMem.PartyMastId WHERE PartyAll.PartyMastId IN (SELECT PartyMastId FROM AcSub WHERE AcParentId = @parentId AND R = 0) Order By PartyAll.VCNo,PartyMem.Code";
             DataSet ds;
             DataBase database = new DataBase();
             using (IDbConnection con = database.GetConnection())
             {
-                ds = database.ExecuteDataset(con, CommandType.Text, strsqlqpart);
+                DbCommand cmd = database.getSqlStringCommand(strsqlqpart);
+                database.addInParameter(cmd, "@parentId", DbType.String, strParentId);
+                ds = database.ExecuteDataset(con, cmd);
             }
             return ds;
         }

@@ -49,6 +49,12 @@ namespace DataAccess.Tests
             Assert.Equal(1, new PartyDB().getIsDisabled(expired));
             Assert.Equal(1, Convert.ToInt32(new PartyDB().getPartyActiveStatus(expired).Tables[0].Rows[0]["T"]));
             Assert.Empty(new PartyDB().getCustomerListByCondi("T = 0 AND PartyMastId = '" + expired + "'").Tables[0].Rows);
+
+            // The customers of a parent account are the parties of its sub accounts.
+            string head = Unique("#H");
+            Run("INSERT INTO AcMast (AcMastId, Account, Name, Type, R, T) VALUES ('" + head + "', 'Members', 'Members', 2, 0, 0)");
+            Run("INSERT INTO AcMast (AcMastId, Account, Name, Type, AcParentId, PartyMastId, R, T) VALUES ('" + Unique("#S") + "', '" + no + "', '" + name + "', 3, '" + head + "', '" + id + "', 0, 0)");
+            Assert.Equal(id, ((DataRow)Assert.Single(new PartyDB().getCustomerListByParentID(head).Tables[0].Rows))["PartyMastId"]);
         }
 
         private static DataSet PartyHeads()
